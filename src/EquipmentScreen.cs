@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component.
+/// </summary>
+internal class EquipmentScreen : MonoBehaviour
+{
+}

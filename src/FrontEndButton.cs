@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FrontEndButton : MonoBehaviour
+{	
+	void Awake()
+	{
+		Debug.LogError("SAM: deprecated");
+	}
+}

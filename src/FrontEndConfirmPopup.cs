@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FrontEndConfirmPopup : MonoBehaviour
+{
+	void Awake()
+	{
+		Debug.LogError("SAM: deprecated");
+	}
+}

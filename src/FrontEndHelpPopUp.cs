@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+internal class FrontEndHelpPopUp : MonoBehaviour
+{	
+	void Awake()
+	{
+		Debug.LogError("SAM: deprecated");
+	}
+}

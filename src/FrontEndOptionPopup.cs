@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FrontEndOptionPopup : MonoBehaviour
+{
+	void Awake()
+	{
+		Debug.LogError("SAM: deprecated");
+	}
+}

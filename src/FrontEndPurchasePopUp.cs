@@ -1,0 +1,9 @@
+using UnityEngine;
+
+internal class FrontEndPurchasePopUp : MonoBehaviour
+{	
+	void Awake()
+	{
+		Debug.LogError("SAM: deprecated");
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Logs an error naming the object so leftover instances are found.
+/// </summary>
+class HudFade : MonoBehaviour
+{
+	void Awake()
+	{
+		Debug.LogError("SAM: deprecated", gameObject);
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class MapScreen : MonoBehaviour
+{
+	void Awake()
+	{
+		// Any instance left in a scene logs an error on load.
+		Debug.LogError("SAM: deprecated");
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks where a player can spawn.
+/// </summary>
+class PlayerSpawnPoint : MonoBehaviour
+{
+    void OnDrawGizmos()
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks where a reinforcement soldier appears.
+/// </summary>
+internal class ReinforcementSoldierMarker : MonoBehaviour 
+{
+	void OnDrawGizmos()
+	{
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+internal class SquadEquipScreen : MonoBehaviour
+{
+	private void OnBackClicked()
+	{
+	}
+
+	private void OnConfirmClicked()
+	{
+	}
+}
