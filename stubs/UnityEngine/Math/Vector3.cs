@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine's Vector3.
+namespace UnityEngine
+{
+    public struct Vector3
+    {
+        public float x, y, z;
+        public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+    }
+}
