@@ -178,7 +178,7 @@ namespace UnityEngine
 
         private static float Wrap360(float degrees)
         {
-            degrees %= 360f;
+            degrees = degrees % 360f + 0f;
             if (degrees < 0f) degrees += 360f;
             return degrees >= 360f ? 0f : degrees;
         }

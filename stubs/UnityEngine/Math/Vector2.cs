@@ -15,6 +15,7 @@ namespace UnityEngine
         public static Vector2 up { get { return new Vector2(0f, 1f); } }
 
         public float sqrMagnitude { get { return x * x + y * y; } }
+        public float SqrMagnitude() { return x * x + y * y; }
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
         public Vector2 normalized
         {
