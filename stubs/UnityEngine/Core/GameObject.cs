@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's GameObject.
+// Stand-in for the Unity engine's GameObject: components, activation, component lookups and messages.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,25 +7,262 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> m_components = new List<Component>();
+        internal bool m_activeSelf = true;
+        internal bool m_dontDestroyOnLoad;
+        internal bool m_destroying;
         public Transform transform { get; private set; }
+        public int layer { get; set; }
 
         public GameObject() : this("New Game Object") { }
 
-        public GameObject(string name)
+        public GameObject(string name) : this(name, (Type[])null) { }
+
+        public GameObject(string name, params Type[] components)
         {
             this.name = name;
             transform = new Transform();
             transform.gameObject = this;
             m_components.Add(transform);
+            World.Register(this);
+            World.RegisterComponent(transform);
+            if (components != null)
+            {
+                foreach (Type t in components) AddComponent(t);
+            }
         }
 
-        public T GetComponent<T>() where T : Component
+        /// <summary>A bare object for Instantiate, which fills the components itself.</summary>
+        internal GameObject(string name, Transform copiedTransform)
+        {
+            this.name = name;
+            transform = copiedTransform;
+            transform.gameObject = this;
+            m_components.Add(transform);
+            World.Register(this);
+        }
+
+        public GameObject gameObject { get { return this; } }
+
+        // ---- activation ----
+
+        public bool activeSelf { get { return m_activeSelf; } }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                for (Transform t = transform; t != null; t = t.m_parent)
+                {
+                    if (!t.gameObject.m_activeSelf || t.gameObject.m_destroying) return false;
+                }
+                return !m_destroyed;
+            }
+        }
+
+        /// <summary>The old (Unity 3) flag: reads whether the object is active in the scene, sets it like SetActive.</summary>
+        public bool active
+        {
+            get { return activeInHierarchy; }
+            set { SetActive(value); }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (m_activeSelf == value || m_destroyed) return;
+            bool was = activeInHierarchy;
+            m_activeSelf = value;
+            if (was != activeInHierarchy) World.ChangeActivation(this, !was);
+        }
+
+        public void SetActiveRecursively(bool state)
+        {
+            // Children first flagged silently, then the whole subtree switches as one change.
+            bool was = activeInHierarchy;
+            List<GameObject> all = new List<GameObject>();
+            CollectSubtree(all);
+            Dictionary<GameObject, bool> before = new Dictionary<GameObject, bool>();
+            foreach (GameObject go in all) before[go] = go.activeInHierarchy;
+            foreach (GameObject go in all) go.m_activeSelf = state;
+            foreach (GameObject go in all)
+            {
+                if (go.m_destroyed) continue;
+                if (before[go] != go.activeInHierarchy) World.ChangeActivationSingle(go, state);
+            }
+        }
+
+        internal void CollectSubtree(List<GameObject> into)
+        {
+            into.Add(this);
+            foreach (Transform child in transform.m_children.ToArray()) child.gameObject.CollectSubtree(into);
+        }
+
+        // ---- components ----
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
+            {
+                Debug.LogError("AddComponent asking for invalid type " + componentType);
+                return null;
+            }
+            if (componentType == typeof(Transform)) return transform;
+            Component c = (Component)Activator.CreateInstance(componentType, true);
+            c.gameObject = this;
+            m_components.Add(c);
+            World.RegisterComponent(c);
+            if (activeInHierarchy) World.Activate(c);
+            return c;
+        }
+
+        public T GetComponent<T>()
         {
             foreach (Component c in m_components)
             {
-                if (c is T t) return t;
+                if (c is T t && !c.m_destroyed) return t;
+            }
+            return default(T);
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in m_components)
+            {
+                if (type.IsInstanceOfType(c) && !c.m_destroyed) return c;
             }
             return null;
         }
+
+        public Component GetComponent(string type)
+        {
+            foreach (Component c in m_components)
+            {
+                if (!c.m_destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            List<T> found = new List<T>();
+            foreach (Component c in m_components)
+            {
+                if (c is T t && !c.m_destroyed) found.Add(t);
+            }
+            return found.ToArray();
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            Component c = FindInChildren(this, typeof(T), false);
+            return c == null ? default(T) : (T)(object)c;
+        }
+
+        public Component GetComponentInChildren(Type type)
+        {
+            return FindInChildren(this, type, false);
+        }
+
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            List<T> found = new List<T>();
+            CollectInChildren(this, includeInactive, found);
+            return found.ToArray();
+        }
+
+        private static Component FindInChildren(GameObject go, Type type, bool includeInactive)
+        {
+            if (!includeInactive && !go.activeInHierarchy) return null;
+            Component c = go.GetComponent(type);
+            if (c != null) return c;
+            foreach (Transform child in go.transform.m_children)
+            {
+                c = FindInChildren(child.gameObject, type, includeInactive);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        private static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> found)
+        {
+            if (!includeInactive && !go.activeInHierarchy) return;
+            foreach (Component c in go.m_components)
+            {
+                if (c is T t && !c.m_destroyed) found.Add(t);
+            }
+            foreach (Transform child in go.transform.m_children) CollectInChildren(child.gameObject, includeInactive, found);
+        }
+
+        public Animation animation { get { return GetComponent<Animation>(); } }
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+        public Collider collider { get { return GetComponent<Collider>(); } }
+        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+        public Camera camera { get { return GetComponent<Camera>(); } }
+
+        // ---- messages ----
+
+        public void SendMessage(string methodName) { Send(methodName, null, false, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value) { Send(methodName, value, true, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, SendMessageOptions options) { Send(methodName, null, false, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { Send(methodName, value, true, options); }
+
+        private void Send(string methodName, object value, bool hasValue, SendMessageOptions options)
+        {
+            bool received = activeInHierarchy && Messages.SendToObject(this, methodName, value, hasValue);
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!", this);
+            }
+        }
+
+        public void BroadcastMessage(string methodName) { Broadcast(methodName, null, false, SendMessageOptions.RequireReceiver); }
+        public void BroadcastMessage(string methodName, object parameter) { Broadcast(methodName, parameter, true, SendMessageOptions.RequireReceiver); }
+        public void BroadcastMessage(string methodName, SendMessageOptions options) { Broadcast(methodName, null, false, options); }
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { Broadcast(methodName, parameter, true, options); }
+
+        private void Broadcast(string methodName, object parameter, bool hasValue, SendMessageOptions options)
+        {
+            bool received = false;
+            if (activeInHierarchy)
+            {
+                List<GameObject> all = new List<GameObject>();
+                CollectSubtree(all);
+                foreach (GameObject go in all)
+                {
+                    if (go.activeInHierarchy && Messages.SendToObject(go, methodName, parameter, hasValue)) received = true;
+                }
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!", this);
+            }
+        }
+
+        // ---- destruction ----
+
+        internal override void DestroyInternal()
+        {
+            if (m_destroyed || m_destroying) return;
+            if (activeInHierarchy) World.ChangeActivation(this, false);
+            m_destroying = true;
+            foreach (Transform child in transform.m_children.ToArray()) child.gameObject.DestroyInternal();
+            for (int i = m_components.Count - 1; i >= 0; i--) m_components[i].DestroyInternal();
+            if (transform.m_parent != null) transform.m_parent.m_children.Remove(transform);
+            transform.m_parent = null;
+            m_destroyed = true;
+            World.Unregister(this);
+        }
+    }
+
+    public enum SendMessageOptions
+    {
+        RequireReceiver = 0,
+        DontRequireReceiver = 1
     }
 }
