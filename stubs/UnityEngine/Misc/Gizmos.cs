@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine's Gizmos (editor drawing): the colour is held, drawing does nothing.
+namespace UnityEngine
+{
+    public sealed class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+    }
+}
