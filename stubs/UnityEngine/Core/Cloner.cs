@@ -7,6 +7,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
+#pragma warning disable SYSLIB0050 // TypeAttributes.Serializable: telling [Serializable] classes, as the engine's serializer does
+
 namespace UnityEngine
 {
     internal sealed class Cloner

@@ -17,8 +17,8 @@ namespace UnityEngine
 
         internal virtual bool IsEnabledFlag { get { return true; } }
 
-        internal override string GetName() { return gameObject != null ? gameObject.name : base.GetName(); }
-        internal override void SetName(string value) { if (gameObject != null) gameObject.name = value; else base.SetName(value); }
+        internal override string ObjectNameGet() { return !ReferenceEquals(gameObject, null) ? gameObject.name : base.ObjectNameGet(); }
+        internal override void ObjectNameSet(string value) { if (!ReferenceEquals(gameObject, null)) gameObject.name = value; else base.ObjectNameSet(value); }
 
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }

@@ -112,7 +112,20 @@ namespace UnityEngine
         internal static void ReportException(Exception e, Object context)
         {
             ExceptionCount++;
-            Debug.LogError(e.GetType().FullName + ": " + e.Message + Environment.NewLine + e.StackTrace, context);
+            Debug.LogError(e.GetType().FullName + ": " + e.Message + Environment.NewLine + ScriptStackTrace(e), context);
+        }
+
+        /// <summary>The stack trace without the reflection frames through which the engine called the script.</summary>
+        private static string ScriptStackTrace(Exception e)
+        {
+            if (e.StackTrace == null) return "";
+            List<string> lines = new List<string>();
+            foreach (string line in e.StackTrace.Split('\n'))
+            {
+                if (line.Contains("System.Reflection.") || line.Contains("InvokeStub_")) continue;
+                lines.Add(line.TrimEnd('\r'));
+            }
+            return string.Join(Environment.NewLine, lines);
         }
 
         // ---- scenes ----

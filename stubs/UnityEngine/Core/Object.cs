@@ -13,9 +13,9 @@ namespace UnityEngine
         internal bool m_destroyed;
         internal bool m_destroyQueued;
 
-        public string name { get { return GetName(); } set { SetName(value); } }
-        internal virtual string GetName() { return m_name; }
-        internal virtual void SetName(string value) { m_name = value; }
+        public string name { get { return ObjectNameGet(); } set { ObjectNameSet(value); } }
+        internal virtual string ObjectNameGet() { return m_name; }
+        internal virtual void ObjectNameSet(string value) { m_name = value; }
 
         public int GetInstanceID() { return m_instanceId; }
 

@@ -122,7 +122,8 @@ namespace UnityEngine
 
         private void SetParentKeepWorld(Transform newParent)
         {
-            if (newParent == m_parent) return;
+            if (ReferenceEquals(newParent, null) || newParent.m_destroyed) newParent = null;
+            if (ReferenceEquals(newParent, m_parent)) return;
             if (gameObject.m_destroying || m_destroyed) return;
             for (Transform t = newParent; t != null; t = t.m_parent)
             {
