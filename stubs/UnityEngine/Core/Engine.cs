@@ -89,11 +89,7 @@ namespace UnityEngine
             World.RunLateUpdate();
             World.ProcessDestroys();
 
-            if (QuitRequested && !s_quitSent)
-            {
-                s_quitSent = true;
-                World.SendToAll(i => i.OnApplicationQuit, null);
-            }
+            SendQuitOnce();
             Time.s_time += Time.Step * Time.timeScale;
         }
 
@@ -101,6 +97,15 @@ namespace UnityEngine
         public static void Run(int frames)
         {
             for (int i = 0; i < frames && !QuitRequested; i++) Step();
+            SendQuitOnce();
+        }
+
+        /// <summary>After Application.Quit, every script hears OnApplicationQuit once, at the end of the frame.</summary>
+        private static void SendQuitOnce()
+        {
+            if (!QuitRequested || s_quitSent) return;
+            s_quitSent = true;
+            World.SendToAll(i => i.OnApplicationQuit, null);
         }
 
         /// <summary>Sends OnApplicationPause(paused) to every script, as the device does when the game goes to or comes back from the background.</summary>
