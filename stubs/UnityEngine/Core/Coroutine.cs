@@ -36,7 +36,6 @@ namespace UnityEngine
         internal void MarkDone() { m_done = true; }
 
         public bool isDone { get { return m_done || Time.frameCount >= m_doneFrame; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 
     public sealed class Coroutine : YieldInstruction

@@ -76,17 +76,15 @@ namespace UnityEngine
 
         public void SetActiveRecursively(bool state)
         {
-            // Children first flagged silently, then the whole subtree switches as one change.
-            bool was = activeInHierarchy;
+            // Every flag is set first, then each object whose activeInHierarchy changed switches, parents first.
             List<GameObject> all = new List<GameObject>();
             CollectSubtree(all);
-            Dictionary<GameObject, bool> before = new Dictionary<GameObject, bool>();
-            foreach (GameObject go in all) before[go] = go.activeInHierarchy;
+            bool[] before = new bool[all.Count];
+            for (int i = 0; i < all.Count; i++) before[i] = all[i].activeInHierarchy;
             foreach (GameObject go in all) go.m_activeSelf = state;
-            foreach (GameObject go in all)
+            for (int i = 0; i < all.Count; i++)
             {
-                if (go.m_destroyed) continue;
-                if (before[go] != go.activeInHierarchy) World.ChangeActivationSingle(go, state);
+                if (!all[i].m_destroyed && before[i] != all[i].activeInHierarchy) World.ChangeActivationSingle(all[i], state);
             }
         }
 
@@ -249,8 +247,9 @@ namespace UnityEngine
         internal override void DestroyInternal()
         {
             if (m_destroyed || m_destroying) return;
-            if (activeInHierarchy) World.ChangeActivation(this, false);
+            bool wasActive = activeInHierarchy;
             m_destroying = true;
+            if (wasActive) World.ChangeActivation(this, false);
             foreach (Transform child in transform.m_children.ToArray()) child.gameObject.DestroyInternal();
             for (int i = m_components.Count - 1; i >= 0; i--) m_components[i].DestroyInternal();
             if (transform.m_parent != null) transform.m_parent.m_children.Remove(transform);

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's script messaging: finds message methods by name (any visibility,
 // inherited private ones included) and caches them per type.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 

@@ -21,7 +21,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return name + " (" + GetType().FullName + ")";
+            return m_destroyed ? "null" : name + " (" + GetType().FullName + ")";
         }
 
         public override bool Equals(object other)
@@ -90,8 +90,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             World.DestroyNow(obj);
         }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 
         /// <summary>Overridden by GameObject and Component to tear themselves down.</summary>
         internal virtual void DestroyInternal() { m_destroyed = true; }
