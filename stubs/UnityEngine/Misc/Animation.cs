@@ -11,7 +11,7 @@ namespace UnityEngine
     /// </summary>
     public class Animation : Behaviour, IEnumerable
     {
-        private readonly List<AnimationState> m_states = new List<AnimationState>();
+        private List<AnimationState> m_states = new List<AnimationState>();
         private AnimationClip m_clip;
 
         public WrapMode wrapMode { get; set; } = WrapMode.Default;
@@ -34,7 +34,7 @@ namespace UnityEngine
         {
             get
             {
-                foreach (AnimationState s in m_states)
+                foreach (AnimationState s in States())
                 {
                     if (s.name == name) return s;
                 }
@@ -46,7 +46,7 @@ namespace UnityEngine
         {
             get
             {
-                foreach (AnimationState s in m_states)
+                foreach (AnimationState s in States())
                 {
                     if (s.IsPlaying()) return true;
                 }
@@ -62,7 +62,7 @@ namespace UnityEngine
             {
                 m_states.Remove(old);
             }
-            m_states.Add(new AnimationState(this, clip, newName));
+            m_states.Add(new AnimationState(this, clip, newName, null));
         }
 
         /// <summary>Adds the frames firstFrame..lastFrame of clip as a new clip named newName.</summary>
@@ -91,7 +91,7 @@ namespace UnityEngine
                 Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!");
                 return false;
             }
-            foreach (AnimationState s in m_states)
+            foreach (AnimationState s in States())
             {
                 if (s != state && s.layer == state.layer)
                 {
@@ -115,7 +115,7 @@ namespace UnityEngine
 
         public void Stop()
         {
-            foreach (AnimationState s in m_states)
+            foreach (AnimationState s in States())
             {
                 s.Stop();
             }
@@ -132,7 +132,7 @@ namespace UnityEngine
 
         public void Rewind()
         {
-            foreach (AnimationState s in m_states)
+            foreach (AnimationState s in States())
             {
                 s.time = 0f;
             }
@@ -145,7 +145,25 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator()
         {
-            return new List<AnimationState>(m_states).GetEnumerator();
+            return new List<AnimationState>(States()).GetEnumerator();
+        }
+
+        /// <summary>
+        /// The states of this Animation. A copy made by Instantiate starts out holding the original's states:
+        /// it then takes copies of them as its own.
+        /// </summary>
+        private List<AnimationState> States()
+        {
+            if (m_states.Count > 0 && !m_states[0].IsOf(this))
+            {
+                List<AnimationState> own = new List<AnimationState>();
+                foreach (AnimationState s in m_states)
+                {
+                    own.Add(new AnimationState(this, s.clip, s.name, s));
+                }
+                m_states = own;
+            }
+            return m_states;
         }
     }
 
@@ -164,12 +182,28 @@ namespace UnityEngine
         public int layer { get; set; }
         public WrapMode wrapMode { get; set; }
 
-        internal AnimationState(Animation owner, AnimationClip clip, string name)
+        /// <summary>A new state of clip, or a copy of the given state for another Animation.</summary>
+        internal AnimationState(Animation owner, AnimationClip clip, string name, AnimationState from)
         {
             m_owner = owner;
             this.clip = clip;
             this.name = name;
             wrapMode = clip != null ? clip.wrapMode : WrapMode.Default;
+            if (from != null)
+            {
+                speed = from.speed;
+                weight = from.weight;
+                layer = from.layer;
+                wrapMode = from.wrapMode;
+                m_time = from.time;
+                m_enabled = from.m_enabled;
+                m_stamp = Time.time;
+            }
+        }
+
+        internal bool IsOf(Animation owner)
+        {
+            return ReferenceEquals(m_owner, owner);
         }
 
         public float length

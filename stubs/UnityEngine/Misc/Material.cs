@@ -10,6 +10,9 @@ namespace UnityEngine
         private readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
         private readonly Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 
+        /// <summary>The renderer whose own material this is, if any.</summary>
+        internal Renderer m_instanceOf;
+
         public Shader shader { get; set; }
         public Vector2 mainTextureOffset { get; set; } = Vector2.zero;
         public Vector2 mainTextureScale { get; set; } = Vector2.one;

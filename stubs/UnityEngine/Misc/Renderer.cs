@@ -5,29 +5,38 @@ namespace UnityEngine
     public class Renderer : Component
     {
         private Material m_sharedMaterial;
-        private bool m_ownsMaterial;
 
         public bool enabled { get; set; } = true;
 
         public Material sharedMaterial
         {
             get { return m_sharedMaterial; }
-            set { m_sharedMaterial = value; m_ownsMaterial = false; }
+            set { m_sharedMaterial = value; }
         }
 
-        /// <summary>As in Unity, the first read gives this renderer its own copy of the shared material.</summary>
+        /// <summary>
+        /// As in Unity, the first read gives this renderer its own copy of the shared material (a copy made by
+        /// Instantiate does not own the original's); a material set here is its own.
+        /// </summary>
         public Material material
         {
             get
             {
-                if (!m_ownsMaterial && m_sharedMaterial != null)
+                if (m_sharedMaterial != null && !ReferenceEquals(m_sharedMaterial.m_instanceOf, this))
                 {
                     m_sharedMaterial = new Material(m_sharedMaterial);
-                    m_ownsMaterial = true;
+                    m_sharedMaterial.m_instanceOf = this;
                 }
                 return m_sharedMaterial;
             }
-            set { m_sharedMaterial = value; m_ownsMaterial = true; }
+            set
+            {
+                m_sharedMaterial = value;
+                if (value != null)
+                {
+                    value.m_instanceOf = this;
+                }
+            }
         }
 
         /// <summary>The mesh bounds of the MeshFilter on this object, carried into world space.</summary>
