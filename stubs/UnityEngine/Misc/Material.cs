@@ -70,12 +70,6 @@ namespace UnityEngine
             m_floats[propertyName] = value;
         }
 
-        public float GetFloat(string propertyName)
-        {
-            float f;
-            return m_floats.TryGetValue(propertyName, out f) ? f : 0f;
-        }
-
         /// <summary>Nothing is drawn here, so every pass is ready.</summary>
         public bool SetPass(int pass)
         {
