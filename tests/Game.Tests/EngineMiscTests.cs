@@ -4,6 +4,10 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
+namespace Game.Tests;
+
+using Assert = Xunit.Assert;
+
 /// <summary>Game scripts that rest on the engine's resources, location service, animation and particles.</summary>
 public class EngineMiscTests : IDisposable
 {
