@@ -3,6 +3,10 @@ using SimpleAI.Navigation;
 using UnityEngine;
 using Xunit;
 
+namespace Game.Tests;
+
+using Assert = Xunit.Assert;
+
 /// <summary>
 /// The jobs the game hands to the third-party plug-ins' stand-ins, run through the game's own classes:
 /// path requests through SimplePathRequester over a scene's path manager.
