@@ -9,7 +9,8 @@ using Assert = Xunit.Assert;
 
 /// <summary>
 /// The jobs the game hands to the third-party plug-ins' stand-ins, run through the game's own classes:
-/// path requests through SimplePathRequester over a scene's path manager.
+/// path requests through SimplePathRequester over a scene's path manager, and the lobby through
+/// LobbyPhotonClient as LobbyGui drives it.
 /// </summary>
 public class PluginJobsTests
 {
@@ -119,5 +120,61 @@ public class PluginJobsTests
 
         Assert.False(answered);
         Assert.False(requester.IsRequestActive());
+    }
+
+    /// <summary>A lobby client on its own object, connected and in the staging lobby, as LobbyGui's login leaves it.</summary>
+    private static LobbyPhotonClient MakeLobbyClient(string userName)
+    {
+        LobbyPhotonClient client = new GameObject("Lobby " + userName).AddComponent<LobbyPhotonClient>();
+        client.Connect();
+        Engine.Step();
+        Assert.Equal(LobbyPhotonClient.LobbyStateOption.OutsideOfRooms, client.LobbyState);
+        client.JoinLobby("staging_lobby");
+        client.UserName = userName;
+        Engine.Step();
+        Assert.Equal(LobbyPhotonClient.LobbyStateOption.InLobbyRoom, client.LobbyState);
+        return client;
+    }
+
+    [Fact]
+    public void Lobby_PlayersJoinAndLeaveAStagingRoom()
+    {
+        PlayerInfoManager players = new GameObject("PlayerInfoManager").AddComponent<PlayerInfoManager>();
+        LobbyPhotonClient alice = MakeLobbyClient("Alice");
+        alice.JoinRoomFromLobby("my game");
+        Engine.Run(2);
+
+        Assert.Equal(LobbyPhotonClient.LobbyStateOption.InStagingRoom, alice.LobbyState);
+        Assert.Equal(new[] { alice.ActorNumber }, alice.ActorNumbersInRoom);
+
+        LobbyPhotonClient bob = MakeLobbyClient("Bob");
+        Assert.Equal(1, (int)bob.RoomHashtable["my game"]);
+        bob.JoinRoomFromLobby("my game");
+        Engine.Run(2);
+
+        Assert.NotEqual(alice.ActorNumber, bob.ActorNumber);
+        Assert.Equal(new[] { alice.ActorNumber, bob.ActorNumber }, alice.ActorNumbersInRoom);
+        Assert.Equal("Bob", alice.GetActorPropertyNameOf(bob.ActorNumber));
+        Assert.Equal("Alice", bob.GetActorPropertyNameOf(alice.ActorNumber));
+        int bobActorNumber = bob.ActorNumber;
+        Assert.True(players.IsActorNumberInList(bobActorNumber));
+
+        bob.LeaveRoom();
+        Engine.Step();
+
+        Assert.Equal(new[] { alice.ActorNumber }, alice.ActorNumbersInRoom);
+        Assert.False(players.IsActorNumberInList(bobActorNumber));
+    }
+
+    [Fact]
+    public void Lobby_ServerOffThisMachine_StaysOfflineWithTheReason()
+    {
+        LobbyPhotonClient client = new GameObject("Lobby").AddComponent<LobbyPhotonClient>();
+        client.ServerAddress = "lobby.example.com:5055";
+        client.Connect();
+        Engine.Step();
+
+        Assert.Equal(LobbyPhotonClient.LobbyStateOption.Offline, client.LobbyState);
+        Assert.Contains("lobby.example.com", client.OfflineReason);
     }
 }
