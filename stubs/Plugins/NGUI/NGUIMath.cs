@@ -46,7 +46,7 @@ public static class NGUIMath
 				}
 				else
 				{
-					b.Encapsulate(p);
+					b.Encapsulate(new Bounds(p, Vector3.zero));
 				}
 			}
 		}
