@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Turns the mouse and touches into NGUI's messages. Each frame the first UICamera finds the collider
+/// Turns the mouse and touches into NGUI's messages. Each frame the first active UICamera finds the collider
 /// under each pointer through the UI cameras and sends it OnHover(bool), OnPress(bool), OnDrag(delta)
 /// and OnClick (press and release on the same object); a press that hits nothing goes to fallThrough.
 /// currentTouch and currentTouchID tell the receiver which pointer it is (-1 the mouse, else the
@@ -64,7 +64,7 @@ public class UICamera : MonoBehaviour
 
 	void Update()
 	{
-		if (ignoreInput || g_cameras.Count == 0 || g_cameras[0] != this) return;
+		if (ignoreInput || FirstActive() != this) return;
 
 		if (Input.touchCount > 0)
 		{
@@ -88,6 +88,15 @@ public class UICamera : MonoBehaviour
 			Vector3 mouse = Input.mousePosition;
 			Process(g_mouse, -1, new Vector2(mouse.x, mouse.y), Input.GetMouseButtonDown(0), Input.GetMouseButtonUp(0), true);
 		}
+	}
+
+	static UICamera FirstActive()
+	{
+		foreach (UICamera cam in g_cameras)
+		{
+			if (cam != null && cam.enabled && cam.gameObject.activeInHierarchy) return cam;
+		}
+		return null;
 	}
 
 	static void Process(MouseOrTouch t, int id, Vector2 pos, bool pressed, bool released, bool hover)
