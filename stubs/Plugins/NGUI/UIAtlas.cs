@@ -26,10 +26,6 @@ public class UIAtlas : MonoBehaviour
 		mReplacementPath = path;
 		GameObject prefab = string.IsNullOrEmpty(path) ? null : Resources.Load(path, typeof(GameObject)) as GameObject;
 		replacement = (prefab != null) ? prefab.GetComponent<UIAtlas>() : null;
-		if (replacement == null && !string.IsNullOrEmpty(path))
-		{
-			Debug.LogWarning("UIAtlas " + name + ": no replacement atlas at " + path);
-		}
 	}
 
 	/// <summary>Drops the replacement so the atlas draws its own sprites again.</summary>

@@ -74,7 +74,7 @@ public class UIWidget : MonoBehaviour
 	}
 
 	/// <summary>Corners of the widget's rectangle in its own transform space.</summary>
-	public void GetLocalRect(out Vector2 min, out Vector2 max)
+	internal void GetLocalRect(out Vector2 min, out Vector2 max)
 	{
 		Vector2 size = relativeSize;
 		Vector2 po = pivotOffset;
