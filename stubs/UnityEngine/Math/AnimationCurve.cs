@@ -12,20 +12,15 @@ namespace UnityEngine
     {
         private Keyframe[] m_keys;
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        /// <summary>A copy of the keys; setting them copies and orders them by time.</summary>
-        public Keyframe[] keys
+        /// <summary>Takes a copy of the keys, ordered by time.</summary>
+        public AnimationCurve(params Keyframe[] keys)
         {
-            get { return (Keyframe[])m_keys.Clone(); }
-            set
-            {
-                m_keys = value != null ? (Keyframe[])value.Clone() : new Keyframe[0];
-                Array.Sort(m_keys, (a, b) => a.time.CompareTo(b.time));
-            }
+            m_keys = keys != null ? (Keyframe[])keys.Clone() : new Keyframe[0];
+            Array.Sort(m_keys, (a, b) => a.time.CompareTo(b.time));
         }
 
-        public int length { get { return m_keys.Length; } }
+        /// <summary>A copy of the keys.</summary>
+        public Keyframe[] keys { get { return (Keyframe[])m_keys.Clone(); } }
 
         public float Evaluate(float time)
         {
