@@ -79,7 +79,7 @@ public class PluginJobsTests
         Assert.DoesNotContain(path, p => grid.IsNodeBlocked(grid.GetPathNodeIndex(p)));
         for (int i = 1; i < path.Count; ++i)
         {
-            Assert.True(Vector3.Distance(path[i - 1], path[i]) < 1.5f, "path steps are one cell at most");
+            Assert.True((path[i] - path[i - 1]).magnitude < 1.5f, "path steps are one cell at most");
         }
 
         Engine.Step();

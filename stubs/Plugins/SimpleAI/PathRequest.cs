@@ -49,7 +49,7 @@ namespace SimpleAI.Navigation
             List<int> neighbours = new List<int>(8);
 
             cost[start] = 0.0f;
-            open.Enqueue(start, Vector3.Distance(terrain.GetPathNodePos(start), goalPos));
+            open.Enqueue(start, (terrain.GetPathNodePos(start) - goalPos).magnitude);
             while (open.Count > 0)
             {
                 int node = open.Dequeue();
@@ -83,13 +83,13 @@ namespace SimpleAI.Navigation
                         continue;
                     }
                     Vector3 nextPos = terrain.GetPathNodePos(next);
-                    float nextCost = cost[node] + Vector3.Distance(nodePos, nextPos);
+                    float nextCost = cost[node] + (nodePos - nextPos).magnitude;
                     float known;
                     if (!cost.TryGetValue(next, out known) || nextCost < known)
                     {
                         cost[next] = nextCost;
                         cameFrom[next] = node;
-                        open.Enqueue(next, nextCost + Vector3.Distance(nextPos, goalPos));
+                        open.Enqueue(next, nextCost + (nextPos - goalPos).magnitude);
                     }
                 }
             }
