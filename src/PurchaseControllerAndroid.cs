@@ -71,7 +71,7 @@ public class PurchaseControllerAndroid : PurchaseController
     {
         // Waits until no other billing session is running, so this check never overlaps an open
         // purchase screen.
-        while (m_state != eState.NOT_INIT)
+        while (m_state != eState.INACTIVE)
         {
             yield return 0;
         }
