@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
+namespace Game.Tests;
+
+using Assert = Xunit.Assert;
+
 /// <summary>Game scripts that rest on the engine's vector, rotation, random and layer maths.</summary>
 public class EngineMathTests : IDisposable
 {

@@ -54,6 +54,7 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap360(ex * Mathf.Rad2Deg), Wrap360(ey * Mathf.Rad2Deg), Wrap360(ez * Mathf.Rad2Deg));
             }
+            set { this = Euler(value); }
         }
 
         /// <summary>The rotation whose forward (z) is along forward and whose up (y) is as near upwards as it can be.</summary>
