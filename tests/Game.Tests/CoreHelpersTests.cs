@@ -1,0 +1,214 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The core helpers through the game's classes that lean on them: a dialog answered and calling
+/// back, pausing through TimeScaleController, the loading screen's fades, the scrollable region
+/// list, and the rules of the hierarchy and time helpers.
+/// </summary>
+public class CoreHelpersTests
+{
+	public CoreHelpersTests()
+	{
+		Engine.Reset();
+	}
+
+	/// <summary>Records the messages it gets, for the message helpers.</summary>
+	private class MessageRecorder : MonoBehaviour
+	{
+		public List<string> m_received = new List<string>();
+
+		void OnProfileUpdated()
+		{
+			m_received.Add("OnProfileUpdated");
+		}
+	}
+
+	private static GameObject Child(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		return child;
+	}
+
+	private static TimeScaleController MakeTimeScaleController()
+	{
+		return new GameObject("TimeScaleController").AddComponent<TimeScaleController>();
+	}
+
+	[Fact]
+	public void YesNoDialog_OpenedAndAnsweredYes_CallsBackAndCloses()
+	{
+		GameObject dialogObject = new GameObject("YesNo");
+		UILabel messageLabel = Child(Child(dialogObject, "Panel"), "MessageLabel").AddComponent<UILabel>();
+		YesNoDialog dialog = dialogObject.AddComponent<YesNoDialog>();
+		List<bool> answers = new List<bool>();
+
+		GameObjectUtils.SetActiveRecursively(dialogObject, true);
+		dialog.Init("Quit the campaign?", "Yes", "No", -1.0f, answers.Add);
+		Engine.Step();
+		dialogObject.SendMessage("OnYesClicked");
+
+		Assert.Equal("Quit the campaign?", messageLabel.text);
+		Assert.Equal(new List<bool> { true }, answers);
+		Assert.False(dialogObject.activeSelf);
+		Assert.False(messageLabel.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ConfirmSpendGoldDialog_StopsTimeUntilAnswered()
+	{
+		TimeScaleController controller = MakeTimeScaleController();
+		ConfirmSpendGoldDialog dialog = new GameObject("ConfirmSpendGold").AddComponent<ConfirmSpendGoldDialog>();
+		bool? confirmed = null;
+		Engine.Step();
+
+		dialog.Init(answer => confirmed = answer);
+		float pausedAt = Time.time;
+		Engine.Run(5);
+
+		Assert.Equal(0.0f, Time.timeScale);
+		Assert.Equal(pausedAt, Time.time);
+
+		dialog.gameObject.SendMessage("OnNoClicked");
+		Engine.Run(5);
+
+		Assert.False(confirmed);
+		Assert.Equal(1.0f, Time.timeScale);
+		Assert.True(Time.time > pausedAt);
+	}
+
+	[Fact]
+	public void TimeScaleController_TimeRunsAgainOnlyWhenEveryRequesterHasLetGo()
+	{
+		TimeScaleController controller = MakeTimeScaleController();
+		GameObject pauseMenu = new GameObject("PauseMenu");
+		GameObject tutorial = new GameObject("Tutorial");
+
+		controller.AddPauseRequest(pauseMenu, 0.0f);
+		controller.AddPauseRequest(tutorial, 0.5f);
+		controller.AddPauseRequest(tutorial, 0.0f);
+		controller.RemovePauseRequest(tutorial);
+		Assert.Equal(0.0f, Time.timeScale);
+
+		controller.RemovePauseRequest(pauseMenu);
+		Assert.Equal(1.0f, Time.timeScale);
+
+		controller.AddPauseRequest(pauseMenu, float.Epsilon);
+		controller.AddPauseRequest(tutorial, 0.0f);
+		controller.RemoveAllPauseRequests();
+		Assert.Equal(1.0f, Time.timeScale);
+	}
+
+	[Fact]
+	public void LoadingScreen_CallsBackOnceFadedIn_AndFadesOutWhilePaused()
+	{
+		LoadingScreen15 screen = new GameObject("LoadingScreen").AddComponent<LoadingScreen15>();
+		GameObject cover = Child(screen.gameObject, "Cover");
+		screen.m_fadeFrames = 4;
+		int ready = 0;
+
+		screen.Show(() => ready++);
+		Engine.Run(3);
+		Assert.Equal(0, ready);
+		Assert.False(screen.IsFinishedFading());
+		Assert.True(cover.activeSelf);
+
+		Engine.Run(2);
+		Assert.Equal(1, ready);
+		Assert.True(screen.IsFinishedFading());
+
+		Time.timeScale = 0.0f;
+		screen.Hide();
+		Assert.False(screen.IsFinishedFading());
+		Engine.Run(4);
+
+		Assert.True(screen.IsFinishedFading());
+		Assert.False(cover.activeSelf);
+		Assert.Equal(1, ready);
+	}
+
+	[Fact]
+	public void RegionList_LaysOutButtons_DragsWithinTheList_AndClearResetsIt()
+	{
+		GameObject widgetObject = new GameObject("SelectableLocationWidget");
+		UIScrollableList list = Child(widgetObject, "List").AddComponent<UIScrollableList>();
+		list.m_itemHeight = 50.0f;
+		list.m_visibleHeight = 120.0f;
+		GameObject template = Child(widgetObject, "RegionButton");
+		Child(template, "Label").AddComponent<UILabel>();
+		Child(template, "Star");
+		template.AddComponent<RegionButton>();
+		SelectableLocationWidget widget = widgetObject.AddComponent<SelectableLocationWidget>();
+		Engine.Step();
+
+		foreach (string name in new[] { "North", "South", "East", "West" })
+		{
+			RegionData region = new RegionData();
+			region.m_name = name;
+			widget.Add(region, name == "South");
+		}
+		Engine.Step();
+
+		Transform[] buttons = { list.transform.GetChild(0), list.transform.GetChild(1), list.transform.GetChild(2), list.transform.GetChild(3) };
+		Assert.Equal(new[] { 0.0f, -50.0f, -100.0f, -150.0f }, Array.ConvertAll(buttons, b => b.localPosition.y));
+		Assert.True(GameObjectUtils.FindChildGameObject(buttons[1], "Star").activeSelf);
+		Assert.False(GameObjectUtils.FindChildGameObject(buttons[0], "Star").activeSelf);
+
+		buttons[2].gameObject.SendMessage("OnDrag", new Vector2(0.0f, 500.0f));
+		Assert.Equal(80.0f, buttons[0].localPosition.y);
+
+		widget.Clear();
+		Engine.Step();
+		Assert.Equal(0, list.transform.childCount);
+	}
+
+	[Fact]
+	public void FindChild_SearchesEveryDepthIncludingInactive_ButNotTheRoot()
+	{
+		GameObject root = new GameObject("Root");
+		GameObject hidden = Child(Child(root, "Panel"), "Hidden");
+		GameObject target = Child(hidden, "ContinueButton");
+		hidden.SetActive(false);
+
+		Assert.Same(target, GameObjectUtils.FindChildGameObject(root.transform, "ContinueButton"));
+		Assert.Null(GameObjectUtils.FindChildGameObject(root.transform, "Root"));
+		Assert.Null(GameObjectUtils.GetChildComponent<UILabel>(root.transform, "ContinueButton"));
+	}
+
+	[Fact]
+	public void SendMessageToChildren_NotRecursive_ReachesOnlyDirectChildren()
+	{
+		GameObject root = new GameObject("ExtractionData");
+		MessageRecorder self = root.AddComponent<MessageRecorder>();
+		MessageRecorder child = Child(root, "Controller").AddComponent<MessageRecorder>();
+		MessageRecorder grandchild = Child(child.gameObject, "Stage").AddComponent<MessageRecorder>();
+
+		GameObjectUtils.SendMessageToChildren(root.transform, "OnProfileUpdated", false);
+		Assert.Empty(self.m_received);
+		Assert.Single(child.m_received);
+		Assert.Empty(grandchild.m_received);
+
+		GameObjectUtils.SendMessageToChildren(root.transform, "OnProfileUpdated", true);
+		Assert.Equal(2, child.m_received.Count);
+		Assert.Single(grandchild.m_received);
+	}
+
+	[Fact]
+	public void MathUtils_Wrap_CyclesThroughTheInclusiveRange()
+	{
+		Assert.Equal(0, MathUtils.Wrap(3, 0, 2));
+		Assert.Equal(2, MathUtils.Wrap(-1, 0, 2));
+		Assert.Equal(1, MathUtils.Wrap(1, 0, 2));
+	}
+
+	[Fact]
+	public void CurrentTime_SystemClock_IsSecondsSinceTheUnixEpoch()
+	{
+		double now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
+
+		Assert.InRange(CurrentTime.GetSystemClockCurrentTimeInSecondsUnsafe(), now - 1.0, now + 1.0);
+	}
+}
