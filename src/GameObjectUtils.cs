@@ -125,7 +125,7 @@ public static class GameObjectUtils
 		{
 			return null;
 		}
-		T[] found = root.GetComponentsInChildren<T>(true);
+		T[] found = root.gameObject.GetComponentsInChildren<T>(true);
 		return (found.Length > 0) ? found[0] : null;
 	}
 
@@ -136,7 +136,7 @@ public static class GameObjectUtils
 	{
 		for (Transform t = start; t != null; t = t.parent)
 		{
-			foreach (Component component in t.GetComponents<Component>())
+			foreach (Component component in t.gameObject.GetComponents<Component>())
 			{
 				if (component != null && type.IsInstanceOfType(component))
 				{
@@ -261,7 +261,7 @@ public static class GameObjectUtils
 	/// </summary>
 	public static void ToggleRendering(Transform root, bool enable)
 	{
-		foreach (Renderer r in root.GetComponentsInChildren<Renderer>(true))
+		foreach (Renderer r in root.gameObject.GetComponentsInChildren<Renderer>(true))
 		{
 			r.enabled = enable;
 		}
@@ -273,7 +273,7 @@ public static class GameObjectUtils
 	/// </summary>
 	public static void ForceMaterialsToLoad(Transform root)
 	{
-		foreach (Renderer r in root.GetComponentsInChildren<Renderer>(true))
+		foreach (Renderer r in root.gameObject.GetComponentsInChildren<Renderer>(true))
 		{
 			// Reading renderer.material is what makes the engine copy the shared material.
 			Material instance = r.material;
