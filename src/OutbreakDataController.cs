@@ -140,7 +140,7 @@ public class OutbreakDataController : MonoBehaviour
         m_zompods.Add( location );
       }
 
-			if( location.GetLocationType() == GlobeLocationData.LocationType.City )
+			if( location.GetLocationType() == GlobeLocationData.eLocationType.CITY )
 			{
         m_cityLocations.Add( location );
 			}

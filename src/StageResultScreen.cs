@@ -60,7 +60,7 @@ internal class StageResultScreen : MonoBehaviour
 		List<GlobeLocationData> locations = GlobeDataController.Instance().GetLocations();
 		foreach (GlobeLocationData item in locations)
 		{
-			if (item.GetLocationType() == GlobeLocationData.LOCATION.CITY)
+			if (item.GetLocationType() == GlobeLocationData.eLocationType.CITY)
 			{
 				if (item.IsSaved())
 				{
