@@ -30,6 +30,27 @@ public class GlobeLocationData : MonoBehaviour
 	public static InfectionParams g_infectionParams = null;
 	public static PopulationParams g_populationParams = null;
 
+	/// <summary>
+	/// An outbreak fills a link with this many infection nodes, each carrying its share of the
+	/// link, and the nodes travel this many times faster than the infected line grows.
+	/// </summary>
+	private const int NODES_PER_LINK = 10;
+	private const float NODE_SPEED_FACTOR = 4.0f;
+	/// <summary>
+	/// The level a fed city grows towards falls by this share of the zompod level for each link
+	/// further from the zompod.
+	/// </summary>
+	private const float TARGET_LEVEL_FALLOFF_PER_LINK = 0.2f;
+	/// <summary>
+	/// A zompod's level rises above its start level by this much for each city feeding it.
+	/// </summary>
+	private const float ZOMPOD_LEVEL_PER_FEEDING_LOCATION = 0.15f;
+	/// <summary>
+	/// Game hours between evacuee groups, and hours a group takes along a link.
+	/// </summary>
+	private const float EVACUATION_INTERVAL_HOURS = 0.25f;
+	private const float EVACUATION_TRAVEL_HOURS = 0.5f;
+
 	private static List<GlobeLocationData> g_clusterScratch = new List<GlobeLocationData>( 64 );
 	private static List<GlobeLocationLinkData> g_linkScratch = new List<GlobeLocationLinkData>( 32 );
 	private static List<GlobeLocationData> g_sourceScratch = new List<GlobeLocationData>( 32 );
@@ -369,21 +390,22 @@ public class GlobeLocationData : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The level an infected city fed by a zompod grows towards: the attached level next to the
-	/// zompod, less the falloff for each further link.
+	/// The level an infected city fed by a zompod grows towards: the full zompod level next to the
+	/// zompod, less a falloff for each further link.
 	/// </summary>
 	public float GetNonPodTargetInfectionLevel()
 	{
 		int linksAway = Mathf.Max( 0, m_zomPodDistance - 1 );
-		return Mathf.Clamp01( g_infectionParams.m_attachedTargetLevel - g_infectionParams.m_targetLevelFalloffPerLink * linksAway );
+		return Mathf.Clamp01( g_outbreakParams.m_zompodInfectionLevel * ( 1.0f - TARGET_LEVEL_FALLOFF_PER_LINK * linksAway ) );
 	}
 
 	/// <summary>
-	/// A zompod grows stronger with every infected city that feeds it.
+	/// A zompod grows stronger with every infected city that feeds it, up to the full zompod level.
 	/// </summary>
 	private float GetZompodTargetInfectionLevel()
 	{
-		return Mathf.Clamp01( g_outbreakParams.m_zompodBaseLevel + g_outbreakParams.m_zompodLevelPerFeedingLocation * m_numLocationsFeeding );
+		float level = g_outbreakParams.m_outbreakStartInfection + ZOMPOD_LEVEL_PER_FEEDING_LOCATION * m_numLocationsFeeding;
+		return Mathf.Clamp01( Mathf.Min( level, g_outbreakParams.m_zompodInfectionLevel ) );
 	}
 
 	/// <summary>
@@ -397,7 +419,7 @@ public class GlobeLocationData : MonoBehaviour
 		}
 
 		m_isInfected = true;
-		m_infectionLevel = Mathf.Max( m_infectionLevel, g_infectionParams.m_startLevel );
+		m_infectionLevel = Mathf.Max( m_infectionLevel, g_outbreakParams.m_outbreakStartInfection );
 		m_isEvacuating = false;
 
 		if( IsProtectionMission() )
@@ -538,7 +560,7 @@ public class GlobeLocationData : MonoBehaviour
 		if( !m_isZompod )
 		{
 			m_isZompod = true;
-			m_infectionLevel = Mathf.Max( m_infectionLevel, g_outbreakParams.m_zompodBaseLevel );
+			m_infectionLevel = Mathf.Max( m_infectionLevel, g_outbreakParams.m_outbreakStartInfection );
 			OutbreakDataController.Instance().AddZompodLocation( this );
 		}
 
@@ -635,13 +657,21 @@ public class GlobeLocationData : MonoBehaviour
 			source = globeData.GetLocationData( m_outbreakSourceID );
 		}
 
-		m_timeToNextSpreadNode -= dt;
-		if( m_timeToNextSpreadNode <= 0.0f )
+		// The infection only pushes on from a city where it has grown strong enough.
+		if( source.GetInfectionLevel() < g_infectionParams.m_infectionLevelToSpread )
 		{
-			m_timeToNextSpreadNode += g_outbreakParams.m_spreadNodeInterval;
+			return;
+		}
+
+		// The nodes are sent so that the line grows by the link spread per hour.
+		float linkSpreadPerSecond = g_infectionParams.m_linkSpreadPerHour / MathUtils.HoursToSeconds( 1.0f );
+		m_timeToNextSpreadNode -= dt;
+		if( m_timeToNextSpreadNode <= 0.0f && linkSpreadPerSecond > 0.0f )
+		{
+			m_timeToNextSpreadNode += 1.0f / ( linkSpreadPerSecond * NODES_PER_LINK );
 
 			GlobeLocationData target = source.GetNeighbour( link );
-			InfectionNodeDataController.Instance().CreateInfection( link.GetID(), g_outbreakParams.m_spreadNodeSpeed, g_outbreakParams.m_spreadNodeInfection,
+			InfectionNodeDataController.Instance().CreateInfection( link.GetID(), linkSpreadPerSecond * NODE_SPEED_FACTOR, 1.0f / NODES_PER_LINK,
 				source.GetID(), source.GetPosition(), target.GetID(), target.GetPosition(), true );
 		}
 	}
@@ -826,21 +856,23 @@ public class GlobeLocationData : MonoBehaviour
 
 	/// <summary>
 	/// The slow part of a city's life, called for a share of the cities at a time: infection fed by
-	/// a zompod grows, infection cut off from one dies away, the infection kills the people, and
-	/// people flee a city the infection is creeping towards.
+	/// a zompod grows, infection cut off from one dies away, the infection kills the people, people
+	/// flee a city the infection is creeping towards, and a safe city fills up again.
 	/// </summary>
 	public void ApplyTimeLapse( float dt, float totalTime )
 	{
+		float hours = MathUtils.SecondsToHours( dt );
+
 		if( m_isInfected )
 		{
 			if( IsAttachedToZomPod() )
 			{
 				float targetLevel = m_isZompod ? GetZompodTargetInfectionLevel() : GetNonPodTargetInfectionLevel();
-				m_infectionLevel = Mathf.MoveTowards( m_infectionLevel, targetLevel, g_infectionParams.m_growthRate * dt );
+				m_infectionLevel = Mathf.MoveTowards( m_infectionLevel, targetLevel, g_infectionParams.m_infectionGrowthPerHour * hours );
 			}
 			else
 			{
-				m_infectionLevel -= g_infectionParams.m_detachedDecayRate * dt;
+				m_infectionLevel -= g_infectionParams.m_infectionGrowthPerHour * hours;
 				if( m_infectionLevel <= 0.0f )
 				{
 					Disinfect();
@@ -848,26 +880,34 @@ public class GlobeLocationData : MonoBehaviour
 				}
 			}
 
-			m_population = Mathf.Max( 0.0f, m_population - g_populationParams.m_killRate * m_infectionLevel * dt );
+			float loss = g_populationParams.m_populationLossPerHourAtFullInfection * m_maxPopulation * m_infectionLevel * hours;
+			m_population = Mathf.Max( 0.0f, m_population - loss );
 			SigslotController.SendSignal( "OnLocationInfectionUpdated", this );
 		}
 
 		UpdateEvacuation( totalTime );
+
+		if( !m_isInfected && !m_isNuked && !m_isEvacuating && m_population < m_maxPopulation )
+		{
+			m_population = Mathf.Min( m_maxPopulation, GetCurrentPopulation() + g_populationParams.m_populationGrowthPerHour * m_maxPopulation * hours );
+		}
 	}
 
+	/// <summary>
+	/// A city the infection is creeping towards sends its people in groups to the safe neighbour
+	/// with the most room.
+	/// </summary>
 	private void UpdateEvacuation( float totalTime )
 	{
-		m_isEvacuating = !m_isInfected && !m_isNuked && GetCurrentPopulation() > 0.0f &&
-			( GetNumInfectedNeighbours() > 0 || GetMaxIncomingLinkInfection() >= g_populationParams.m_evacuationThreshold );
+		m_isEvacuating = !m_isInfected && !m_isNuked && GetCurrentPopulation() > 0.0f && GetMaxIncomingLinkInfection() > 0.0f;
 
 		if( !m_isEvacuating || totalTime < m_nextEvacuationTime )
 		{
 			return;
 		}
 
-		m_nextEvacuationTime = totalTime + g_populationParams.m_evacuationInterval;
+		m_nextEvacuationTime = totalTime + MathUtils.HoursToSeconds( EVACUATION_INTERVAL_HOURS );
 
-		// The people go to the safe neighbour with the most room.
 		GlobeLocationLinkData bestLink = null;
 		GlobeLocationData bestNeighbour = null;
 		for( int i = 0; i < GetNumLinks(); ++i )
@@ -890,8 +930,9 @@ public class GlobeLocationData : MonoBehaviour
 
 		if( bestNeighbour != null )
 		{
-			float evacuees = Mathf.Min( g_populationParams.m_evacuationNodePopulation, GetCurrentPopulation() );
-			if( PopulationNodeDataController.Instance().CreateNode( bestLink.GetID(), g_populationParams.m_evacuationNodeSpeed, evacuees,
+			float evacuees = Mathf.Min( g_populationParams.m_evacuationPerHour * m_maxPopulation * EVACUATION_INTERVAL_HOURS, GetCurrentPopulation() );
+			float speed = 1.0f / MathUtils.HoursToSeconds( EVACUATION_TRAVEL_HOURS );
+			if( PopulationNodeDataController.Instance().CreateNode( bestLink.GetID(), speed, evacuees,
 				m_id, m_position, bestNeighbour.GetID(), bestNeighbour.GetPosition() ) )
 			{
 				m_population -= evacuees;
