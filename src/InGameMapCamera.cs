@@ -67,7 +67,7 @@ public class InGameMapCamera : MonoBehaviour
 		{
 			centre = m_levelBounds.center;
 			float aspect = (camera != null) ? camera.aspect : 1.0f;
-			viewSize = Mathf.Max(m_levelBounds.extents.z, m_levelBounds.extents.x / aspect, m_localViewSize);
+			viewSize = Mathf.Max(Mathf.Max(m_levelBounds.extents.z, m_levelBounds.extents.x / aspect), m_localViewSize);
 		}
 		else
 		{

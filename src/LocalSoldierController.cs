@@ -86,7 +86,7 @@ public class LocalSoldierController : MonoBehaviour
 
 	public LocalGrenadeLauncher GetSoldierGrenades(int index)
 	{
-		return m_soldiers[index].GetComponentInChildren<LocalGrenadeLauncher>(true);
+		return GameObjectUtils.GetComponentInChildrenInactive<LocalGrenadeLauncher>(m_soldiers[index].transform);
 	}
 
 	/// <summary>
@@ -269,7 +269,7 @@ public class LocalSoldierController : MonoBehaviour
 		List<PlayerGunManager> guns = new List<PlayerGunManager>(m_soldiers.Count);
 		for (int i = 0; i < m_soldiers.Count; ++i)
 		{
-			PlayerGunManager manager = m_soldiers[i].GetComponentInChildren<PlayerGunManager>(true);
+			PlayerGunManager manager = GameObjectUtils.GetComponentInChildrenInactive<PlayerGunManager>(m_soldiers[i].transform);
 			if (!m_healths[i].IsDead() && manager != null)
 			{
 				guns.Add(manager);

@@ -21,7 +21,7 @@ public class Missile : MonoBehaviour
 
 	void Awake()
 	{
-		DeadlyExplosion explosion = gameObject.GetComponentInChildren<DeadlyExplosion>(true);
+		DeadlyExplosion explosion = GameObjectUtils.GetComponentInChildrenInactive<DeadlyExplosion>(transform);
 		if (explosion != null)
 		{
 			m_explosion = explosion.gameObject;

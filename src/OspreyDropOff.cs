@@ -35,7 +35,7 @@ public class OspreyDropOff : MonoBehaviour
 	void Start()
 	{
 		m_timer = m_landingTime;
-		foreach (Animation animation in transform.root.GetComponentsInChildren<Animation>())
+		foreach (Animation animation in GetOsprey().GetComponentsInChildren<Animation>())
 		{
 			if (animation[m_landingAnimation] != null)
 			{
@@ -90,7 +90,7 @@ public class OspreyDropOff : MonoBehaviour
 		}
 		else if (m_timer <= 0.0f)
 		{
-			transform.root.gameObject.SetActive(false);
+			GetOsprey().gameObject.SetActive(false);
 		}
 	}
 
@@ -115,6 +115,19 @@ public class OspreyDropOff : MonoBehaviour
 				MessageManager2d.Instance().AddPrimaryMessage(m_introMessage, m_introMessageTime);
 			}
 		}
+	}
+
+	/// <summary>
+	/// The top of the osprey's hierarchy.
+	/// </summary>
+	Transform GetOsprey()
+	{
+		Transform top = transform;
+		while (top.parent != null)
+		{
+			top = top.parent;
+		}
+		return top;
 	}
 
 	/// <summary>

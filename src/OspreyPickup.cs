@@ -40,7 +40,7 @@ public class OspreyPickup : MonoBehaviour
 	{
 		if (m_state == eState.LANDING)
 		{
-			m_landing = GameObjectUtils.FindAnimationStateInChildren(transform.root.gameObject, m_landingAnimation);
+			m_landing = GameObjectUtils.FindAnimationStateInChildren(GetOsprey().gameObject, m_landingAnimation);
 			m_landingTimer = (m_landing != null) ? 0.0f : m_landingTime;
 		}
 	}
@@ -100,6 +100,19 @@ public class OspreyPickup : MonoBehaviour
 			}
 		}
 		return true;
+	}
+
+	/// <summary>
+	/// The top of the osprey's hierarchy.
+	/// </summary>
+	Transform GetOsprey()
+	{
+		Transform top = transform;
+		while (top.parent != null)
+		{
+			top = top.parent;
+		}
+		return top;
 	}
 
 	ExtractionArea GetExtractionArea()
@@ -195,7 +208,7 @@ public class OspreyPickup : MonoBehaviour
 		m_state = eState.LEAVING;
 		m_takeOffTime = Time.time;
 
-		foreach (Animation animation in transform.root.GetComponentsInChildren<Animation>())
+		foreach (Animation animation in GetOsprey().GetComponentsInChildren<Animation>())
 		{
 			if (animation[m_takeOffAnimation] != null)
 			{
