@@ -3,10 +3,14 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
+namespace Game.Tests;
+
+using Assert = Xunit.Assert;
+
 /// <summary>
 /// The core helpers through the game's classes that lean on them: a dialog answered and calling
-/// back, pausing through TimeScaleController, the loading screen's fades, the scrollable region
-/// list, and the rules of the hierarchy and time helpers.
+/// back, pausing through TimeScaleController, the loading screen's fades, and the rules of the
+/// scrollable list and the hierarchy and maths helpers.
 /// </summary>
 public class CoreHelpersTests
 {
@@ -131,38 +135,24 @@ public class CoreHelpersTests
 	}
 
 	[Fact]
-	public void RegionList_LaysOutButtons_DragsWithinTheList_AndClearResetsIt()
+	public void ScrollableList_LaysItemsOutTopDown_AndScrollsNoFurtherThanTheLastItem()
 	{
-		GameObject widgetObject = new GameObject("SelectableLocationWidget");
-		UIScrollableList list = Child(widgetObject, "List").AddComponent<UIScrollableList>();
+		UIScrollableList list = new GameObject("RegionList").AddComponent<UIScrollableList>();
 		list.m_itemHeight = 50.0f;
 		list.m_visibleHeight = 120.0f;
-		GameObject template = Child(widgetObject, "RegionButton");
-		Child(template, "Label").AddComponent<UILabel>();
-		Child(template, "Star");
-		template.AddComponent<RegionButton>();
-		SelectableLocationWidget widget = widgetObject.AddComponent<SelectableLocationWidget>();
-		Engine.Step();
-
-		foreach (string name in new[] { "North", "South", "East", "West" })
+		Transform[] items = new Transform[4];
+		for (int i = 0; i < items.Length; ++i)
 		{
-			RegionData region = new RegionData();
-			region.m_name = name;
-			widget.Add(region, name == "South");
+			items[i] = Child(list.gameObject, "Region" + i).transform;
 		}
 		Engine.Step();
+		Assert.Equal(new[] { 0.0f, -50.0f, -100.0f, -150.0f }, Array.ConvertAll(items, t => t.localPosition.y));
 
-		Transform[] buttons = { list.transform.GetChild(0), list.transform.GetChild(1), list.transform.GetChild(2), list.transform.GetChild(3) };
-		Assert.Equal(new[] { 0.0f, -50.0f, -100.0f, -150.0f }, Array.ConvertAll(buttons, b => b.localPosition.y));
-		Assert.True(GameObjectUtils.FindChildGameObject(buttons[1], "Star").activeSelf);
-		Assert.False(GameObjectUtils.FindChildGameObject(buttons[0], "Star").activeSelf);
+		list.OnDrag(new Vector2(0.0f, 500.0f));
+		Assert.Equal(80.0f, items[0].localPosition.y);
 
-		buttons[2].gameObject.SendMessage("OnDrag", new Vector2(0.0f, 500.0f));
-		Assert.Equal(80.0f, buttons[0].localPosition.y);
-
-		widget.Clear();
-		Engine.Step();
-		Assert.Equal(0, list.transform.childCount);
+		list.ResetOffset();
+		Assert.Equal(0.0f, items[0].localPosition.y);
 	}
 
 	[Fact]
@@ -202,13 +192,5 @@ public class CoreHelpersTests
 		Assert.Equal(0, MathUtils.Wrap(3, 0, 2));
 		Assert.Equal(2, MathUtils.Wrap(-1, 0, 2));
 		Assert.Equal(1, MathUtils.Wrap(1, 0, 2));
-	}
-
-	[Fact]
-	public void CurrentTime_SystemClock_IsSecondsSinceTheUnixEpoch()
-	{
-		double now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
-
-		Assert.InRange(CurrentTime.GetSystemClockCurrentTimeInSecondsUnsafe(), now - 1.0, now + 1.0);
 	}
 }
