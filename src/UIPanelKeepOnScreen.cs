@@ -10,16 +10,31 @@ public class UIPanelKeepOnScreen : MonoBehaviour
 	public float m_margin = 10.0f;
 
 	private Vector3 m_startLocalPosition;
+	private bool m_hasStartPosition = false;
 
 	void Awake()
 	{
-		m_startLocalPosition = transform.localPosition;
+		RecordStartPosition();
 	}
 
+	/// <summary>
+	/// May come before Awake (callers find this on inactive objects); the position then is the
+	/// starting one.
+	/// </summary>
 	public void Reset()
 	{
+		RecordStartPosition();
 		transform.localPosition = m_startLocalPosition;
 		KeepOnScreen();
+	}
+
+	private void RecordStartPosition()
+	{
+		if (!m_hasStartPosition)
+		{
+			m_startLocalPosition = transform.localPosition;
+			m_hasStartPosition = true;
+		}
 	}
 
 	void LateUpdate()
