@@ -8,16 +8,16 @@ public class DisableAfterTime : MonoBehaviour
 {
 	public float m_activeTime = 1.0f;
 
-	private float m_disableTime;
+	private float m_enabledTime;
 
 	void OnEnable()
 	{
-		m_disableTime = Time.time + m_activeTime;
+		m_enabledTime = Time.time;
 	}
 
 	void Update()
 	{
-		if (Time.time >= m_disableTime)
+		if (Time.time - m_enabledTime >= m_activeTime)
 		{
 			gameObject.SetActive(false);
 		}
