@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 namespace UnityEngine
 {
     /// <summary>
-    /// A real GET of an http(s) or file URL, run in the background. A coroutine that yields it waits until it is
+    /// A real GET of an http(s) URL on this machine (loopback only) or of a file URL, run in the background. A coroutine that yields it waits until it is
     /// done. error is null on success, else the reason ("404 Not Found", a connection failure...).
     /// </summary>
     public class WWW : IYieldWait, IDisposable
@@ -93,6 +93,10 @@ namespace UnityEngine
                 {
                     m_bytes = await File.ReadAllBytesAsync(uri.LocalPath);
                     return;
+                }
+                if (!uri.IsLoopback)
+                {
+                    throw new HttpRequestException("Host " + uri.Host + " is not reachable: only this machine (127.0.0.1) is.");
                 }
                 using (HttpResponseMessage response = await g_client.GetAsync(uri))
                 {
