@@ -9,8 +9,8 @@ using Assert = Xunit.Assert;
 
 /// <summary>
 /// The core helpers through the game's classes that lean on them: a dialog answered and calling
-/// back, pausing through TimeScaleController, the loading screen's fades, and the rules of the
-/// scrollable list and the hierarchy and maths helpers.
+/// back, pausing through TimeScaleController, the loading screen's fades, the music's states, and the
+/// rules of the scrollable list and the hierarchy and maths helpers.
 /// </summary>
 public class CoreHelpersTests
 {
@@ -132,6 +132,32 @@ public class CoreHelpersTests
 		Assert.True(screen.IsFinishedFading());
 		Assert.False(cover.activeSelf);
 		Assert.Equal(1, ready);
+	}
+
+	[Fact]
+	public void MusicManager_DropOffFadesIntoTheInGameMusic()
+	{
+		MusicManager music = new GameObject("MusicManager").AddComponent<MusicManager>();
+		music.m_crossFadeTime = 0.05f;
+
+		music.OnEnteredFrontEnd();
+		Assert.False(music.IsInGame());
+		Assert.False(music.IsTransitioning());
+
+		music.OnHelicopterDropOff();
+		Assert.True(music.IsInGame());
+		Assert.True(music.IsTransitioning());
+
+		DateTime giveUp = DateTime.UtcNow.AddSeconds(5);
+		while (music.IsTransitioning() && DateTime.UtcNow < giveUp)
+		{
+			System.Threading.Thread.Sleep(10);
+			Engine.Step();
+		}
+		Assert.False(music.IsTransitioning());
+
+		music.OnExtractionCalled();
+		Assert.False(music.IsInGame());
 	}
 
 	[Fact]
