@@ -95,4 +95,21 @@ public class FoundationTests
         Assert.Same(parent, zombie.transform.parent);
         Assert.Same(zombie, pool.Instantiate());
     }
+
+    [Fact]
+    public void StartCoroutineWaitsItsFramesThenLoadsTheScene()
+    {
+        bool loaded = false;
+        Engine.RegisterScene("Extras", () => loaded = true);
+        LoadSceneOnStart loader = new GameObject("Loader").AddComponent<LoadSceneOnStart>();
+        loader.m_sceneToLoad = "Extras";
+        loader.m_yieldFrames = 3;
+
+        Engine.Run(3);
+        Assert.False(loaded);
+        Engine.Run(3);
+        Assert.True(loaded);
+        // An additive load keeps the objects already there.
+        Assert.True(loader != null);
+    }
 }
