@@ -10,6 +10,9 @@ namespace UnityEngine
         private readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
         private readonly Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 
+        /// <summary>The renderer whose own material this is, if any.</summary>
+        internal Renderer m_instanceOf;
+
         public Shader shader { get; set; }
         public Vector2 mainTextureOffset { get; set; } = Vector2.zero;
         public Vector2 mainTextureScale { get; set; } = Vector2.one;
@@ -65,12 +68,6 @@ namespace UnityEngine
         public void SetFloat(string propertyName, float value)
         {
             m_floats[propertyName] = value;
-        }
-
-        public float GetFloat(string propertyName)
-        {
-            float f;
-            return m_floats.TryGetValue(propertyName, out f) ? f : 0f;
         }
 
         /// <summary>Nothing is drawn here, so every pass is ready.</summary>
