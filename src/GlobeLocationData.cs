@@ -42,10 +42,6 @@ public class GlobeLocationData : MonoBehaviour
 	/// </summary>
 	private const float TARGET_LEVEL_FALLOFF_PER_LINK = 0.2f;
 	/// <summary>
-	/// A zompod's level rises above its start level by this much for each city feeding it.
-	/// </summary>
-	private const float ZOMPOD_LEVEL_PER_FEEDING_LOCATION = 0.15f;
-	/// <summary>
 	/// Game hours between evacuee groups, and hours a group takes along a link.
 	/// </summary>
 	private const float EVACUATION_INTERVAL_HOURS = 0.25f;
@@ -399,14 +395,6 @@ public class GlobeLocationData : MonoBehaviour
 		return Mathf.Clamp01( g_outbreakParams.m_zompodInfectionLevel * ( 1.0f - TARGET_LEVEL_FALLOFF_PER_LINK * linksAway ) );
 	}
 
-	/// <summary>
-	/// A zompod grows stronger with every infected city that feeds it, up to the full zompod level.
-	/// </summary>
-	private float GetZompodTargetInfectionLevel()
-	{
-		float level = g_outbreakParams.m_outbreakStartInfection + ZOMPOD_LEVEL_PER_FEEDING_LOCATION * m_numLocationsFeeding;
-		return Mathf.Clamp01( Mathf.Min( level, g_outbreakParams.m_zompodInfectionLevel ) );
-	}
 
 	/// <summary>
 	/// The infection reaches this location. A potential outbreak waiting here breaks out.
@@ -865,10 +853,15 @@ public class GlobeLocationData : MonoBehaviour
 
 		if( m_isInfected )
 		{
-			if( IsAttachedToZomPod() )
+			if( m_isZompod )
 			{
-				float targetLevel = m_isZompod ? GetZompodTargetInfectionLevel() : GetNonPodTargetInfectionLevel();
-				m_infectionLevel = Mathf.MoveTowards( m_infectionLevel, targetLevel, g_infectionParams.m_infectionGrowthPerHour * hours );
+				// A zompod grows towards the full zompod level, faster for every city feeding it.
+				float growth = g_infectionParams.m_infectionGrowthPerHour * ( 1 + m_numLocationsFeeding ) * hours;
+				m_infectionLevel = Mathf.MoveTowards( m_infectionLevel, Mathf.Clamp01( g_outbreakParams.m_zompodInfectionLevel ), growth );
+			}
+			else if( IsAttachedToZomPod() )
+			{
+				m_infectionLevel = Mathf.MoveTowards( m_infectionLevel, GetNonPodTargetInfectionLevel(), g_infectionParams.m_infectionGrowthPerHour * hours );
 			}
 			else
 			{
