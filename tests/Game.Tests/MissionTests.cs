@@ -165,4 +165,45 @@ public class MissionTests
 			Assert.Equal(1, shown);
 		}
 	}
+	[Fact]
+	public void HintsComeOnTheHintBarOneAtATimeWhileEnabled()
+	{
+		// The HUD's hint bar: a label with its ticker and the pop-up animation.
+		GameObject bar = new GameObject("HintBar");
+		AnimationClip popUp = new AnimationClip();
+		popUp.name = "SmallPopUpAnim";
+		popUp.length = 0.25f;
+		bar.AddComponent<Animation>().AddClip(popUp, popUp.name);
+		GameObject label = new GameObject("Label");
+		label.transform.parent = bar.transform;
+		label.AddComponent<UILabel>();
+		UILabelTicker ticker = label.AddComponent<UILabelTicker>();
+		bar.AddComponent<HintBar>();
+		Engine.Step();
+		Assert.False(HintBar.Instance().IsShowingMessage());
+
+		GameObject squad = new GameObject("LocalSoldierController");
+		squad.SetActive(false);
+		Hints hints = squad.AddComponent<Hints>();
+		hints.m_hints = new[] { "Tap an enemy to shoot", "Drag to move the squad" };
+		hints.m_timeBetweenHints = 2.0f;
+		hints.m_hintBarTime = 1.0f;
+		squad.SetActive(true);
+
+		Engine.Run(50);
+		Assert.False(HintBar.Instance().IsShowingMessage());
+		Engine.Run(20);
+		Assert.True(HintBar.Instance().IsShowingMessage());
+		Assert.Equal("Tap an enemy to shoot", ticker.GetText());
+
+		// Disabled (as BossMode does) the second hint never comes.
+		hints.enabled = false;
+		Engine.Run(150);
+		Assert.False(HintBar.Instance().IsShowingMessage());
+		Assert.Equal("Tap an enemy to shoot", ticker.GetText());
+
+		hints.enabled = true;
+		Engine.Run(70);
+		Assert.Equal("Drag to move the squad", ticker.GetText());
+	}
 }
