@@ -1,15 +1,13 @@
 using System;
 
 /// <summary>
-/// Tuning of outbreaks, shared by every location (GlobeLocationData.g_outbreakParams): how long a
-/// potential outbreak waits before it breaks out and how strongly it starts. Times are game hours.
-/// Saved with the tweaks under the name its owner gives.
+/// Tuning of outbreaks, shared by every location (GlobeLocationData.g_outbreakParams): how strongly
+/// an outbreak starts and how infected a zompod gets. Saved with the tweaks under the name its
+/// owner gives.
 /// </summary>
 [Serializable]
 public class OutbreakParams
 {
-    public float m_outbreakWaitHours = 2.0f;
-
     /// <summary>
     /// Infection level a location starts its outbreak with.
     /// </summary>
@@ -23,7 +21,6 @@ public class OutbreakParams
     public void SaveToProfile(string name, SaveProfileUtil profile)
     {
         profile.PushPath(name);
-        profile.SerialiseValue("m_outbreakWaitHours", ref m_outbreakWaitHours);
         profile.SerialiseValue("m_outbreakStartInfection", ref m_outbreakStartInfection);
         profile.SerialiseValue("m_zompodInfectionLevel", ref m_zompodInfectionLevel);
         profile.PopPath();
@@ -32,7 +29,6 @@ public class OutbreakParams
     public void LoadFromProfile(string name, LoadProfileUtil profile)
     {
         profile.PushPath(name);
-        profile.SerialiseValue("m_outbreakWaitHours", ref m_outbreakWaitHours);
         profile.SerialiseValue("m_outbreakStartInfection", ref m_outbreakStartInfection);
         profile.SerialiseValue("m_zompodInfectionLevel", ref m_zompodInfectionLevel);
         profile.PopPath();

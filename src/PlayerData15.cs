@@ -373,8 +373,9 @@ public class PlayerData15 : MonoBehaviour
     /// </summary>
     public float GetBoostAmount(eBoostType type)
     {
+        // Asked for every kill, so the clock's unsafe form (no warning before the time sync).
         int index = (int)type;
-        if (m_boostExpiryTimes[index] > CurrentTime.GetCurrentTimeInSeconds())
+        if (m_boostExpiryTimes[index] > CurrentTime.GetCurrentTimeInSecondsUnsafe())
         {
             return m_boostAmounts[index];
         }

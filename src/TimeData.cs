@@ -34,7 +34,9 @@ public class TimeData : MonoBehaviour
     private float m_usableAcceleration = 1.0f;
 
     /// <summary>
-    /// CurrentTime seconds up to which the recharge has been counted.
+    /// CurrentTime seconds up to which the recharge has been counted. The clock is read every
+    /// frame, so its unsafe form is used: the server-corrected time once synced, the device clock
+    /// before.
     /// </summary>
     private double m_lastRechargeTime = 0.0;
 
@@ -82,7 +84,7 @@ public class TimeData : MonoBehaviour
         m_totalSecondsPlayed = 0.0f;
         m_availableAcceleration = 1.0f;
         m_usableAcceleration = 1.0f;
-        m_lastRechargeTime = CurrentTime.GetCurrentTimeInSeconds();
+        m_lastRechargeTime = CurrentTime.GetCurrentTimeInSecondsUnsafe();
         m_isUberAccelerating = false;
         m_doomsdayReached = false;
     }
@@ -246,7 +248,7 @@ public class TimeData : MonoBehaviour
     {
         m_availableAcceleration = 1.0f;
         m_usableAcceleration = 1.0f;
-        m_lastRechargeTime = CurrentTime.GetCurrentTimeInSeconds();
+        m_lastRechargeTime = CurrentTime.GetCurrentTimeInSecondsUnsafe();
     }
 
     /// <summary>
@@ -288,7 +290,7 @@ public class TimeData : MonoBehaviour
     /// </summary>
     private void Recharge()
     {
-        double now = CurrentTime.GetCurrentTimeInSeconds();
+        double now = CurrentTime.GetCurrentTimeInSecondsUnsafe();
 
         if (m_lastRechargeTime <= 0.0 || now < m_lastRechargeTime)
         {
