@@ -2565,6 +2565,11 @@ public class LevelCreator : MonoBehaviour
                 newBlock.gameObject.AddComponent<PlayerSpawnBlock>();
             }
 
+            if( newBlock != null )
+            {
+                m_worldGrid.m_playerSpawnBlocks.Add( newBlock );
+            }
+
             m_availableExits.RemoveAt(blockToBuildOn);
         }
     }
