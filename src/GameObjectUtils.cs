@@ -217,7 +217,7 @@ public static class GameObjectUtils
 	/// <summary>
 	/// A copy of the prefab under parent, keeping the prefab's local position, rotation and scale.
 	/// </summary>
-	public static GameObject InstanitateUnderParent(Transform parent, GameObject prefab)
+	public static GameObject InstanitateUnderParent(this Transform parent, GameObject prefab)
 	{
 		GameObject copy = UnityEngine.Object.Instantiate(prefab) as GameObject;
 		Transform t = copy.transform;

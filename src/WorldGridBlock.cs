@@ -58,7 +58,7 @@ public class WorldGridBlock : MonoBehaviour
     /// </summary>
     public Coords.Direction GetExitDirection( int exitIndex )
     {
-        return m_spec.GetExitDirection( exitIndex );
+        return m_spec.m_exitDirections[ exitIndex ];
     }
 
     /// <summary>

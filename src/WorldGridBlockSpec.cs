@@ -25,13 +25,15 @@ public class WorldGridBlockSpec : MonoBehaviour
     /// exits).
     /// </summary>
     public List<ExitCoords>     m_exitCoords = new List<ExitCoords>( 4 );
+    /// <summary>
+    /// The way out of the room through each exit, one entry for each of m_exitCoords.
+    /// </summary>
+    public List<Coords.Direction> m_exitDirections = new List<Coords.Direction>( 4 );
     public List<Transform>      m_civilianSpawnPoints = new List<Transform>( 4 );
     public bool                 m_canBeUsedAsCivilianHideout = false;
     public bool                 m_isSmallRoom = false;
     public int                  m_maxNumEnemies = 8;
     public int                  m_maxNumZomPodsInRoom = 2;
-
-    private Coords.Direction[]  m_exitDirections = null;
 
     /// <summary>
     /// True when the grid space at this index of m_gridSpaceBlocks holds no scenery.
@@ -48,67 +50,5 @@ public class WorldGridBlockSpec : MonoBehaviour
         }
 
         return true;
-    }
-
-    /// <summary>
-    /// The side of the room an exit opens onto: the first of north, east, south and west on which
-    /// every space of the opening belongs to the room and the space beyond it does not. Worked out
-    /// once from the layout and kept.
-    /// </summary>
-    public Coords.Direction GetExitDirection( int exitIndex )
-    {
-        if( m_exitDirections == null || m_exitDirections.Length != m_exitCoords.Count )
-        {
-            m_exitDirections = new Coords.Direction[ m_exitCoords.Count ];
-            for( int i = 0; i < m_exitCoords.Count; i++ )
-            {
-                m_exitDirections[ i ] = FindExitDirection( m_exitCoords[ i ] );
-            }
-        }
-
-        return m_exitDirections[ exitIndex ];
-    }
-
-    private Coords.Direction FindExitDirection( ExitCoords exit )
-    {
-        for( int dir = (int)Coords.Direction.NORTH; dir <= (int)Coords.Direction.WEST; dir++ )
-        {
-            Coords.Direction direction = (Coords.Direction)dir;
-            // the opening runs along the side, across the direction it faces
-            Coords.Direction along = ( direction == Coords.Direction.NORTH || direction == Coords.Direction.SOUTH ) ?
-                                     Coords.Direction.EAST : Coords.Direction.NORTH;
-
-            bool opensThisWay = true;
-            Coords space = new Coords( exit.m_Coords );
-            for( int i = 0; i < Mathf.Max( exit.m_gridWidth, 1 ) && opensThisWay; i++ )
-            {
-                Coords beyond = new Coords( space );
-                beyond.Move( direction );
-
-                opensThisWay = IsRoomSpace( space ) && !IsRoomSpace( beyond );
-                space.Move( along );
-            }
-
-            if( opensThisWay )
-            {
-                return direction;
-            }
-        }
-
-        Debug.LogError( name + ": exit at " + exit.m_Coords.m_x + "," + exit.m_Coords.m_z + " is not on the edge of the room" );
-        return Coords.Direction.NORTH;
-    }
-
-    private bool IsRoomSpace( Coords coords )
-    {
-        foreach( Coords space in m_gridSpaceBlocks )
-        {
-            if( space.Equals( coords ) )
-            {
-                return true;
-            }
-        }
-
-        return false;
     }
 }
