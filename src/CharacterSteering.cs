@@ -16,9 +16,12 @@ public class CharacterSteering : MonoBehaviour
 	/// </summary>
 	public float m_turnSpeed = 360.0f;
 	/// <summary>
-	/// A way point this close, on the ground plane, counts as reached.
+	/// A way point on the way this close, on the ground plane, counts as passed; the last one is
+	/// walked to exactly.
 	/// </summary>
 	public float m_arriveDistance = 0.5f;
+
+	const float ARRIVED_DISTANCE = 0.001f;
 
 	List<Vector3> m_wayPoints = new List<Vector3>(16);
 	bool m_running = false;
@@ -130,7 +133,8 @@ public class CharacterSteering : MonoBehaviour
 				toWayPoint.y = 0.0f;
 				float distance = toWayPoint.magnitude;
 
-				if (distance <= m_arriveDistance)
+				bool isLast = (m_wayPoints.Count == 1);
+				if (distance <= (isLast ? ARRIVED_DISTANCE : m_arriveDistance))
 				{
 					m_wayPoints.RemoveAt(0);
 					continue;
@@ -139,9 +143,7 @@ public class CharacterSteering : MonoBehaviour
 				Vector3 direction = toWayPoint / distance;
 				velocity = direction * speed;
 
-				// The last way point is reached exactly; earlier ones only need to come within the
-				// arrive distance.
-				float step = Mathf.Min(stepLeft, m_wayPoints.Count == 1 ? distance : distance - m_arriveDistance * 0.5f);
+				float step = Mathf.Min(stepLeft, distance);
 				position += direction * step;
 				stepLeft -= step;
 				if (stepLeft <= 0.0f)

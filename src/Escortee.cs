@@ -75,6 +75,7 @@ public class Escortee : MonoBehaviour
 	public void SetState(eState state)
 	{
 		m_state = state;
+		ApplyStateToMovement();
 	}
 
 	/// <summary>
@@ -118,20 +119,7 @@ public class Escortee : MonoBehaviour
 
 		bool fighting = (m_state == eState.FIGHTING_STILL || m_state == eState.FIGHTING_WALKING);
 		bool standing = (m_state == eState.IDLE || m_state == eState.FIGHTING_STILL);
-
-		if (standing)
-		{
-			// Held for just over a frame, so movement resumes on the first frame of another state.
-			m_steering.PauseMovement(Time.deltaTime * 1.5f);
-		}
-		else if (m_state == eState.MOVING_ON)
-		{
-			m_steering.Run();
-		}
-		else
-		{
-			m_steering.Walk();
-		}
+		ApplyStateToMovement();
 
 		m_shotTimer -= Time.deltaTime;
 		if (fighting && GetTarget() != null)
@@ -157,6 +145,26 @@ public class Escortee : MonoBehaviour
 		if (m_isLeader && m_action != null && !m_steering.HasTarget())
 		{
 			m_action.m_wantingAction = true;
+		}
+	}
+
+	/// <summary>
+	/// Standing states hold the steering for just over a frame at a time, so movement resumes on the
+	/// first frame of another state.
+	/// </summary>
+	void ApplyStateToMovement()
+	{
+		if (m_state == eState.IDLE || m_state == eState.FIGHTING_STILL)
+		{
+			m_steering.PauseMovement(Time.deltaTime * 1.5f);
+		}
+		else if (m_state == eState.MOVING_ON)
+		{
+			m_steering.Run();
+		}
+		else
+		{
+			m_steering.Walk();
 		}
 	}
 
