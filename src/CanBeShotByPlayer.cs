@@ -15,9 +15,16 @@ public class CanBeShotByPlayer : MonoBehaviour
 
 	Health m_health;
 
-	void Awake()
+	/// <summary>
+	/// Looked up on first use, so it does not matter which component an object was given first.
+	/// </summary>
+	Health GetHealth()
 	{
-		m_health = GameObjectUtils.FindComponentInParents(transform, typeof(Health)) as Health;
+		if (m_health == null)
+		{
+			m_health = GameObjectUtils.FindComponentInParents(transform, typeof(Health)) as Health;
+		}
+		return m_health;
 	}
 
 	/// <summary>
@@ -25,7 +32,7 @@ public class CanBeShotByPlayer : MonoBehaviour
 	/// </summary>
 	public float Damage(GameObject attacker, float damage, bool causedByPlayer)
 	{
-		return m_health.Damage(attacker, damage * m_damageScale, causedByPlayer);
+		return GetHealth().Damage(attacker, damage * m_damageScale, causedByPlayer);
 	}
 
 	/// <summary>
@@ -33,6 +40,7 @@ public class CanBeShotByPlayer : MonoBehaviour
 	/// </summary>
 	public bool IsDead()
 	{
-		return m_health.IsDead() || !m_health.enabled;
+		Health health = GetHealth();
+		return health.IsDead() || !health.enabled;
 	}
 }

@@ -35,6 +35,7 @@ public class OspreyPickup : MonoBehaviour
 	bool m_timeUp = false;
 	float m_takeOffTime = float.MaxValue;
 	List<Civilian> m_civiliansInChopper = new List<Civilian>(8);
+	ExtractionArea m_area;
 
 	void OnEnable()
 	{
@@ -115,14 +116,23 @@ public class OspreyPickup : MonoBehaviour
 		return top;
 	}
 
+	/// <summary>
+	/// The osprey lands by the extraction area it serves: the nearest one.
+	/// </summary>
 	ExtractionArea GetExtractionArea()
 	{
-		GameModeExtractionLogic logic = FindObjectOfType(typeof(GameModeExtractionLogic)) as GameModeExtractionLogic;
-		if (logic != null && logic.GetExtractionArea() != null)
+		ExtractionArea nearest = null;
+		float nearestDistanceSq = float.PositiveInfinity;
+		foreach (ExtractionArea area in FindObjectsOfType(typeof(ExtractionArea)))
 		{
-			return logic.GetExtractionArea();
+			float distanceSq = (area.transform.position - transform.position).sqrMagnitude;
+			if (distanceSq < nearestDistanceSq)
+			{
+				nearest = area;
+				nearestDistanceSq = distanceSq;
+			}
 		}
-		return FindObjectOfType(typeof(ExtractionArea)) as ExtractionArea;
+		return nearest;
 	}
 
 	void Update()
@@ -133,6 +143,7 @@ public class OspreyPickup : MonoBehaviour
 			if (m_landingTimer <= 0.0f && (m_landing == null || !m_landing.enabled))
 			{
 				m_state = eState.WAITING;
+				m_area = GetExtractionArea();
 			}
 		}
 
@@ -141,7 +152,7 @@ public class OspreyPickup : MonoBehaviour
 			return;
 		}
 
-		ExtractionArea area = GetExtractionArea();
+		ExtractionArea area = m_area;
 		bool playerInArea = (area != null && area.IsPlayerInArea());
 
 		if (!m_playerInChopper && (m_forcePlayerIntoChopper || playerInArea))
