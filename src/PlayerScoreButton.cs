@@ -1,5 +1,4 @@
 using UnityEngine;
-using PrineTia.R2Common;
 
 
 /// <summary>
