@@ -22,20 +22,15 @@ public class GlobeGunTurretTowerData : MonoBehaviour
 	/// </summary>
 	public float m_reloadTime = 60.0f;
 
+	/// <summary>
+	/// -1 until the turret first fires: a full clip.
+	/// </summary>
 	private int m_ammo = -1;
 	private float m_recoilTimer = 0.0f;
 	private float m_reloadTimer = 0.0f;
 	private bool m_isDamaged = false;
 	private bool m_isAttacking = false;
 	private InfectionNodeData m_attackNode = null;
-
-	void Awake()
-	{
-		if( m_ammo < 0 )
-		{
-			m_ammo = m_ammoClipSize;
-		}
-	}
 
 	public bool IsDamaged()
 	{
@@ -67,7 +62,7 @@ public class GlobeGunTurretTowerData : MonoBehaviour
 		{
 			return 0.0f;
 		}
-		return Mathf.Clamp01( (float)m_ammo / m_ammoClipSize );
+		return ( m_ammo < 0 ) ? 1.0f : Mathf.Clamp01( (float)m_ammo / m_ammoClipSize );
 	}
 
 	public void Damage()
@@ -135,6 +130,11 @@ public class GlobeGunTurretTowerData : MonoBehaviour
 		if( m_attackNode == null )
 		{
 			m_attackNode = FindTarget( links );
+		}
+
+		if( m_ammo < 0 )
+		{
+			m_ammo = m_ammoClipSize;
 		}
 
 		m_recoilTimer -= dt;
