@@ -2,6 +2,10 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
+namespace Game.Tests;
+
+using Assert = Xunit.Assert;
+
 /// <summary>
 /// The player's profile through ProfileManager: a named profile saved and read back into a fresh
 /// set of data objects, the ways a load fails, the PlayerPrefs copy of a profile, and the rules of
