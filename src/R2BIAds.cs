@@ -30,7 +30,7 @@ public class R2BIAds : MonoBehaviour {
     private IEnumerator Start() {
         if(JNIUtils.RunningOnAndroid()) {    
             
-            while(GPSController.Instance() == null || GPSController.Instance().GetStatus() == GPSController.eStatus.NOT_INITIALISED || GPSController.Instance().GetStatus() == GPSController.eStatus.INITIALISING ) {
+            while(GPSController.Instance() == null || GPSController.Instance().GetStatus() == GPSController.eStatus.UNINITIALISED || GPSController.Instance().GetStatus() == GPSController.eStatus.INITIALISING ) {
                 yield return 0;    
             }
             

@@ -9,7 +9,7 @@ public class R2User : MonoBehaviour
     #region Types
     public enum eStatus
     {
-        OK = 0,
+        SUCCESS = 0,
         ERROR,
         NAME_TAKEN,
         NAME_TOO_RUDE,
@@ -128,7 +128,7 @@ public class R2User : MonoBehaviour
                         }
                     }
 
-                    callback(eStatus.OK);
+                    callback(eStatus.SUCCESS);
                 }
             }
         }
