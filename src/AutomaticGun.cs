@@ -170,8 +170,8 @@ class GunAmmo : MonoBehaviour {
 				// Moves no more than the clip can hold. For example, clip 30, ammo 5 and spare 10
 				// move 10 rounds.
 				SecureInt transferAmount = Mathf.Min( m_spareAmmoRemaining, m_clipSize - m_ammo );
-				m_ammo += transferAmount;
-				m_spareAmmoRemaining -= transferAmount;
+				m_ammo += (int)transferAmount;
+				m_spareAmmoRemaining -= (int)transferAmount;
 			}
 		}
 	}

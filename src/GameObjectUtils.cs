@@ -110,7 +110,7 @@ public static class GameObjectUtils
 	/// The T on the child with the given name (see FindChildTransform), or null if there is no
 	/// such child or it has no T.
 	/// </summary>
-	public static T GetChildComponent<T>(Transform root, string name) where T : Component
+	public static T GetChildComponent<T>(this Transform root, string name) where T : Component
 	{
 		Transform child = FindChildTransform(root, name);
 		return (child != null) ? child.GetComponent<T>() : null;
@@ -217,7 +217,7 @@ public static class GameObjectUtils
 	/// <summary>
 	/// A copy of the prefab under parent, keeping the prefab's local position, rotation and scale.
 	/// </summary>
-	public static GameObject InstanitateUnderParent(Transform parent, GameObject prefab)
+	public static GameObject InstanitateUnderParent(this Transform parent, GameObject prefab)
 	{
 		GameObject copy = UnityEngine.Object.Instantiate(prefab) as GameObject;
 		Transform t = copy.transform;

@@ -35,7 +35,7 @@ public class NGUIUtils : MonoBehaviour
 	//convert number of seconds into 08:59:59 format (hours:minutes:seconds)
 	//always displays hours (50 minutes would be 00:50:00)
 	//if 0 or less then will display "Done!" or passed in string.
-	public static string GetNiceTime(float seconds, String negativeString)
+	public static string GetNiceTime(float seconds, String negativeString = "Done!")
 	{
 		//if 0 or less then item is ready ("Done!")
 		if (seconds <= 0)

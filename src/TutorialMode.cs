@@ -92,7 +92,7 @@ public class TutorialMode : MonoBehaviour
 		{
 			m_numPodsRemaining = m_zomPodController.GetNumZomPodsRemaining();
 			CompassWidget.Instance().ClearObjectiveLocations();
-			ZomPod[] zomPods = ZomPodController.Instance().m_zomPods;
+			ZomPod[] zomPods = ZomPodController.Instance().m_zomPods.ToArray();
 			foreach (ZomPod zomPod in zomPods)
 			{
 				CompassWidget.Instance().AddObjectiveLocation(zomPod.transform.position);

@@ -160,6 +160,12 @@ namespace UnityEngine
             return c == null ? default(T) : (T)(object)c;
         }
 
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            Component c = FindInChildren(this, typeof(T), includeInactive);
+            return c == null ? default(T) : (T)(object)c;
+        }
+
         public Component GetComponentInChildren(Type type)
         {
             return FindInChildren(this, type, false);
@@ -216,6 +222,19 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!", this);
+            }
+        }
+
+        public void SendMessageUpwards(string methodName, SendMessageOptions options)
+        {
+            bool received = false;
+            for (Transform t = transform; t != null && !received; t = t.parent)
+            {
+                received = t.gameObject.activeInHierarchy && Messages.SendToObject(t.gameObject, methodName, null, false);
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!", this);
             }
         }
 

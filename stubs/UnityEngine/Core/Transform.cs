@@ -83,7 +83,7 @@ namespace UnityEngine
             set { SetParentKeepWorld(value); }
         }
 
-        internal Transform root
+        public Transform root
         {
             get
             {
