@@ -189,6 +189,72 @@ public class ServerTests : IDisposable
     }
 
     [Fact]
+    public void CloudAccountRefusesATakenEmailAndAWrongPassword()
+    {
+        R2Account account = AddTo<R2Account>("Cloud");
+        bool? ok = null;
+        string message = null;
+        R2Account.AccountCallback answered = delegate (bool success, string text)
+        {
+            ok = success;
+            message = text;
+        };
+
+        account.Create("player@example.com", "secret", answered);
+        RunUntil(() => ok != null);
+        Assert.True(ok);
+        string token = message;
+
+        ok = null;
+        account.Create("Player@Example.com", "other", answered);
+        RunUntil(() => ok != null);
+        Assert.False(ok);
+        Assert.Equal("TEXT_Cloud_Email_Taken", message);
+
+        ok = null;
+        account.Authenticate("player@example.com", "wrong", answered);
+        RunUntil(() => ok != null);
+        Assert.False(ok);
+        Assert.Equal("TEXT_Cloud_Email_Not_Found", message);
+
+        ok = null;
+        account.Authenticate("player@example.com", "secret", answered);
+        RunUntil(() => ok != null);
+        Assert.True(ok);
+        Assert.Equal(token, message);
+    }
+
+    [Fact]
+    public void InventoryKeepsTheBalancesOfEachDevice()
+    {
+        AddTo<R2TimeSync>("TimeSync");
+        R2Inventory inventory = AddTo<R2Inventory>("Inventory");
+        bool? ok = null;
+        System.Collections.Hashtable balances = null;
+        R2Inventory.InventoryCallback answered = delegate (bool success, System.Collections.Hashtable table)
+        {
+            ok = success;
+            balances = table;
+        };
+
+        Assert.True(inventory.Purchase("gold", 50, "USD", 4.99f, true, answered));
+        RunUntil(() => ok != null);
+        Assert.True(ok);
+        Assert.Equal(50.0, balances["gold"]);
+
+        ok = null;
+        Assert.True(inventory.Consume("gold", 20, answered));
+        RunUntil(() => ok != null);
+        Assert.Equal(30.0, balances["gold"]);
+
+        m_settings.SetAppUid("device-b");
+        ok = null;
+        Assert.True(inventory.Purchase("gold", 0, "USD", 0.0f, false, answered));
+        RunUntil(() => ok != null);
+        Assert.Equal(0.0, balances["gold"]);
+    }
+
+    [Fact]
     public void InAppPaymentIsRefused()
     {
         GameObject store = new GameObject("Store");
