@@ -247,6 +247,7 @@ class LocalAutomaticGun : MonoBehaviour {
 		m_gunAmmo.m_startAmmo = (int)m_spec.m_startAmmo;
 		m_gunAmmo.m_ammoPickupValue = (int)m_spec.m_ammoPickupValue;
 		m_gunAmmo.m_bulletsUsedPerFire = (int)m_spec.m_bulletsUsedPerFire;
+		m_gunAmmo.ApplySpec();
         // The recoil reset time is at least 2 s, or the longest fire-pattern delay plus 1 s.
         foreach (var pat in m_spec.m_firePattern)
         { 

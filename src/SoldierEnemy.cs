@@ -2,8 +2,9 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// An enemy soldier. It patrols around where it started, attacks what its sight finds, and can be
-/// sent to a point or to look for enemies at a place. Its gun (AIAutomaticGun) fires at
+/// An enemy soldier. It patrols around where it was posted (at first where it started), attacks
+/// what its sight finds, and can be sent to a point, where it is then posted, or to look for
+/// enemies at a place. Its gun (AIAutomaticGun) fires at
 /// GetObjectToAttack and sets the attack range; the soldier closes in until the target is inside
 /// that range. When killed it plays its death and then leaves the world.
 /// </summary>
@@ -11,6 +12,10 @@ using System.Collections;
 public class SoldierEnemy : MonoBehaviour
 {
 	public float m_patrolRadius = 8.0f;
+	/// <summary>
+	/// Seconds it waits on reaching a point before patrolling round it.
+	/// </summary>
+	public float m_waitAtPoint = 2.0f;
 	public string m_deathAnimation = "death";
 	/// <summary>
 	/// Seconds the body stays after the death animation.
@@ -31,7 +36,7 @@ public class SoldierEnemy : MonoBehaviour
 	Health m_health;
 	CanBeAttackedByEnemy m_objectToAttack;
 	eMoveState m_moveState = eMoveState.PATROLLING;
-	Vector3 m_spawnPoint;
+	Vector3 m_post;
 	float m_attackRange = 20.0f;
 	float m_sightTimer = 0.0f;
 	bool m_forcePatrol = false;
@@ -45,7 +50,7 @@ public class SoldierEnemy : MonoBehaviour
 
 	void Start()
 	{
-		m_spawnPoint = transform.position;
+		m_post = transform.position;
 	}
 
 	/// <summary>
@@ -105,6 +110,7 @@ public class SoldierEnemy : MonoBehaviour
 	void SetMoveTarget(eMoveState state, Vector3 position)
 	{
 		m_moveState = state;
+		m_post = position;
 		m_steering.Run();
 		if (m_steering.HasTarget())
 		{
@@ -152,11 +158,15 @@ public class SoldierEnemy : MonoBehaviour
 		}
 		else if (!m_steering.HasTarget())
 		{
-			// Arrived, or nothing to do: patrol around the spawn point.
-			m_moveState = eMoveState.PATROLLING;
+			// Arrived, or nothing to do: patrol around the post, after a wait when just arrived.
+			if (m_moveState != eMoveState.PATROLLING)
+			{
+				m_moveState = eMoveState.PATROLLING;
+				m_steering.PauseMovement(m_waitAtPoint);
+			}
 			m_steering.Walk();
 			Vector3 offset = Quaternion.Euler(0.0f, Random.Range(0.0f, 360.0f), 0.0f) * Vector3.forward * Random.Range(0.0f, m_patrolRadius);
-			m_steering.SetTargetPosition(m_spawnPoint + offset);
+			m_steering.SetTargetPosition(m_post + offset);
 		}
 
 		m_steering.UpdateCharacter(Time.deltaTime);

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,9 +9,10 @@ namespace Game.Tests;
 using Assert = Xunit.Assert;
 
 /// <summary>
-/// In-mission actors run by frames: the squad's guns killing what they shoot, characters steered
-/// along their way points and following one another, the osprey landing with what it carries, and
-/// the squad's controls and close combat.
+/// In-mission actors run by frames: guns killing what they shoot (the exterminate objective of no
+/// pods left), characters steered along their way points and following one another, the ospreys
+/// bringing the squad in and taking it out with the civilians it rescued (the rescue objective),
+/// and the squad's leader, controls, targets, supplies and close combat.
 /// </summary>
 public class ActorTests
 {
@@ -286,5 +289,305 @@ public class ActorTests
 		Assert.True(bodyPart.IsDead());
 		// Nothing more is dealt to the dead.
 		Assert.Equal(0.0f, bodyPart.Damage(null, 0.2f, true));
+	}
+
+	/// <summary>
+	/// The squad's object as the LocalPlayerController prefab has it, with soldiers made as the
+	/// soldier creator makes them, all at the spawn point; soldier 0 leads.
+	/// </summary>
+	private static LocalSoldierController MakeSquad(int numSoldiers, Vector3 spawn)
+	{
+		GameObject squadGO = new GameObject("LocalPlayerController");
+		squadGO.SetActive(false);
+		squadGO.AddComponent<PlayerControls>();
+		squadGO.AddComponent<SelectedTargetRotaryList>();
+		LocalSoldierController squad = squadGO.AddComponent<LocalSoldierController>();
+		squadGO.SetActive(true);
+
+		for (int i = 0; i < numSoldiers; ++i)
+		{
+			GameObject soldier = new GameObject("PlayerSoldier " + i);
+			soldier.transform.position = spawn;
+			soldier.transform.parent = squadGO.transform;
+			soldier.SetActive(false);
+			soldier.AddComponent<Rigidbody>();
+			soldier.AddComponent<Health>();
+			soldier.AddComponent<PlayerState>();
+			soldier.AddComponent<LocalPlayer>();
+			soldier.AddComponent<LocalPlayerMovement>().m_runSpeed = 5.0f;
+			soldier.SetActive(true);
+			squad.AddSoldier(soldier.GetComponent<LocalPlayer>());
+		}
+		squad.SetLeader(0);
+		return squad;
+	}
+
+	[Fact]
+	public void LeaderGoesWhereToldAndTheSquadFollows()
+	{
+		LocalSoldierController squad = MakeSquad(3, Vector3.zero);
+		PlayerControls controls = PlayerControls.Instance();
+		Engine.Step();
+
+		controls.m_moveTarget = new Vector3(0.0f, 0.0f, 10.0f);
+		Engine.Run(90);
+		LocalPlayer leader = LocalPlayer.Instance();
+		Assert.Equal(squad.GetSoldier(0), leader);
+		Assert.True((leader.transform.position - new Vector3(0.0f, 0.0f, 10.0f)).magnitude < 0.2f);
+		for (int i = 1; i < 3; ++i)
+		{
+			float gap = (squad.GetSoldier(i).transform.position - leader.transform.position).magnitude;
+			Assert.True(gap < 3.5f, "gap " + gap);
+			Assert.True(squad.GetSoldier(i).transform.position.z < leader.transform.position.z);
+		}
+
+		// The leader dies: the next soldier leads and goes where the player asks next.
+		squad.GetSoldierHealth(0).Damage(null, 2.0f, false);
+		Engine.Step();
+		Assert.Equal(squad.GetSoldier(1), LocalPlayer.Instance());
+		Assert.False(squad.AreAllDeadAndNotRevivable());
+		controls.m_moveTarget = new Vector3(10.0f, 0.0f, 10.0f);
+		Engine.Run(90);
+		Assert.True((squad.GetSoldier(1).transform.position - new Vector3(10.0f, 0.0f, 10.0f)).magnitude < 0.2f);
+		Assert.True((squad.GetSoldier(0).transform.position - new Vector3(0.0f, 0.0f, 10.0f)).magnitude < 0.2f);
+
+		squad.GetSoldierHealth(1).Damage(null, 2.0f, false);
+		squad.GetSoldierHealth(2).Damage(null, 2.0f, false);
+		Engine.Step();
+		Assert.True(squad.AreAllDeadAndNotRevivable());
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void AimingPicksTargetsTheSoldiersShareInTurn()
+	{
+		LocalSoldierController squad = MakeSquad(3, Vector3.zero);
+		PlayerControls controls = PlayerControls.Instance();
+		Health first = MakePod(new Vector3(5.0f, 0.0f, 5.0f));
+		Health second = MakePod(new Vector3(-5.0f, 0.0f, 5.0f));
+		Engine.Step();
+		Assert.False(squad.IsTargeting());
+
+		controls.m_wantsToShoot = true;
+		controls.m_shootTargetPosition = new Vector3(4.0f, 0.0f, 4.0f);
+		Engine.Step();
+		controls.m_shootTargetPosition = new Vector3(-20.0f, 0.0f, 0.0f);
+		Engine.Step();
+		controls.m_shootTargetPosition = new Vector3(-6.0f, 0.0f, 5.0f);
+		Engine.Step();
+		controls.m_wantsToShoot = false;
+		Engine.Step();
+
+		Assert.True(squad.IsTargeting());
+		Assert.Equal(first.gameObject, squad.GetSoldier(0).GetComponent<PlayerState>().m_target);
+		Assert.Equal(second.gameObject, squad.GetSoldier(1).GetComponent<PlayerState>().m_target);
+		Assert.Equal(first.gameObject, squad.GetSoldier(2).GetComponent<PlayerState>().m_target);
+
+		first.Damage(null, 2.0f, true);
+		Engine.Step();
+		for (int i = 0; i < 3; ++i)
+		{
+			Assert.Equal(second.gameObject, squad.GetSoldier(i).GetComponent<PlayerState>().m_target);
+		}
+
+		controls.m_cancelShooting = true;
+		Engine.Step();
+		Assert.False(squad.IsTargeting());
+		Assert.Null(squad.GetSoldier(0).GetComponent<PlayerState>().m_target);
+	}
+
+	[Fact]
+	public void RescuedCivilianIsBroughtToTheOspreyWithTheSquad()
+	{
+		LocalSoldierController squad = MakeSquad(2, Vector3.zero);
+		PlayerControls controls = PlayerControls.Instance();
+
+		GameObject civilianGO = new GameObject("Scientist");
+		civilianGO.transform.position = new Vector3(0.0f, 0.0f, 8.0f);
+		civilianGO.SetActive(false);
+		civilianGO.AddComponent<Rigidbody>();
+		civilianGO.AddComponent<Health>();
+		civilianGO.AddComponent<CharacterSteering>().m_runSpeed = 5.0f;
+		civilianGO.AddComponent<CharacterFollowObject>();
+		Civilian civilian = civilianGO.AddComponent<Civilian>();
+		civilianGO.SetActive(true);
+
+		GameObject areaGO = new GameObject("ExtractionArea");
+		areaGO.transform.position = new Vector3(-20.0f, 0.0f, 0.0f);
+		GameObject safePoint = new GameObject("SafePoint");
+		safePoint.transform.position = new Vector3(-24.0f, 0.0f, 0.0f);
+		safePoint.transform.parent = areaGO.transform;
+		areaGO.SetActive(false);
+		ExtractionArea area = areaGO.AddComponent<ExtractionArea>();
+		area.m_safePoint = safePoint.transform;
+		areaGO.SetActive(true);
+		area.m_takeCiviliansToSafePoint = true;
+
+		GameObject outro = new GameObject("OutroOsprey");
+		outro.transform.position = new Vector3(-22.0f, 0.0f, 0.0f);
+		OspreyPickup pickup = outro.AddComponent<OspreyPickup>();
+		pickup.m_landingTime = 1.0f;
+		outro.SetActive(false);
+
+		// The squad goes to the scientist, who sees the leader and follows.
+		controls.m_moveTarget = new Vector3(0.0f, 0.0f, 6.0f);
+		Engine.Run(45);
+		Assert.True(civilian.IsFollowing());
+		Assert.Equal(LocalPlayer.Instance().transform, civilian.GetFollowObject());
+
+		// Then to the extraction area; the physics would report who enters it.
+		controls.m_moveTarget = new Vector3(-20.0f, 0.0f, 0.0f);
+		Engine.Run(240);
+		Assert.True((civilian.transform.position - LocalPlayer.Instance().transform.position).magnitude < 2.5f);
+		areaGO.SendMessage("OnTriggerEnter", LocalPlayer.Instance().gameObject.AddComponent<BoxCollider>());
+		areaGO.SendMessage("OnTriggerEnter", civilianGO.AddComponent<BoxCollider>());
+		Assert.True(area.IsPlayerInArea());
+
+		// Extraction is called: the osprey lands and the squad boards; the scientist boards at the
+		// safe point.
+		outro.SetActive(true);
+		Engine.Run(10);
+		Assert.False(pickup.IsPlayerInChopper());
+		Engine.Run(30);
+		Assert.True(pickup.IsPlayerInChopper());
+		Assert.False(squad.GetSoldier(0).gameObject.activeSelf);
+		Engine.Run(60);
+		Assert.Equal(1, pickup.GetNumCiviliansInChopper());
+		Assert.False(civilianGO.activeSelf);
+		Assert.True(pickup.IsEveryoneInChopper());
+		Assert.True(pickup.IsLeaving());
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void LeadersGunKillsTheEnemyTheSquadAimsAt()
+	{
+		new GameObject("WorldGrid").AddComponent<WorldGrid>();
+		new GameObject("StatsData").AddComponent<StatsData>();
+		LocalSoldierController squad = MakeSquad(1, Vector3.zero);
+		LocalPlayer soldier = squad.GetSoldier(0);
+		soldier.gameObject.AddComponent<CanBeAttackedByEnemy>();
+
+		// The rifle as its prefab has it: spec, sound, bullet effect, muzzle.
+		GameObject rifle = new GameObject("Rifle");
+		rifle.transform.parent = soldier.transform;
+		rifle.SetActive(false);
+		AutomaticGunSpec spec = rifle.AddComponent<AutomaticGunSpec>();
+		spec.m_damage = 0.25f;
+		rifle.AddComponent<AudioSource>();
+		GameObject bullet = new GameObject("Bullet");
+		bullet.SetActive(false);
+		bullet.AddComponent<LineRenderer>();
+		bullet.AddComponent<Bullet>();
+		GameObject effect = new GameObject("BulletEffect");
+		effect.transform.parent = rifle.transform;
+		effect.AddComponent<BulletManager>().m_bulletPrefab = bullet;
+		GameObject muzzle = new GameObject("Muzzle");
+		muzzle.transform.parent = rifle.transform;
+		muzzle.AddComponent<Muzzle>();
+		LocalAutomaticGun gun = rifle.AddComponent<LocalAutomaticGun>();
+		rifle.SetActive(true);
+
+		Health enemy = MakePod(new Vector3(6.0f, 0.0f, 6.0f));
+		PlayerControls controls = PlayerControls.Instance();
+		controls.m_wantsToShoot = true;
+		controls.m_shootTargetPosition = new Vector3(5.0f, 0.0f, 5.0f);
+		Engine.Run(10);
+		controls.m_wantsToShoot = false;
+
+		// The soldier has turned to its target and its gun is at it.
+		PlayerState state = soldier.GetComponent<PlayerState>();
+		Assert.Equal(enemy.gameObject, state.m_target);
+		Assert.True(Vector3.Dot(soldier.transform.forward, new Vector3(1.0f, 0.0f, 1.0f).normalized) > 0.99f);
+		Assert.True(state.m_isActuallyShooting);
+		Assert.Equal(spec.m_clipSize, rifle.GetComponent<GunAmmo>().GetAmmo());
+
+		// The physics stand-in finds no hits, so each bullet's hit is reported to the gun as the
+		// bullet would report it.
+		BulletHitCallback bulletHit = (BulletHitCallback)Delegate.CreateDelegate(typeof(BulletHitCallback), gun,
+			typeof(LocalAutomaticGun).GetMethod("OnBulletHitCallback", BindingFlags.NonPublic | BindingFlags.Instance));
+		for (int shot = 0; shot < 4; ++shot)
+		{
+			Assert.False(enemy.IsDead());
+			bulletHit(enemy.gameObject, enemy.transform.position);
+			Engine.Step();
+		}
+
+		Assert.True(enemy.IsDead());
+		Assert.Equal(1.0f, soldier.GetTotalDamageCausedToEnemies(), 4);
+		Engine.Step();
+		Assert.False(squad.IsTargeting());
+		Assert.Null(state.m_target);
+		Assert.False(state.m_isActuallyShooting);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void SquadSharesGrenadesAndFirstAid()
+	{
+		LocalSoldierController squad = MakeSquad(2, Vector3.zero);
+		for (int i = 0; i < 2; ++i)
+		{
+			GameObject launcher = new GameObject("GrenadeLauncher");
+			launcher.transform.parent = squad.GetSoldier(i).transform;
+			launcher.AddComponent<LocalGrenadeLauncher>().SetAmmo(i * 2);
+		}
+
+		// The leader has none, so the other soldier's launcher is the one to throw with.
+		Assert.Equal(2, squad.GetNumGrenades());
+		Assert.Equal(squad.GetSoldierGrenades(1), squad.GetAvailableLauncher());
+		squad.GetSoldierGrenades(1).SetAmmo(0);
+		Assert.Null(squad.GetAvailableLauncher());
+		squad.RefillGrenades();
+		Assert.Equal(2 * squad.m_grenadesPerSoldierRefill, squad.GetNumGrenades());
+		Assert.Equal(squad.GetSoldierGrenades(0), squad.GetAvailableLauncher());
+
+		// First aid heals the living; the dead neither count nor heal.
+		Assert.False(squad.CanApplyHealthPack());
+		squad.GetSoldierHealth(0).Damage(null, 0.6f, false);
+		Assert.Equal(0.7f, squad.GetTotalSoldierHealth(), 4);
+		Assert.True(squad.CanApplyHealthPack());
+		squad.ApplyHealthPack();
+		Assert.Equal(1.0f, squad.GetSoldierHealth(0).GetHealth());
+		squad.GetSoldierHealth(1).Damage(null, 2.0f, false);
+		Assert.Equal(0.5f, squad.GetTotalSoldierHealth(), 4);
+		Assert.False(squad.CanApplyHealthPack());
+		Assert.Equal(squad.m_grenadesPerSoldierRefill, squad.GetNumGrenades());
+	}
+
+	[Fact]
+	public void EnemySoldierRunsToThePointItIsSentThenPatrolsThere()
+	{
+		GameObject soldierGO = new GameObject("SoldierEnemy");
+		soldierGO.SetActive(false);
+		soldierGO.AddComponent<Rigidbody>();
+		soldierGO.AddComponent<Health>();
+		soldierGO.AddComponent<CharacterSteering>().m_runSpeed = 4.0f;
+		SoldierEnemy soldier = soldierGO.AddComponent<SoldierEnemy>();
+		soldier.m_patrolRadius = 3.0f;
+		soldierGO.SetActive(true);
+
+		// Made to patrol, it stays near where it started.
+		for (int frame = 0; frame < 60; ++frame)
+		{
+			soldier.ForcePatrole();
+			Engine.Step();
+			Assert.True(soldierGO.transform.position.magnitude <= 3.01f);
+		}
+		Assert.False(soldier.IsAttacking());
+
+		soldier.GetToPoint(new Vector3(20.0f, 0.0f, 0.0f));
+		Engine.Run(100);
+		Assert.True(soldierGO.transform.position.x > 10.0f);
+		Engine.Run(90);
+		Assert.True((soldierGO.transform.position - new Vector3(20.0f, 0.0f, 0.0f)).magnitude < 0.01f);
+
+		// Posted there now, it patrols round the point, not back where it started.
+		for (int frame = 0; frame < 300; ++frame)
+		{
+			Engine.Step();
+			Assert.True((soldierGO.transform.position - new Vector3(20.0f, 0.0f, 0.0f)).magnitude <= 3.01f);
+		}
+		Assert.Null(soldier.GetObjectToAttack());
 	}
 }
