@@ -110,7 +110,7 @@ public static class GameObjectUtils
 	/// The T on the child with the given name (see FindChildTransform), or null if there is no
 	/// such child or it has no T.
 	/// </summary>
-	public static T GetChildComponent<T>(Transform root, string name) where T : Component
+	public static T GetChildComponent<T>(this Transform root, string name) where T : Component
 	{
 		Transform child = FindChildTransform(root, name);
 		return (child != null) ? child.GetComponent<T>() : null;
