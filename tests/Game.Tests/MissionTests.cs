@@ -7,9 +7,9 @@ namespace Game.Tests;
 using Assert = Xunit.Assert;
 
 /// <summary>
-/// Missions judged after play: the medal and reward share each mode's results give, the rewards
-/// the results screen pays from them, the war points of a finished stage, and the old mission
-/// map's nodes.
+/// Missions: one set up for a location and mode, won and lost missions through the results screen
+/// with what each pays and does to the globe, stage specs, hints, the boss level's credits and the
+/// old mission map; then the rules of results, reward shares and stage rewards.
 /// </summary>
 public class MissionTests
 {
@@ -209,6 +209,247 @@ public class MissionTests
 	}
 
 	[Fact]
+	public void MissionSetUpForALocationAndModeFillsTheLevelSpec()
+	{
+		MakeDataScene();
+		CurrentMissionSetup setup = CurrentMissionSetup.Instance();
+
+		// As the front end sends a squad to a tower location needing repair.
+		setup.SetEnemyProgression(0.2f, 1.0f);
+		setup.Init(3, 1, eLocale.SWAMP, eMode.REPAIR, eTimeOfDay.DAY,
+		           MissionSpecController.Instance().GetSpecForMode(eMode.REPAIR), 0.5f, null, null);
+
+		LevelSpec level = setup.GetLevelSpec();
+		Assert.Equal(eMode.REPAIR, level.m_ModeType);
+		Assert.Equal("SwampLevelRepair", level.m_localeName);
+		// Infection 0.5 is half way along the progression range and the spec's counts.
+		Assert.Equal(0.6f, level.m_progressionLevel, 4);
+		Assert.Equal(3, level.m_numObjectsToRepair);
+		Assert.Equal(6, level.m_numRooms);
+		// The profile's difficulty, through DifficultySettings' curves (their default eases 0 to 1).
+		float curve = new AnimationCurve(new Keyframe(0.0f, 0.0f), new Keyframe(1.0f, 1.0f)).Evaluate(0.4f);
+		Assert.Equal(0.4f, level.m_difficultyScale, 4);
+		Assert.Equal(curve, level.m_enemyCoverage, 4);
+		Assert.Equal(3.0f * curve, level.m_timeBetweenRespawns, 4);
+		// The bull joins only from enemy progression 0.8.
+		Assert.Single(level.m_enemies);
+		Assert.Equal(0.3f, level.m_enemies[0].m_maxCoverage);
+
+		// The tutorial is built from the extermination spec but stays a tutorial.
+		setup.Init(0, 0, eLocale.CITY, eMode.TUTORIAL, eTimeOfDay.NIGHT,
+		           MissionSpecController.Instance().GetSpecForMode(eMode.EXTERMINATE), 1.0f, null, null);
+		Assert.Equal(eMode.TUTORIAL, level.m_ModeType);
+		Assert.Empty(level.m_enemies);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void ExterminationWonClearsTheLocationAndPaysTheWholeReward()
+	{
+		GlobeLocationData location = SetUpExtermination();
+		PlayerData15 player = PlayerData15.Instance();
+		int credits = player.GetNumCredits();
+		int zomberries = player.GetNumZomberries();
+
+		// Every pod destroyed and the squad extracted, as ExterminateMode reports it.
+		float infection = CurrentMissionSetup.Instance().GetInfectionLevel();
+		CurrentMissionResults.Instance().MissionFinished(new ExterminationResults(infection, 0.0f * infection), true);
+		Assert.True(CurrentMissionResults.Instance().IsSuccess());
+
+		ResultsScreen15 screen = MakeResultsScreen();
+		RunUntil(() => MedalShown(screen, "Gold"), 600);
+		Assert.True(MedalShown(screen, "Gold"));
+		// Each tenth of infection cleared is a mission objective's war points.
+		Assert.Equal(Mathf.RoundToInt(infection / 0.1f * 100), player.GetPoints());
+
+		RunUntil(() => screen.transform.Find("ContinueButton").gameObject.activeSelf, 1200);
+		Assert.Equal(credits + 5, player.GetNumCredits());
+		Assert.Equal(4, player.GetNumResearchPoints());
+		Assert.Equal(zomberries + 2, player.GetNumZomberries());
+
+		// Continue: the results reach the globe and the mission is over.
+		CurrentMissionResults.Instance().ApplyResults();
+		Assert.False(location.IsInfected());
+		Assert.Equal(0.0f, location.GetInfectionLevel());
+		Assert.Equal(-1.0f, CurrentMissionSetup.Instance().GetInfectionLevel());
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void ExterminationLostLeavesTheInfectionAndPaysNoReward()
+	{
+		GlobeLocationData location = SetUpExtermination();
+		PlayerData15 player = PlayerData15.Instance();
+		int credits = player.GetNumCredits();
+		int zomberries = player.GetNumZomberries();
+
+		// Four pods in ten destroyed, then the squad was wiped out.
+		float infection = CurrentMissionSetup.Instance().GetInfectionLevel();
+		CurrentMissionResults.Instance().MissionFinished(new ExterminationResults(infection, 0.6f * infection), false);
+		Assert.False(CurrentMissionResults.Instance().IsSuccess());
+
+		ResultsScreen15 screen = MakeResultsScreen();
+		RunUntil(() => MedalShown(screen, "Failed"), 600);
+		Assert.True(MedalShown(screen, "Failed"));
+		// The pods destroyed still count for war points.
+		Assert.Equal(Mathf.RoundToInt(0.4f * infection / 0.1f * 100), player.GetPoints());
+
+		RunUntil(() => screen.transform.Find("ContinueButton").gameObject.activeSelf, 1200);
+		Assert.Equal(credits, player.GetNumCredits());
+		Assert.Equal(0, player.GetNumResearchPoints());
+		Assert.Equal(zomberries, player.GetNumZomberries());
+
+		CurrentMissionResults.Instance().ApplyResults();
+		Assert.True(location.IsInfected());
+		Assert.Equal(infection, location.GetInfectionLevel());
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void StageSpecsOverrideTheControllersWhileTheStagePlays()
+	{
+		GameObject data = MakeDataScene();
+		MissionSpec ownExterminate = MissionSpecController.Instance().GetSpecForMode(eMode.EXTERMINATE);
+
+		// A stage prefab with its own extermination spec.
+		GameObject stagePrefab = new GameObject("Stage1");
+		stagePrefab.SetActive(false);
+		AddSpec(stagePrefab, eMode.EXTERMINATE).m_maxNumPods = 40;
+		GameObject stages = Child(data, "GameStateData");
+		stages.SetActive(false);
+		GameStateDataController state = stages.AddComponent<GameStateDataController>();
+		state.m_stages = new[] { null, stagePrefab };
+		stages.SetActive(true);
+
+		state.SelectStage(1);
+		stages.SendMessage("OnStartScenario");
+		MissionSpec stageSpec = MissionSpecController.Instance().GetSpecForMode(eMode.EXTERMINATE);
+		Assert.NotSame(ownExterminate, stageSpec);
+		Assert.Equal(40, stageSpec.m_maxNumPods);
+		// Modes the stage has no spec for keep the controller's.
+		Assert.Equal(eMode.REPAIR, MissionSpecController.Instance().GetSpecForMode(eMode.REPAIR).m_mode);
+
+		stages.SendMessage("OnQuitScenario");
+		Engine.Step();
+		Assert.Same(ownExterminate, MissionSpecController.Instance().GetSpecForMode(eMode.EXTERMINATE));
+	}
+
+	[Fact]
+	public void HintsComeOnTheHintBarOneAtATimeWhileEnabled()
+	{
+		// The HUD's hint bar: a label with its ticker and the pop-up animation.
+		GameObject bar = new GameObject("HintBar");
+		AnimationClip popUp = new AnimationClip();
+		popUp.name = "SmallPopUpAnim";
+		popUp.length = 0.25f;
+		bar.AddComponent<Animation>().AddClip(popUp, popUp.name);
+		GameObject label = new GameObject("Label");
+		label.transform.parent = bar.transform;
+		label.AddComponent<UILabel>();
+		UILabelTicker ticker = label.AddComponent<UILabelTicker>();
+		bar.AddComponent<HintBar>();
+		Engine.Step();
+		Assert.False(HintBar.Instance().IsShowingMessage());
+
+		GameObject squad = new GameObject("LocalSoldierController");
+		squad.SetActive(false);
+		Hints hints = squad.AddComponent<Hints>();
+		hints.m_hints = new[] { "Tap an enemy to shoot", "Drag to move the squad" };
+		hints.m_timeBetweenHints = 2.0f;
+		hints.m_hintBarTime = 1.0f;
+		squad.SetActive(true);
+
+		Engine.Run(50);
+		Assert.False(HintBar.Instance().IsShowingMessage());
+		Engine.Run(20);
+		Assert.True(HintBar.Instance().IsShowingMessage());
+		Assert.Equal("Tap an enemy to shoot", ticker.GetText());
+
+		// Disabled (as BossMode does) the second hint never comes.
+		hints.enabled = false;
+		Engine.Run(150);
+		Assert.False(HintBar.Instance().IsShowingMessage());
+		Assert.Equal("Tap an enemy to shoot", ticker.GetText());
+
+		hints.enabled = true;
+		Engine.Run(70);
+		Assert.Equal("Drag to move the squad", ticker.GetText());
+	}
+
+	[Fact]
+	public void EndCreditsRollOnceThePlayerWalksIntoTheOffice()
+	{
+		GameObject office = new GameObject("Office");
+		office.SetActive(false);
+		office.AddComponent<BoxCollider>().isTrigger = true;
+		CreditsManager credits = office.AddComponent<CreditsManager>();
+		credits.m_credits = Child(office, "Credits");
+		credits.m_rollTime = 2.0f;
+		office.SetActive(true);
+		Assert.False(credits.m_credits.activeSelf);
+
+		// The physics engine reports who comes in: an enemy does not start the credits.
+		office.SendMessage("OnTriggerEnter", new GameObject("Zombie").AddComponent<BoxCollider>());
+		Engine.Run(90);
+		Assert.False(credits.IsFinished());
+		Assert.False(credits.m_credits.activeSelf);
+
+		GameObject player = new GameObject("Player");
+		player.AddComponent<LocalPlayer>();
+		office.SendMessage("OnTriggerEnter", player.AddComponent<BoxCollider>());
+		Engine.Run(30);
+		Assert.True(credits.m_credits.activeSelf);
+		// Half way through the roll, half way up.
+		Assert.InRange(credits.m_credits.transform.localPosition.y, -50.0f, 50.0f);
+		Assert.False(credits.IsFinished());
+
+		Engine.Run(31);
+		Assert.True(credits.IsFinished());
+		Assert.False(credits.m_credits.activeSelf);
+	}
+
+	[Fact]
+	public void MissionMapNodesEachShowOneMissionOnceTheControllerIsReady()
+	{
+		string[] blips = { "Rescue", "Escort", "Repair", "Exterminate", "Reinforcement" };
+
+		// As MissionMap builds the map: a node with a blip for each mission, then the controller.
+		GameObject map = new GameObject("MissionMap");
+		List<MissionMapNode> nodes = new List<MissionMapNode>();
+		for (int n = 0; n < 4; ++n)
+		{
+			GameObject nodeGO = new GameObject("Unselected");
+			nodeGO.transform.parent = map.transform;
+			MissionMapNode node = nodeGO.AddComponent<MissionMapNode>();
+			node.m_xpLevel = n;
+			node.m_locale = eLocaleOld.SWAMP;
+			foreach (string blip in blips)
+			{
+				new GameObject(blip).transform.parent = nodeGO.transform;
+			}
+			nodes.Add(node);
+		}
+		map.AddComponent<MissionMapNodeController>();
+
+		Assert.False(MissionMapNodeController.Instance().IsReady());
+		Engine.Step();
+		Assert.True(MissionMapNodeController.Instance().IsReady());
+
+		foreach (MissionMapNode node in nodes)
+		{
+			int shown = 0;
+			foreach (string blip in blips)
+			{
+				if (node.transform.Find(blip).gameObject.activeSelf)
+				{
+					++shown;
+				}
+			}
+			Assert.Equal(1, shown);
+		}
+	}
+
+	[Fact]
 	public void RepairMissionWonWithEveryInstallationRepairedEarnsGoldAndTheWholeReward()
 	{
 		MakeWarPointParams(120);
@@ -287,242 +528,5 @@ public class MissionTests
 		Assert.Equal(1500, rewards.GetPointsForPopulation(0.75f, 400));
 		// A stage without cities gives 0/0, which pays nothing.
 		Assert.Equal(0, rewards.GetPointsForCities(0.0f / 0.0f, 400));
-	}
-
-	[Fact]
-	public void MissionMapNodesEachShowOneMissionOnceTheControllerIsReady()
-	{
-		string[] blips = { "Rescue", "Escort", "Repair", "Exterminate", "Reinforcement" };
-
-		// As MissionMap builds the map: a node with a blip for each mission, then the controller.
-		GameObject map = new GameObject("MissionMap");
-		List<MissionMapNode> nodes = new List<MissionMapNode>();
-		for (int n = 0; n < 4; ++n)
-		{
-			GameObject nodeGO = new GameObject("Unselected");
-			nodeGO.transform.parent = map.transform;
-			MissionMapNode node = nodeGO.AddComponent<MissionMapNode>();
-			node.m_xpLevel = n;
-			node.m_locale = eLocaleOld.SWAMP;
-			foreach (string blip in blips)
-			{
-				new GameObject(blip).transform.parent = nodeGO.transform;
-			}
-			nodes.Add(node);
-		}
-		map.AddComponent<MissionMapNodeController>();
-
-		Assert.False(MissionMapNodeController.Instance().IsReady());
-		Engine.Step();
-		Assert.True(MissionMapNodeController.Instance().IsReady());
-
-		foreach (MissionMapNode node in nodes)
-		{
-			int shown = 0;
-			foreach (string blip in blips)
-			{
-				if (node.transform.Find(blip).gameObject.activeSelf)
-				{
-					++shown;
-				}
-			}
-			Assert.Equal(1, shown);
-		}
-	}
-	[Fact]
-	public void HintsComeOnTheHintBarOneAtATimeWhileEnabled()
-	{
-		// The HUD's hint bar: a label with its ticker and the pop-up animation.
-		GameObject bar = new GameObject("HintBar");
-		AnimationClip popUp = new AnimationClip();
-		popUp.name = "SmallPopUpAnim";
-		popUp.length = 0.25f;
-		bar.AddComponent<Animation>().AddClip(popUp, popUp.name);
-		GameObject label = new GameObject("Label");
-		label.transform.parent = bar.transform;
-		label.AddComponent<UILabel>();
-		UILabelTicker ticker = label.AddComponent<UILabelTicker>();
-		bar.AddComponent<HintBar>();
-		Engine.Step();
-		Assert.False(HintBar.Instance().IsShowingMessage());
-
-		GameObject squad = new GameObject("LocalSoldierController");
-		squad.SetActive(false);
-		Hints hints = squad.AddComponent<Hints>();
-		hints.m_hints = new[] { "Tap an enemy to shoot", "Drag to move the squad" };
-		hints.m_timeBetweenHints = 2.0f;
-		hints.m_hintBarTime = 1.0f;
-		squad.SetActive(true);
-
-		Engine.Run(50);
-		Assert.False(HintBar.Instance().IsShowingMessage());
-		Engine.Run(20);
-		Assert.True(HintBar.Instance().IsShowingMessage());
-		Assert.Equal("Tap an enemy to shoot", ticker.GetText());
-
-		// Disabled (as BossMode does) the second hint never comes.
-		hints.enabled = false;
-		Engine.Run(150);
-		Assert.False(HintBar.Instance().IsShowingMessage());
-		Assert.Equal("Tap an enemy to shoot", ticker.GetText());
-
-		hints.enabled = true;
-		Engine.Run(70);
-		Assert.Equal("Drag to move the squad", ticker.GetText());
-	}
-	[Fact]
-	public void MissionSetUpForALocationAndModeFillsTheLevelSpec()
-	{
-		MakeDataScene();
-		CurrentMissionSetup setup = CurrentMissionSetup.Instance();
-
-		// As the front end sends a squad to a tower location needing repair.
-		setup.SetEnemyProgression(0.2f, 1.0f);
-		setup.Init(3, 1, eLocale.SWAMP, eMode.REPAIR, eTimeOfDay.DAY,
-		           MissionSpecController.Instance().GetSpecForMode(eMode.REPAIR), 0.5f, null, null);
-
-		LevelSpec level = setup.GetLevelSpec();
-		Assert.Equal(eMode.REPAIR, level.m_ModeType);
-		Assert.Equal("SwampLevelRepair", level.m_localeName);
-		// Infection 0.5 is half way along the progression range and the spec's counts.
-		Assert.Equal(0.6f, level.m_progressionLevel, 4);
-		Assert.Equal(3, level.m_numObjectsToRepair);
-		Assert.Equal(6, level.m_numRooms);
-		// The profile's difficulty, through DifficultySettings' curves (their default eases 0 to 1).
-		float curve = new AnimationCurve(new Keyframe(0.0f, 0.0f), new Keyframe(1.0f, 1.0f)).Evaluate(0.4f);
-		Assert.Equal(0.4f, level.m_difficultyScale, 4);
-		Assert.Equal(curve, level.m_enemyCoverage, 4);
-		Assert.Equal(3.0f * curve, level.m_timeBetweenRespawns, 4);
-		// The bull joins only from enemy progression 0.8.
-		Assert.Single(level.m_enemies);
-		Assert.Equal(0.3f, level.m_enemies[0].m_maxCoverage);
-
-		// The tutorial is built from the extermination spec but stays a tutorial.
-		setup.Init(0, 0, eLocale.CITY, eMode.TUTORIAL, eTimeOfDay.NIGHT,
-		           MissionSpecController.Instance().GetSpecForMode(eMode.EXTERMINATE), 1.0f, null, null);
-		Assert.Equal(eMode.TUTORIAL, level.m_ModeType);
-		Assert.Empty(level.m_enemies);
-		Assert.Equal(0, Engine.ExceptionCount);
-	}
-
-	[Fact]
-	public void StageSpecsOverrideTheControllersWhileTheStagePlays()
-	{
-		GameObject data = MakeDataScene();
-		MissionSpec ownExterminate = MissionSpecController.Instance().GetSpecForMode(eMode.EXTERMINATE);
-
-		// A stage prefab with its own extermination spec.
-		GameObject stagePrefab = new GameObject("Stage1");
-		stagePrefab.SetActive(false);
-		AddSpec(stagePrefab, eMode.EXTERMINATE).m_maxNumPods = 40;
-		GameObject stages = Child(data, "GameStateData");
-		stages.SetActive(false);
-		GameStateDataController state = stages.AddComponent<GameStateDataController>();
-		state.m_stages = new[] { null, stagePrefab };
-		stages.SetActive(true);
-
-		state.SelectStage(1);
-		stages.SendMessage("OnStartScenario");
-		MissionSpec stageSpec = MissionSpecController.Instance().GetSpecForMode(eMode.EXTERMINATE);
-		Assert.NotSame(ownExterminate, stageSpec);
-		Assert.Equal(40, stageSpec.m_maxNumPods);
-		// Modes the stage has no spec for keep the controller's.
-		Assert.Equal(eMode.REPAIR, MissionSpecController.Instance().GetSpecForMode(eMode.REPAIR).m_mode);
-
-		stages.SendMessage("OnQuitScenario");
-		Engine.Step();
-		Assert.Same(ownExterminate, MissionSpecController.Instance().GetSpecForMode(eMode.EXTERMINATE));
-	}
-	[Fact]
-	public void ExterminationWonClearsTheLocationAndPaysTheWholeReward()
-	{
-		GlobeLocationData location = SetUpExtermination();
-		PlayerData15 player = PlayerData15.Instance();
-		int credits = player.GetNumCredits();
-		int zomberries = player.GetNumZomberries();
-
-		// Every pod destroyed and the squad extracted, as ExterminateMode reports it.
-		float infection = CurrentMissionSetup.Instance().GetInfectionLevel();
-		CurrentMissionResults.Instance().MissionFinished(new ExterminationResults(infection, 0.0f * infection), true);
-		Assert.True(CurrentMissionResults.Instance().IsSuccess());
-
-		ResultsScreen15 screen = MakeResultsScreen();
-		RunUntil(() => MedalShown(screen, "Gold"), 600);
-		Assert.True(MedalShown(screen, "Gold"));
-		// Each tenth of infection cleared is a mission objective's war points.
-		Assert.Equal(Mathf.RoundToInt(infection / 0.1f * 100), player.GetPoints());
-
-		RunUntil(() => screen.transform.Find("ContinueButton").gameObject.activeSelf, 1200);
-		Assert.Equal(credits + 5, player.GetNumCredits());
-		Assert.Equal(4, player.GetNumResearchPoints());
-		Assert.Equal(zomberries + 2, player.GetNumZomberries());
-
-		// Continue: the results reach the globe and the mission is over.
-		CurrentMissionResults.Instance().ApplyResults();
-		Assert.False(location.IsInfected());
-		Assert.Equal(0.0f, location.GetInfectionLevel());
-		Assert.Equal(-1.0f, CurrentMissionSetup.Instance().GetInfectionLevel());
-		Assert.Equal(0, Engine.ExceptionCount);
-	}
-
-	[Fact]
-	public void ExterminationLostLeavesTheInfectionAndPaysNoReward()
-	{
-		GlobeLocationData location = SetUpExtermination();
-		PlayerData15 player = PlayerData15.Instance();
-		int credits = player.GetNumCredits();
-		int zomberries = player.GetNumZomberries();
-
-		// Four pods in ten destroyed, then the squad was wiped out.
-		float infection = CurrentMissionSetup.Instance().GetInfectionLevel();
-		CurrentMissionResults.Instance().MissionFinished(new ExterminationResults(infection, 0.6f * infection), false);
-		Assert.False(CurrentMissionResults.Instance().IsSuccess());
-
-		ResultsScreen15 screen = MakeResultsScreen();
-		RunUntil(() => MedalShown(screen, "Failed"), 600);
-		Assert.True(MedalShown(screen, "Failed"));
-		// The pods destroyed still count for war points.
-		Assert.Equal(Mathf.RoundToInt(0.4f * infection / 0.1f * 100), player.GetPoints());
-
-		RunUntil(() => screen.transform.Find("ContinueButton").gameObject.activeSelf, 1200);
-		Assert.Equal(credits, player.GetNumCredits());
-		Assert.Equal(0, player.GetNumResearchPoints());
-		Assert.Equal(zomberries, player.GetNumZomberries());
-
-		CurrentMissionResults.Instance().ApplyResults();
-		Assert.True(location.IsInfected());
-		Assert.Equal(infection, location.GetInfectionLevel());
-		Assert.Equal(0, Engine.ExceptionCount);
-	}
-	[Fact]
-	public void EndCreditsRollOnceThePlayerWalksIntoTheOffice()
-	{
-		GameObject office = new GameObject("Office");
-		office.SetActive(false);
-		office.AddComponent<BoxCollider>().isTrigger = true;
-		CreditsManager credits = office.AddComponent<CreditsManager>();
-		credits.m_credits = Child(office, "Credits");
-		credits.m_rollTime = 2.0f;
-		office.SetActive(true);
-		Assert.False(credits.m_credits.activeSelf);
-
-		// The physics engine reports who comes in: an enemy does not start the credits.
-		office.SendMessage("OnTriggerEnter", new GameObject("Zombie").AddComponent<BoxCollider>());
-		Engine.Run(90);
-		Assert.False(credits.IsFinished());
-		Assert.False(credits.m_credits.activeSelf);
-
-		GameObject player = new GameObject("Player");
-		player.AddComponent<LocalPlayer>();
-		office.SendMessage("OnTriggerEnter", player.AddComponent<BoxCollider>());
-		Engine.Run(30);
-		Assert.True(credits.m_credits.activeSelf);
-		// Half way through the roll, half way up.
-		Assert.InRange(credits.m_credits.transform.localPosition.y, -50.0f, 50.0f);
-		Assert.False(credits.IsFinished());
-
-		Engine.Run(31);
-		Assert.True(credits.IsFinished());
-		Assert.False(credits.m_credits.activeSelf);
 	}
 }
