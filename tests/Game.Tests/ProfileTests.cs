@@ -29,6 +29,7 @@ public class ProfileTests
         public PettyData m_petty;
         public MessageData m_messages;
         public PlayerLocationData m_location;
+        public GameStateDataController m_gameState;
         public PersistantGameObject m_slot0;
 
         public SaveWorld()
@@ -41,6 +42,11 @@ public class ProfileTests
             m_petty = playerData.AddComponent<PettyData>();
             m_messages = playerData.AddComponent<MessageData>();
             m_location = playerData.AddComponent<PlayerLocationData>();
+
+            GameObject gameState = new GameObject("GameStateData");
+            gameState.transform.parent = m_root.transform;
+            m_gameState = gameState.AddComponent<GameStateDataController>();
+            m_gameState.m_stages = new GameObject[0];
 
             GameObject slot0 = new GameObject("Profile0");
             slot0.transform.parent = m_root.transform;
@@ -66,12 +72,14 @@ public class ProfileTests
         world.m_petty.m_globeZoomScale = 2.5f;
         world.m_location.SetCampaignLocation(-0.12f, 51.5f, "London");
         world.m_messages.AddMessage("Welcome back, Commander");
+        world.m_gameState.DebugUnlockAllStages();
 
         world.m_profiles.CreateProfile(0, "Alice");
         world.Destroy();
 
         world = new SaveWorld();
         Assert.False(world.m_petty.m_playedThroughTutorial);
+        Assert.Equal(0, world.m_gameState.GetUnlockedStageIndex());
         Assert.True(world.m_profiles.ProfileExists(0));
         Assert.Equal("Alice", world.m_profiles.GetPlayerName(0));
 
@@ -85,6 +93,8 @@ public class ProfileTests
         Assert.Equal(51.5f, world.m_location.GetCampaignLat());
         Assert.Equal(1, world.m_messages.GetNumMessages());
         Assert.Equal("Welcome back, Commander", world.m_messages.GetLastAddedMessage().m_message);
+        Assert.Equal(12345, world.m_gameState.GetUnlockedStageIndex());
+        Assert.False(world.m_gameState.IsStageInProgress());
     }
 
     [Fact]
@@ -184,5 +194,161 @@ public class ProfileTests
 
         world = new SaveWorld();
         Assert.False(world.m_profiles.HasAppCrashed());
+    }
+
+    /// <summary>
+    /// The signals PlayerData15 and TimeData send, as ExtractionData registers them.
+    /// </summary>
+    private static bool g_signalsRegistered = false;
+
+    private static void RegisterPlayerSignals()
+    {
+        if (g_signalsRegistered)
+        {
+            return;
+        }
+        g_signalsRegistered = true;
+
+        string[] signals = { "OnMissionStarted", "OnPointsRewarded", "OnWarPointsBoostAwarded", "OnResearchPointsRewarded",
+                             "OnResearchPointsBoostAwarded", "OnResearchPointsSpent", "OnZomberriesRewarded", "OnDoomsday" };
+        foreach (string signal in signals)
+        {
+            SigslotController.ResisterSignal(signal, 8);
+        }
+    }
+
+    private class DoomsdayListener : MonoBehaviour
+    {
+        public int m_doomsdays;
+
+        void Start()
+        {
+            SigslotController.RegisterSlot(this, "OnDoomsday");
+        }
+
+        void OnDestroy()
+        {
+            SigslotController.UnRegisterSlot(this, "OnDoomsday");
+        }
+
+        void OnDoomsday()
+        {
+            ++m_doomsdays;
+        }
+    }
+
+    [Fact]
+    public void CurrenciesAndTimersComeBackWithTheProfile()
+    {
+        RegisterPlayerSignals();
+        SaveWorld world = new SaveWorld();
+        PlayerData15 player = world.m_petty.gameObject.AddComponent<PlayerData15>();
+        TimeData time = world.m_petty.gameObject.AddComponent<TimeData>();
+        world.m_profiles.Reset();
+
+        player.AwardCredits(250);
+        player.AwardZomberries(5, "Mission Rewards");
+        player.AwardPoints(1000);
+        player.AddHealthPacks(2);
+        time.SendMessage("OnApplyTimeLapse", 3600.0f);
+        world.m_profiles.CreateProfile(0, "Erin");
+        world.Destroy();
+
+        world = new SaveWorld();
+        player = world.m_petty.gameObject.AddComponent<PlayerData15>();
+        time = world.m_petty.gameObject.AddComponent<TimeData>();
+        world.m_profiles.Reset();
+        Assert.True(world.m_profiles.Load(0));
+
+        Assert.Equal(player.m_startCredits + 250, player.GetNumCredits());
+        Assert.Equal(player.m_startZomberries + 5, player.GetNumZomberries());
+        Assert.Equal(1000, player.GetPoints());
+        Assert.True(player.GetPointsDirty());
+        Assert.Equal(player.m_startHealthPacks + 2, player.GetNumHealthPacks());
+        Assert.Equal(3600.0f, time.GetTimePassed());
+    }
+
+    [Fact]
+    public void SpendingMoreThanThePlayerHasIsRefused()
+    {
+        RegisterPlayerSignals();
+        PlayerData15 player = new GameObject("PlayerData").AddComponent<PlayerData15>();
+        player.m_startZomberries = 10;
+        player.m_startHealthPacks = 0;
+        player.SendMessage("OnResetProfile");
+
+        Assert.False(player.SpendZomberries(11, "Ammo Refill"));
+        Assert.Equal(10, player.GetNumZomberries());
+        Assert.True(player.SpendZomberries(10, "Ammo Refill"));
+        Assert.Equal(0, player.GetNumZomberries());
+        Assert.False(player.SpendHealthPack());
+        Assert.Equal(0, player.GetNumHealthPacks());
+    }
+
+    [Fact]
+    public void BoostsAddTheirShareWhileTheyRun()
+    {
+        RegisterPlayerSignals();
+        PlayerData15 player = new GameObject("PlayerData").AddComponent<PlayerData15>();
+        player.SendMessage("OnResetProfile");
+
+        player.AwardBoost(PlayerData15.eBoostType.XP, 0.25f, 1.0f);
+        player.AwardBoost(PlayerData15.eBoostType.WAR_POINTS, 0.1f, 1.0f);
+        Assert.Equal(1.25f, player.GetXPMultiplier());
+        Assert.Equal(0.25f, player.GetBoostAmount(PlayerData15.eBoostType.BOOST_XP));
+
+        player.AwardPoints(100);
+        Assert.Equal(110, player.GetPoints());
+
+        // The leaderboard has the points: nothing left to upload.
+        player.PointsSyncedFromServer(110);
+        Assert.False(player.GetPointsDirty());
+    }
+
+    [Fact]
+    public void AccelerationBarDrainsAndRefillsBySegment()
+    {
+        TimeData time = new GameObject("TimeData").AddComponent<TimeData>();
+        time.m_fullBarSeconds = 1.0f;
+        time.m_numAccelerationSegments = 3;
+        time.m_segmentRechargeMinutes = 60.0f;
+        time.SendMessage("OnResetProfile");
+
+        time.StartUberAcceleration();
+        Assert.Equal(time.m_acceleratedTimeScale, time.GetTimeScale());
+
+        Engine.Run(40);
+
+        Assert.False(time.IsAccelerating());
+        Assert.False(time.IsTimeAccelerationAvailable());
+        Assert.Equal(time.m_timeScale, time.GetTimeScale());
+        Assert.InRange(time.GetTimeToReplenish(), 3590.0f, 3600.0f);
+
+        time.FillAccelerationBar();
+        Assert.True(time.IsTimeAccelerationAvailable());
+        Assert.Equal(0.0f, time.GetTimeToReplenish());
+    }
+
+    [Fact]
+    public void StageClockRunsOutIntoDoomsdayOnce()
+    {
+        RegisterPlayerSignals();
+        TimeData time = new GameObject("TimeData").AddComponent<TimeData>();
+        time.m_stageLengthHours = 2.0f;
+        DoomsdayListener listener = new GameObject("Listener").AddComponent<DoomsdayListener>();
+        time.SendMessage("OnResetProfile");
+        Engine.Step();
+
+        time.SendMessage("OnApplyTimeLapse", 3600.0f);
+        Assert.Equal(0.5f, time.GetTimeProportion());
+        Assert.Equal(0, listener.m_doomsdays);
+
+        time.SendMessage("OnApplyTimeLapse", 3600.0f);
+        time.SendMessage("OnApplyTimeLapse", 60.0f);
+        Assert.Equal(0.0f, time.GetTimeRemaining());
+        Assert.Equal(1, listener.m_doomsdays);
+
+        time.SendMessage("OnStartScenario");
+        Assert.Equal(2.0f * 3600.0f, time.GetTimeRemaining());
     }
 }
