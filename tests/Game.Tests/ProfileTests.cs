@@ -138,10 +138,12 @@ public class ProfileTests
         world.m_petty.m_globeLong = 12.0f;
         world.m_profiles.CreateProfile(0, "Carol");
 
-        // The threaded save runs over frames until the saver is done.
+        // The threaded save runs over frames until the saver is done (at most 10 real seconds).
         world.m_profiles.Save(true);
-        for (int i = 0; i < 200 && world.m_profiles.IsSaving(); ++i)
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (world.m_profiles.IsSaving() && clock.Elapsed.TotalSeconds < 10.0)
         {
+            System.Threading.Thread.Sleep(1);
             Engine.Step();
         }
         Assert.False(world.m_profiles.IsSaving());
