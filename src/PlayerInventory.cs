@@ -118,6 +118,8 @@ public class PlayerInventory : MonoBehaviour
             }
             else
             {
+                // A real-money purchase; its price and receipt are checked by the store's own
+                // validation (R2InAppPayments), so none is given here.
                 started = m_inventory.Purchase(m_pending[0].m_item, m_pending[0].m_amount, "USD", 0.0f, true, callback);
             }
 
