@@ -43,4 +43,42 @@ public class CanBeShotByPlayer : MonoBehaviour
 		Health health = GetHealth();
 		return health.IsDead() || !health.enabled;
 	}
+
+	static Ray g_ray = new Ray();
+
+	/// <summary>
+	/// The nearest living target within range of the position and in sight of it: a line from
+	/// eyeHeight above the position to the target that no solid world blocks.
+	/// </summary>
+	public static CanBeShotByPlayer FindNearestInSight(Vector3 position, float range, float eyeHeight)
+	{
+		CanBeShotByPlayer best = null;
+		float bestDistanceSq = range * range;
+
+		foreach (CanBeShotByPlayer candidate in FindObjectsOfType(typeof(CanBeShotByPlayer)))
+		{
+			if (!candidate.gameObject.activeInHierarchy || candidate.IsDead())
+			{
+				continue;
+			}
+
+			Vector3 toCandidate = candidate.transform.position - position;
+			float distanceSq = toCandidate.sqrMagnitude;
+			if (distanceSq >= bestDistanceSq)
+			{
+				continue;
+			}
+
+			g_ray.origin = position + Vector3.up * eyeHeight;
+			g_ray.direction = toCandidate;
+			if (distanceSq > 0.0f && Physics.Raycast(g_ray, Mathf.Sqrt(distanceSq), (int)LayerManager.m_solidWorldLayers))
+			{
+				continue;
+			}
+
+			best = candidate;
+			bestDistanceSq = distanceSq;
+		}
+		return best;
+	}
 }

@@ -23,7 +23,6 @@ public class ReinforcementSoldier : MonoBehaviour
 	CanBeShotByPlayer m_target;
 	float m_searchTimer = 0.0f;
 	float m_shotTimer = 0.0f;
-	static Ray g_ray = new Ray();
 
 	void Awake()
 	{
@@ -54,7 +53,7 @@ public class ReinforcementSoldier : MonoBehaviour
 		if (m_searchTimer < 0.0f)
 		{
 			m_searchTimer = TIME_BETWEEN_TARGET_SEARCHES;
-			m_target = FindTarget();
+			m_target = CanBeShotByPlayer.FindNearestInSight(transform.position, m_attackRange, 1.0f);
 		}
 
 		m_shotTimer -= Time.deltaTime;
@@ -79,39 +78,6 @@ public class ReinforcementSoldier : MonoBehaviour
 			}
 			m_target.Damage(gameObject, m_damage, false);
 		}
-	}
-
-	CanBeShotByPlayer FindTarget()
-	{
-		CanBeShotByPlayer best = null;
-		float bestDistanceSq = m_attackRange * m_attackRange;
-		Vector3 position = transform.position;
-
-		foreach (CanBeShotByPlayer candidate in FindObjectsOfType(typeof(CanBeShotByPlayer)))
-		{
-			if (!candidate.gameObject.activeInHierarchy || candidate.IsDead())
-			{
-				continue;
-			}
-
-			Vector3 toCandidate = candidate.transform.position - position;
-			float distanceSq = toCandidate.sqrMagnitude;
-			if (distanceSq >= bestDistanceSq)
-			{
-				continue;
-			}
-
-			g_ray.origin = position + Vector3.up;
-			g_ray.direction = toCandidate;
-			if (distanceSq > 0.0f && Physics.Raycast(g_ray, Mathf.Sqrt(distanceSq), (int)LayerManager.m_solidWorldLayers))
-			{
-				continue;
-			}
-
-			best = candidate;
-			bestDistanceSq = distanceSq;
-		}
-		return best;
 	}
 
 	void OnKilled(bool causedByPlayer)

@@ -20,7 +20,6 @@ public class SentryGun : MonoBehaviour
 	CanBeShotByPlayer m_target;
 	float m_searchTimer = 0.0f;
 	float m_recoil = 0.0f;
-	static Ray g_ray = new Ray();
 
 	void Awake()
 	{
@@ -33,7 +32,7 @@ public class SentryGun : MonoBehaviour
 		if (m_searchTimer < 0.0f)
 		{
 			m_searchTimer = TIME_BETWEEN_TARGET_SEARCHES;
-			m_target = FindTarget();
+			m_target = CanBeShotByPlayer.FindNearestInSight(transform.position, m_range, 0.0f);
 		}
 
 		m_recoil -= Time.deltaTime;
@@ -62,38 +61,5 @@ public class SentryGun : MonoBehaviour
 			}
 			m_target.Damage(gameObject, m_damage, true);
 		}
-	}
-
-	CanBeShotByPlayer FindTarget()
-	{
-		CanBeShotByPlayer best = null;
-		float bestDistanceSq = m_range * m_range;
-		Vector3 position = transform.position;
-
-		foreach (CanBeShotByPlayer candidate in FindObjectsOfType(typeof(CanBeShotByPlayer)))
-		{
-			if (!candidate.gameObject.activeInHierarchy || candidate.IsDead())
-			{
-				continue;
-			}
-
-			Vector3 toCandidate = candidate.transform.position - position;
-			float distanceSq = toCandidate.sqrMagnitude;
-			if (distanceSq >= bestDistanceSq)
-			{
-				continue;
-			}
-
-			g_ray.origin = position;
-			g_ray.direction = toCandidate;
-			if (distanceSq > 0.0f && Physics.Raycast(g_ray, Mathf.Sqrt(distanceSq), (int)LayerManager.m_solidWorldLayers))
-			{
-				continue;
-			}
-
-			best = candidate;
-			bestDistanceSq = distanceSq;
-		}
-		return best;
 	}
 }
