@@ -206,9 +206,7 @@ public class R2Server
         {
             JsonObject recommendations = new JsonObject();
             recommendations["data"] = new JsonArray();
-            JsonObject response = new JsonObject();
-            response["recommendations"] = recommendations;
-            Reply(context, 200, Ok(response));
+            Reply(context, 200, Ok("recommendations", recommendations));
         }
         else if (method == "POST" && (match = Regex.Match(path, "^/v3/rpc/account/(create|authenticate|reset_password|change_password)\\.json$")).Success)
         {
@@ -328,9 +326,7 @@ public class R2Server
         JsonObject playerTable = new JsonObject();
         playerTable["token"] = player.m_token;
         playerTable["name"] = player.m_name;
-        JsonObject response = new JsonObject();
-        response["player"] = playerTable;
-        Reply(context, 200, Ok(response));
+        Reply(context, 200, Ok("player", playerTable));
     }
 
     /// <summary>The event's war points become the player's score, and its location the player's.</summary>
@@ -510,9 +506,7 @@ public class R2Server
 
         if (operation == "reset_password")
         {
-            JsonObject sent = new JsonObject();
-            sent["result"] = "sent";
-            Reply(context, 200, Ok(sent));
+            Reply(context, 200, Ok("result", "sent"));
             return;
         }
 
@@ -535,9 +529,7 @@ public class R2Server
             return;
         }
         account.m_password = newPassword;
-        JsonObject changed = new JsonObject();
-        changed["result"] = "changed";
-        Reply(context, 200, Ok(changed));
+        Reply(context, 200, Ok("result", "changed"));
     }
 
     private void ReplyAccount(HttpListenerContext context, Account account)
@@ -545,9 +537,7 @@ public class R2Server
         JsonObject accountTable = new JsonObject();
         accountTable["email"] = account.m_email;
         accountTable["token"] = account.m_token;
-        JsonObject response = new JsonObject();
-        response["account"] = accountTable;
-        Reply(context, 200, Ok(response));
+        Reply(context, 200, Ok("account", accountTable));
     }
 
     /// <summary>set keeps the content for the account; get gives it back, or 500 when none was set.</summary>
@@ -575,9 +565,7 @@ public class R2Server
                 return;
             }
             m_dumps[accountToken] = content;
-            JsonObject stored = new JsonObject();
-            stored["result"] = "stored";
-            Reply(context, 200, Ok(stored));
+            Reply(context, 200, Ok("result", "stored"));
             return;
         }
 
@@ -587,9 +575,7 @@ public class R2Server
             Reply(context, 500, Meta(500, "no dump stored"));
             return;
         }
-        JsonObject response = new JsonObject();
-        response["content"] = dump;
-        Reply(context, 200, Ok(response));
+        Reply(context, 200, Ok("content", dump));
     }
 
     // ---- inventory (R2Inventory) ----
@@ -633,9 +619,7 @@ public class R2Server
         {
             inventory[balance.Key] = balance.Value;
         }
-        JsonObject response = new JsonObject();
-        response["inventory"] = inventory;
-        Reply(context, 200, Ok(response));
+        Reply(context, 200, Ok("inventory", inventory));
     }
 
     // ---- helpers ----
@@ -667,6 +651,14 @@ public class R2Server
         JsonObject answer = Meta(200, null);
         answer["response"] = response;
         return answer;
+    }
+
+    /// <summary>{"meta":{"status":200},"response":{key:value}}</summary>
+    private static JsonObject Ok(string key, JsonNode value)
+    {
+        JsonObject response = new JsonObject();
+        response[key] = value;
+        return Ok(response);
     }
 
     private static void Reply(HttpListenerContext context, int status, JsonObject answer)
