@@ -122,12 +122,7 @@ public class OspreyDropOff : MonoBehaviour
 	/// </summary>
 	Transform GetOsprey()
 	{
-		Transform top = transform;
-		while (top.parent != null)
-		{
-			top = top.parent;
-		}
-		return top;
+		return transform.root;
 	}
 
 	/// <summary>

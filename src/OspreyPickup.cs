@@ -108,12 +108,7 @@ public class OspreyPickup : MonoBehaviour
 	/// </summary>
 	Transform GetOsprey()
 	{
-		Transform top = transform;
-		while (top.parent != null)
-		{
-			top = top.parent;
-		}
-		return top;
+		return transform.root;
 	}
 
 	/// <summary>
