@@ -25,7 +25,6 @@ public class CharacterFollowObject : MonoBehaviour
 	CharacterSteering m_steering;
 	Transform m_followObject;
 	bool m_hasTargetPosition = false;
-	Vector3 m_targetPosition = Vector3.zero;
 	List<Vector3> m_trail = new List<Vector3>(32);
 	static Ray g_ray = new Ray();
 
@@ -62,7 +61,6 @@ public class CharacterFollowObject : MonoBehaviour
 	public void SetTargetPosition(Vector3 position)
 	{
 		m_hasTargetPosition = true;
-		m_targetPosition = position;
 		m_trail.Clear();
 		m_steering.Run();
 		m_steering.SetTargetPosition(position);
