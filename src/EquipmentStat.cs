@@ -37,7 +37,7 @@ public class EquipmentStat : MonoBehaviour
 			m_upgrades = new List<Researchable>();
 
 			Component owner = GameObjectUtils.FindComponentInParents(transform, typeof(Equipment));
-			Transform root = (owner != null) ? owner.transform : transform.root;
+			Transform root = (owner != null) ? owner.transform : transform;
 			foreach (Researchable researchable in root.GetComponentsInChildren<Researchable>(true))
 			{
 				if (researchable.m_itemToResearch == gameObject)

@@ -259,7 +259,7 @@ public class HelicopterData : MonoBehaviour
 		}
 
 		Quaternion coords = location.GetCoords();
-		if (Quaternion.Angle(m_currentCoords, coords) * m_fuelPerDegree > m_fuel)
+		if (GetDegreesBetween(m_currentCoords, coords) * m_fuelPerDegree > m_fuel)
 		{
 			return false;
 		}
@@ -343,10 +343,13 @@ public class HelicopterData : MonoBehaviour
 	/// </summary>
 	private bool FlyTowards(Quaternion target, float hours)
 	{
-		float distance = Quaternion.Angle(m_currentCoords, target);
+		float distance = GetDegreesBetween(m_currentCoords, target);
 		float flown = Mathf.Min(distance, m_speed * hours);
 
-		m_currentCoords = Quaternion.RotateTowards(m_currentCoords, target, flown);
+		if (distance > 0.0f)
+		{
+			m_currentCoords = Quaternion.Slerp(m_currentCoords, target, flown / distance);
+		}
 		m_fuel = Mathf.Max(0.0f, m_fuel - flown * m_fuelPerDegree);
 
 		if (distance - flown <= 0.001f)
@@ -399,6 +402,20 @@ public class HelicopterData : MonoBehaviour
 			}
 			ReturnToBase();
 		}
+	}
+
+	/// <summary>
+	/// The angle between two positions on the globe, in degrees, worked out from the rotation
+	/// between them so that short distances stay exact.
+	/// </summary>
+	private static float GetDegreesBetween(Quaternion a, Quaternion b)
+	{
+		double w = (double)a.w * b.w + (double)a.x * b.x + (double)a.y * b.y + (double)a.z * b.z;
+		double x = (double)a.w * b.x - (double)a.x * b.w - (double)a.y * b.z + (double)a.z * b.y;
+		double y = (double)a.w * b.y + (double)a.x * b.z - (double)a.y * b.w - (double)a.z * b.x;
+		double z = (double)a.w * b.z - (double)a.x * b.y + (double)a.y * b.x - (double)a.z * b.w;
+		double sine = System.Math.Sqrt(x * x + y * y + z * z);
+		return (float)(2.0 * System.Math.Atan2(sine, System.Math.Abs(w)) * (180.0 / System.Math.PI));
 	}
 
 	private GlobeLocationData GetLocation()

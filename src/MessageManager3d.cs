@@ -96,7 +96,7 @@ public class MessageManager3d : MonoBehaviour
         }
     }
 
-    public void AddMessage(string message, Vector3 pos, float time, Color color, int fontId)
+    public void AddMessage(string message, Vector3 pos, float time, Color color, int fontId = 0)
     {
         for (int i = 0; i < m_maxTextStrings; ++i)
         {

@@ -267,7 +267,18 @@ public class Researchable : MonoBehaviour
 		{
 			m_auxiliaryPrerequisites = new List<Researchable>();
 
-			Transform root = (EquipmentDatabase.Instance() != null) ? EquipmentDatabase.Instance().transform : transform.root;
+			Transform root = transform;
+			if (EquipmentDatabase.Instance() != null)
+			{
+				root = EquipmentDatabase.Instance().transform;
+			}
+			else
+			{
+				while (root.parent != null)
+				{
+					root = root.parent;
+				}
+			}
 			foreach (Researchable researchable in root.GetComponentsInChildren<Researchable>(true))
 			{
 				if (researchable.m_auxiliaryUnlocks != null && System.Array.IndexOf(researchable.m_auxiliaryUnlocks, this) >= 0)

@@ -51,7 +51,10 @@ public class ZomberriesButton : MonoBehaviour
 
 		if (paid)
 		{
-			SendMessageUpwards(m_paidMessage, SendMessageOptions.DontRequireReceiver);
+			for (Transform t = transform; t != null; t = t.parent)
+			{
+				t.gameObject.SendMessage(m_paidMessage, SendMessageOptions.DontRequireReceiver);
+			}
 		}
 	}
 
