@@ -242,6 +242,7 @@ public class CloudSaveManager : MonoBehaviour
                 }
                 else if (!string.IsNullOrEmpty(key) && !string.IsNullOrEmpty(valueString))
                 {
+                    valueString = valueString.TrimEnd('=');
                     int remainder = valueString.Length % 4;
                     string padding = new string('+', 4 - remainder);
                     string base64valueString = valueString + padding;

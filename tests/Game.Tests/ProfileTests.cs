@@ -8,8 +8,8 @@ using Assert = Xunit.Assert;
 
 /// <summary>
 /// The player's profile through ProfileManager: a named profile saved and read back into a fresh
-/// set of data objects, the ways a load fails, the PlayerPrefs copy of a profile, and the rules of
-/// the player's own data.
+/// set of data objects, backed up to the cloud and restored on another device, the ways a load
+/// fails, the PlayerPrefs copy of a profile, and the rules of the player's own data.
 /// </summary>
 public class ProfileTests
 {
@@ -31,10 +31,20 @@ public class ProfileTests
         public PlayerLocationData m_location;
         public GameStateDataController m_gameState;
         public PersistantGameObject m_slot0;
+        public CloudSaveManager m_cloud;
 
-        public SaveWorld()
+        /// <summary>
+        /// With cloud, the root is the whole persistent ExtractionData object (signals, cloud
+        /// backup) and the player's inventory is kept in step with the server.
+        /// </summary>
+        public SaveWorld(bool cloud = false)
         {
             m_root = new GameObject("ExtractionData");
+            if (cloud)
+            {
+                m_root.AddComponent<ExtractionData>();
+                m_cloud = m_root.AddComponent<CloudSaveManager>();
+            }
             m_profiles = m_root.AddComponent<ProfileManager>();
 
             GameObject playerData = new GameObject("PlayerData");
@@ -42,11 +52,15 @@ public class ProfileTests
             m_petty = playerData.AddComponent<PettyData>();
             m_messages = playerData.AddComponent<MessageData>();
             m_location = playerData.AddComponent<PlayerLocationData>();
+            if (cloud)
+            {
+                playerData.AddComponent<PlayerInventory>();
+            }
 
             GameObject gameState = new GameObject("GameStateData");
             gameState.transform.parent = m_root.transform;
             m_gameState = gameState.AddComponent<GameStateDataController>();
-            m_gameState.m_stages = new GameObject[0];
+            m_gameState.m_stages = new GameObject[1];
 
             GameObject slot0 = new GameObject("Profile0");
             slot0.transform.parent = m_root.transform;
@@ -62,6 +76,103 @@ public class ProfileTests
         {
             Object.DestroyImmediate(m_root);
         }
+    }
+
+    /// <summary>
+    /// The signals PlayerData15 and TimeData send, as ExtractionData registers them.
+    /// </summary>
+    private static bool g_signalsRegistered = false;
+
+    private static void RegisterPlayerSignals()
+    {
+        if (g_signalsRegistered)
+        {
+            return;
+        }
+        g_signalsRegistered = true;
+
+        string[] signals = { "OnMissionStarted", "OnPointsRewarded", "OnWarPointsBoostAwarded", "OnResearchPointsRewarded",
+                             "OnResearchPointsBoostAwarded", "OnResearchPointsSpent", "OnZomberriesRewarded", "OnDoomsday" };
+        foreach (string signal in signals)
+        {
+            SigslotController.ResisterSignal(signal, 8);
+        }
+    }
+
+    private class DoomsdayListener : MonoBehaviour
+    {
+        public int m_doomsdays;
+
+        void Start()
+        {
+            SigslotController.RegisterSlot(this, "OnDoomsday");
+        }
+
+        void OnDestroy()
+        {
+            SigslotController.UnRegisterSlot(this, "OnDoomsday");
+        }
+
+        void OnDoomsday()
+        {
+            ++m_doomsdays;
+        }
+    }
+
+    /// <summary>
+    /// The front-end services a cloud restore calls on: the server settings, the globe, the flow
+    /// with its loading screen, the pause requests, the analytics with the GPS they report, and the
+    /// server clock.
+    /// </summary>
+    private static void MakeFrontEndServices(R2Server server, string appUid)
+    {
+        GameObject settingsObject = new GameObject("R2Settings");
+        settingsObject.SetActive(false);
+        R2Settings settings = settingsObject.AddComponent<R2Settings>();
+        settings.MAIN_STAGING_URL = server.Url;
+        settings.MAIN_PRODUCTION_URL = server.Url;
+        settings.BI_STAGING_URL = server.Url;
+        settings.BI_PRODUCTION_URL = server.Url;
+        settings.GAME_TOKEN = "zombie-game";
+        settingsObject.SetActive(true);
+        settings.SetAppUid(appUid);
+
+        new GameObject("Globe").AddComponent<Globe>();
+        new GameObject("FlowController").AddComponent<FlowController>();
+        new GameObject("LoadingScreen").AddComponent<LoadingScreen15>();
+        new GameObject("TimeScaleController").AddComponent<TimeScaleController>();
+        new GameObject("Analytics").AddComponent<AnalyticsTracker>();
+        // No location service on this machine: the controller's fake fix, as set for testing.
+        new GameObject("GPS").AddComponent<GPSController>().m_useFakeGPS = true;
+        new GameObject("TimeSync").AddComponent<R2TimeSync>();
+    }
+
+    /// <summary>
+    /// Runs frames until done holds, for at most ten seconds of real time (a worker thread or the
+    /// server answers meanwhile).
+    /// </summary>
+    private static void RunUntil(System.Func<bool> done)
+    {
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done())
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < 10, "not done in time");
+            Engine.Step();
+            System.Threading.Thread.Sleep(1);
+        }
+    }
+
+    private static void Login(CloudSaveManager cloud, bool create)
+    {
+        bool? loggedIn = null;
+        string message = null;
+        cloud.Login("player@example.com", "secret", create, delegate (bool success, string answer)
+        {
+            loggedIn = success;
+            message = answer;
+        });
+        RunUntil(() => loggedIn != null);
+        Assert.True(loggedIn, message);
     }
 
     [Fact]
@@ -95,6 +206,80 @@ public class ProfileTests
         Assert.Equal("Welcome back, Commander", world.m_messages.GetLastAddedMessage().m_message);
         Assert.Equal(12345, world.m_gameState.GetUnlockedStageIndex());
         Assert.False(world.m_gameState.IsStageInProgress());
+    }
+
+    [Fact]
+    public void CloudBackupBringsTheProfileToAnotherDevice()
+    {
+        R2Server server = new R2Server();
+        server.Start(0);
+        try
+        {
+            MakeFrontEndServices(server, "device-a");
+            SaveWorld world = new SaveWorld(true);
+            world.m_petty.m_globeZoomScale = 3.0f;
+            world.m_location.SetCampaignLocation(2.35f, 48.85f, "Paris");
+            world.m_profiles.CreateProfile(0, "Frank");
+            Engine.Step();
+
+            Login(world.m_cloud, true);
+            bool? backedUp = null;
+            world.m_cloud.BackupToCloud(delegate (bool success, string message) { backedUp = success; });
+            RunUntil(() => backedUp != null);
+            Assert.True(backedUp);
+
+            // A new device: nothing on it but the server.
+            Engine.Reset();
+            MakeFrontEndServices(server, "device-b");
+            world = new SaveWorld(true);
+            Engine.Step();
+            Assert.False(world.m_profiles.ProfileExists(0));
+
+            Login(world.m_cloud, false);
+            world.m_cloud.RestoreFromCloud(null);
+            RunUntil(() => world.m_profiles.ProfileExists(0));
+
+            Assert.Equal("Frank", world.m_profiles.GetPlayerName());
+            Assert.Equal(3.0f, world.m_petty.m_globeZoomScale);
+            Assert.Equal("Paris", world.m_location.GetCampaignLocationName());
+            Assert.Equal("device-a", R2Settings.Instance().AppUid());
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    [Fact]
+    public void CurrenciesAndTimersComeBackWithTheProfile()
+    {
+        RegisterPlayerSignals();
+        SaveWorld world = new SaveWorld();
+        PlayerData15 player = world.m_petty.gameObject.AddComponent<PlayerData15>();
+        TimeData time = world.m_petty.gameObject.AddComponent<TimeData>();
+        world.m_profiles.Reset();
+
+        player.AwardCredits(250);
+        player.AwardZomberries(5, "Mission Rewards");
+        player.AwardPoints(1000);
+        player.AddHealthPacks(2);
+        time.SendMessage("OnApplyTimeLapse", 3600.0f);
+        world.m_profiles.CreateProfile(0, "Erin");
+        world.Destroy();
+
+        world = new SaveWorld();
+        player = world.m_petty.gameObject.AddComponent<PlayerData15>();
+        time = world.m_petty.gameObject.AddComponent<TimeData>();
+        world.m_profiles.Reset();
+        Assert.True(world.m_profiles.Load(0));
+
+        Assert.Equal(player.m_startCredits + 250, player.GetNumCredits());
+        Assert.Equal(player.m_startZomberries + 5, player.GetNumZomberries());
+        Assert.Equal(1000, player.GetPoints());
+        Assert.True(player.GetPointsDirty());
+        Assert.Equal(player.m_startHealthPacks + 2, player.GetNumHealthPacks());
+        Assert.Equal(3600.0f, time.GetTimePassed());
     }
 
     [Fact]
@@ -138,15 +323,9 @@ public class ProfileTests
         world.m_petty.m_globeLong = 12.0f;
         world.m_profiles.CreateProfile(0, "Carol");
 
-        // The threaded save runs over frames until the saver is done (at most 10 real seconds).
+        // The threaded save runs over frames until the saver is done.
         world.m_profiles.Save(true);
-        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-        while (world.m_profiles.IsSaving() && clock.Elapsed.TotalSeconds < 10.0)
-        {
-            System.Threading.Thread.Sleep(1);
-            Engine.Step();
-        }
-        Assert.False(world.m_profiles.IsSaving());
+        RunUntil(() => !world.m_profiles.IsSaving());
         Assert.True(PlayerPrefs.HasKey("Profile0"));
         world.Destroy();
 
@@ -196,78 +375,6 @@ public class ProfileTests
 
         world = new SaveWorld();
         Assert.False(world.m_profiles.HasAppCrashed());
-    }
-
-    /// <summary>
-    /// The signals PlayerData15 and TimeData send, as ExtractionData registers them.
-    /// </summary>
-    private static bool g_signalsRegistered = false;
-
-    private static void RegisterPlayerSignals()
-    {
-        if (g_signalsRegistered)
-        {
-            return;
-        }
-        g_signalsRegistered = true;
-
-        string[] signals = { "OnMissionStarted", "OnPointsRewarded", "OnWarPointsBoostAwarded", "OnResearchPointsRewarded",
-                             "OnResearchPointsBoostAwarded", "OnResearchPointsSpent", "OnZomberriesRewarded", "OnDoomsday" };
-        foreach (string signal in signals)
-        {
-            SigslotController.ResisterSignal(signal, 8);
-        }
-    }
-
-    private class DoomsdayListener : MonoBehaviour
-    {
-        public int m_doomsdays;
-
-        void Start()
-        {
-            SigslotController.RegisterSlot(this, "OnDoomsday");
-        }
-
-        void OnDestroy()
-        {
-            SigslotController.UnRegisterSlot(this, "OnDoomsday");
-        }
-
-        void OnDoomsday()
-        {
-            ++m_doomsdays;
-        }
-    }
-
-    [Fact]
-    public void CurrenciesAndTimersComeBackWithTheProfile()
-    {
-        RegisterPlayerSignals();
-        SaveWorld world = new SaveWorld();
-        PlayerData15 player = world.m_petty.gameObject.AddComponent<PlayerData15>();
-        TimeData time = world.m_petty.gameObject.AddComponent<TimeData>();
-        world.m_profiles.Reset();
-
-        player.AwardCredits(250);
-        player.AwardZomberries(5, "Mission Rewards");
-        player.AwardPoints(1000);
-        player.AddHealthPacks(2);
-        time.SendMessage("OnApplyTimeLapse", 3600.0f);
-        world.m_profiles.CreateProfile(0, "Erin");
-        world.Destroy();
-
-        world = new SaveWorld();
-        player = world.m_petty.gameObject.AddComponent<PlayerData15>();
-        time = world.m_petty.gameObject.AddComponent<TimeData>();
-        world.m_profiles.Reset();
-        Assert.True(world.m_profiles.Load(0));
-
-        Assert.Equal(player.m_startCredits + 250, player.GetNumCredits());
-        Assert.Equal(player.m_startZomberries + 5, player.GetNumZomberries());
-        Assert.Equal(1000, player.GetPoints());
-        Assert.True(player.GetPointsDirty());
-        Assert.Equal(player.m_startHealthPacks + 2, player.GetNumHealthPacks());
-        Assert.Equal(3600.0f, time.GetTimePassed());
     }
 
     [Fact]
