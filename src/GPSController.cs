@@ -39,7 +39,7 @@ public class GPSController : MonoBehaviour
         m_status = eStatus.INITIALISING;
 
         // GPS runs only on device. The IP lookup always runs, in parallel with it.
-        if (Application.isEditor == false)
+        if (JNIUtils.RunningOnAndroid())
         {
             StartCoroutine(FindLocationFromGPS());
         }
