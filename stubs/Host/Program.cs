@@ -2,8 +2,6 @@
 // and run frames; scenes are not part of the project, so Scenes registers with the engine stand-in the
 // objects of each scene this flow loads. The game's own code does the rest.
 using System;
-using System.Diagnostics;
-using System.Threading;
 using UnityEngine;
 
 public static class Program
@@ -24,7 +22,7 @@ public static class Program
         {
             Scenes.Register(server.Url);
             Application.LoadLevel("BootFrontEnd");
-            RunFrames(frames, null);
+            Frames.Run(frames, null);
             Console.WriteLine("Ran " + Time.frameCount + " frames; flow state " + FlowController.Instance().GetState());
             TitleScreen15 title = UnityEngine.Object.FindObjectOfType(typeof(TitleScreen15)) as TitleScreen15;
             R2TimeSync timeSync = R2TimeSync.Instance();
@@ -39,29 +37,5 @@ public static class Program
             server.Stop();
         }
         return Engine.ExceptionCount == 0 ? 0 : 1;
-    }
-
-    /// <summary>
-    /// Runs frames as the device does, 30 a second of real time (the rate DeviceTweaks asks for), since
-    /// the game waits on the real clock too (the splash, the server's answers). Stops after that many
-    /// frames, once Application.Quit was called, or once done (when given) says so.
-    /// </summary>
-    public static void RunFrames(int frames, Func<bool> done)
-    {
-        const double FRAME_SECONDS = 1.0 / 30.0;
-        Stopwatch clock = Stopwatch.StartNew();
-        for (int i = 0; i < frames && !Engine.QuitRequested; i++)
-        {
-            Engine.Step();
-            if (done != null && done())
-            {
-                return;
-            }
-            TimeSpan wait = TimeSpan.FromSeconds((i + 1) * FRAME_SECONDS) - clock.Elapsed;
-            if (wait > TimeSpan.Zero)
-            {
-                Thread.Sleep(wait);
-            }
-        }
     }
 }
