@@ -1,7 +1,6 @@
 // The scenes of the boot flow, as Unity would load them from the project's scene files (which are not
 // part of the project): each registered action creates that scene's objects with the fields the
 // inspector would have set, and the game's own Awake / Start take it from there.
-using System;
 using UnityEngine;
 
 public static class Scenes
@@ -107,7 +106,11 @@ public static class Scenes
         Activate(data);
     }
 
-    /// <summary>The title screen: its dialogs, the language buttons, the tap-to-start button and the logo.</summary>
+    /// <summary>
+    /// The title screen under its UI camera: the dialogs, the language buttons and the tap-to-start
+    /// button. The localised logo (TitleLogo) is left out: it shows a prefab per language, which is art
+    /// the project does not hold, and without one it asks for the English one again without end.
+    /// </summary>
     private static void TitleScreen15()
     {
         GameObject title = Root("TitleScreen15");
@@ -138,6 +141,7 @@ public static class Scenes
         Activate(title);
     }
 
+    /// <summary>The globe and the controller of its camera.</summary>
     private static void Globe()
     {
         GameObject globe = Root("Globe");
