@@ -170,8 +170,8 @@ class GunAmmo : MonoBehaviour {
 				// Moves no more than the clip can hold. For example, clip 30, ammo 5 and spare 10
 				// move 10 rounds.
 				SecureInt transferAmount = Mathf.Min( m_spareAmmoRemaining, m_clipSize - m_ammo );
-				m_ammo += transferAmount;
-				m_spareAmmoRemaining -= transferAmount;
+				m_ammo += (int)transferAmount;
+				m_spareAmmoRemaining -= (int)transferAmount;
 			}
 		}
 	}
@@ -247,6 +247,7 @@ class LocalAutomaticGun : MonoBehaviour {
 		m_gunAmmo.m_startAmmo = (int)m_spec.m_startAmmo;
 		m_gunAmmo.m_ammoPickupValue = (int)m_spec.m_ammoPickupValue;
 		m_gunAmmo.m_bulletsUsedPerFire = (int)m_spec.m_bulletsUsedPerFire;
+		m_gunAmmo.ApplySpec();
         // The recoil reset time is at least 2 s, or the longest fire-pattern delay plus 1 s.
         foreach (var pat in m_spec.m_firePattern)
         { 
