@@ -254,7 +254,7 @@ public class SoldierTests
 		GameObjectUtils.SendMessageToChildren(screen.transform, "OnSetSoldier", soldier, true);
 		GameObject row = screen.transform.GetChild(0).gameObject;
 
-		Assert.True(m_roster.m_soldiers.Contains(soldier));
+		Assert.Contains(soldier, m_roster.m_soldiers);
 		Assert.Equal(0, soldier.GetLevel());
 		Assert.False(soldier.HasAvailableUpgrade());
 
