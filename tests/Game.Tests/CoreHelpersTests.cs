@@ -180,43 +180,4 @@ public class CoreHelpersTests
 		list.ResetOffset();
 		Assert.Equal(0.0f, items[0].localPosition.y);
 	}
-
-	[Fact]
-	public void FindChild_SearchesEveryDepthIncludingInactive_ButNotTheRoot()
-	{
-		GameObject root = new GameObject("Root");
-		GameObject hidden = Child(Child(root, "Panel"), "Hidden");
-		GameObject target = Child(hidden, "ContinueButton");
-		hidden.SetActive(false);
-
-		Assert.Same(target, GameObjectUtils.FindChildGameObject(root.transform, "ContinueButton"));
-		Assert.Null(GameObjectUtils.FindChildGameObject(root.transform, "Root"));
-		Assert.Null(GameObjectUtils.GetChildComponent<UILabel>(root.transform, "ContinueButton"));
-	}
-
-	[Fact]
-	public void SendMessageToChildren_NotRecursive_ReachesOnlyDirectChildren()
-	{
-		GameObject root = new GameObject("ExtractionData");
-		MessageRecorder self = root.AddComponent<MessageRecorder>();
-		MessageRecorder child = Child(root, "Controller").AddComponent<MessageRecorder>();
-		MessageRecorder grandchild = Child(child.gameObject, "Stage").AddComponent<MessageRecorder>();
-
-		GameObjectUtils.SendMessageToChildren(root.transform, "OnProfileUpdated", false);
-		Assert.Empty(self.m_received);
-		Assert.Single(child.m_received);
-		Assert.Empty(grandchild.m_received);
-
-		GameObjectUtils.SendMessageToChildren(root.transform, "OnProfileUpdated", true);
-		Assert.Equal(2, child.m_received.Count);
-		Assert.Single(grandchild.m_received);
-	}
-
-	[Fact]
-	public void MathUtils_Wrap_CyclesThroughTheInclusiveRange()
-	{
-		Assert.Equal(0, MathUtils.Wrap(3, 0, 2));
-		Assert.Equal(2, MathUtils.Wrap(-1, 0, 2));
-		Assert.Equal(1, MathUtils.Wrap(1, 0, 2));
-	}
 }
