@@ -8,7 +8,7 @@ using System.Text;
 namespace UnityEngine
 {
     /// <summary>
-    /// Keys with an int, float or string value, kept in the file PlayerPrefs.txt under
+    /// Keys with an int or string value, kept in the file PlayerPrefs.txt under
     /// Application.persistentDataPath. The file is read on first use and written on every change, so a run that
     /// ends without Save keeps its keys too. A Get of a key held as another type gives the default, as in Unity.
     /// </summary>
@@ -37,20 +37,9 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            lock (g_lock)
-            {
-                Keys().Clear();
-                Write();
-            }
-        }
-
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
         /// <summary>Every change is written at once, so there is nothing left to write.</summary>
@@ -90,7 +79,7 @@ namespace UnityEngine
             return Path.Combine(Application.persistentDataPath, FileName);
         }
 
-        /// <summary>One key a line: type letter (i, f, s), escaped key, escaped value, separated by tabs.</summary>
+        /// <summary>One key a line: type letter (i, s), escaped key, escaped value, separated by tabs.</summary>
         private static Dictionary<string, object> Keys()
         {
             if (g_keys != null)
@@ -115,7 +104,6 @@ namespace UnityEngine
                 switch (parts[0])
                 {
                     case "i": g_keys[key] = int.Parse(text, CultureInfo.InvariantCulture); break;
-                    case "f": g_keys[key] = float.Parse(text, CultureInfo.InvariantCulture); break;
                     case "s": g_keys[key] = text; break;
                 }
             }
@@ -127,8 +115,8 @@ namespace UnityEngine
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, object> pair in g_keys)
             {
-                string type = pair.Value is int ? "i" : pair.Value is float ? "f" : "s";
-                string text = pair.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
+                string type = pair.Value is int ? "i" : "s";
+                string text = Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
                 sb.Append(type).Append('\t').Append(Uri.EscapeDataString(pair.Key)).Append('\t').Append(Uri.EscapeDataString(text)).Append('\n');
             }
             string path = FilePath();
