@@ -93,4 +93,16 @@ public class Globe : MonoBehaviour
 
 		target.rotation = Quaternion.LookRotation( north.normalized, up );
 	}
+
+	/// <summary>
+	/// How squarely a point faces the camera across the globe's centre: 1 straight at it, 0 on the
+	/// horizon, below 0 on the far side. Without a globe the centre is the origin.
+	/// </summary>
+	public static float GetFacing( Vector3 position, Camera camera )
+	{
+		Vector3 centre = ( g_instance != null ) ? g_instance.transform.position : Vector3.zero;
+		Vector3 normal = ( position - centre ).normalized;
+		Vector3 toCamera = ( camera.transform.position - centre ).normalized;
+		return Vector3.Dot( normal, toCamera );
+	}
 }

@@ -60,9 +60,6 @@ public class GlobeAudioClip : MonoBehaviour
 			return m_baseVolume;
 		}
 
-		Vector3 centre = ( Globe.Instance() != null ) ? Globe.Instance().transform.position : Vector3.zero;
-		Vector3 normal = ( transform.position - centre ).normalized;
-		Vector3 toCamera = ( camera.transform.position - centre ).normalized;
-		return m_baseVolume * Mathf.Clamp01( Vector3.Dot( normal, toCamera ) );
+		return m_baseVolume * Mathf.Clamp01( Globe.GetFacing( transform.position, camera ) );
 	}
 }

@@ -48,10 +48,7 @@ public class GlobeCulledObject : MonoBehaviour
 			return true;
 		}
 
-		Vector3 centre = ( Globe.Instance() != null ) ? Globe.Instance().transform.position : Vector3.zero;
-		Vector3 normal = ( transform.position - centre ).normalized;
-		Vector3 toCamera = ( camera.transform.position - centre ).normalized;
-		return Vector3.Dot( normal, toCamera ) > m_viewAngleToCull;
+		return Globe.GetFacing( transform.position, camera ) > m_viewAngleToCull;
 	}
 
 	private void SetRenderersEnabled( bool enabled )
