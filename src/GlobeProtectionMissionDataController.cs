@@ -90,7 +90,7 @@ public class GlobeProtectionMissionDataController : MonoBehaviour
 			return false;
 		}
 
-		GlobeLocationData missionLocation = candidates[Random.Range( 0, candidates.Count )];
+		GlobeLocationData missionLocation = candidates.GetRandomElement();
 		int specIndex = Random.Range( 0, m_missionSpecs.Length );
 		m_activeMissions.Add( missionLocation );
 		missionLocation.StartProtectionMission( specIndex, MathUtils.HoursToSeconds( m_missionSpecs[specIndex].m_protectionHours ) );

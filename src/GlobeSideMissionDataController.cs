@@ -98,8 +98,8 @@ public class GlobeSideMissionDataController : MonoBehaviour
 			return false;
 		}
 
-		int missionID = freeMissions[Random.Range( 0, freeMissions.Count )];
-		GlobeLocationData missionLocation = freeLocations[Random.Range( 0, freeLocations.Count )];
+		int missionID = freeMissions.GetRandomElement();
+		GlobeLocationData missionLocation = freeLocations.GetRandomElement();
 
 		GlobeSideMissionData mission = m_missions[missionID];
 		mission.Activate( missionLocation.GetID() );
