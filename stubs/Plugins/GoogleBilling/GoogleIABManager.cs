@@ -47,11 +47,6 @@ public class GoogleIABManager : MonoBehaviour
         if (billingSupportedEvent != null) billingSupportedEvent();
     }
 
-    internal static void RaiseBillingNotSupported(string error)
-    {
-        if (billingNotSupportedEvent != null) billingNotSupportedEvent(error);
-    }
-
     internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
     {
         if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(purchases, skus);
