@@ -67,7 +67,7 @@ namespace UnityEngine
             s_scenes.Add(new KeyValuePair<string, Action>(name, create));
         }
 
-        /// <summary>One frame: scene loads, Start, FixedUpdate, Update, coroutines and Invokes, LateUpdate, destroys.</summary>
+        /// <summary>One frame: scene loads, Start, FixedUpdate, Update, coroutines and Invokes, LateUpdate, OnGUI, destroys.</summary>
         public static void Step()
         {
             Time.frameCount++;
@@ -87,6 +87,7 @@ namespace UnityEngine
             Coroutines.Tick();
             Invokes.Tick();
             World.RunLateUpdate();
+            World.RunOnGUI();
             World.ProcessDestroys();
 
             SendQuitOnce();

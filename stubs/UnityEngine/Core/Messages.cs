@@ -9,7 +9,7 @@ namespace UnityEngine
     /// <summary>The engine messages a component type answers, looked up once per type.</summary>
     internal sealed class ScriptInfo
     {
-        public MethodInfo Awake, Start, Update, LateUpdate, FixedUpdate, OnEnable, OnDisable, OnDestroy;
+        public MethodInfo Awake, Start, Update, LateUpdate, FixedUpdate, OnGUI, OnEnable, OnDisable, OnDestroy;
         public MethodInfo OnLevelWasLoaded, OnApplicationPause, OnApplicationQuit;
 
         private static readonly Dictionary<Type, ScriptInfo> s_cache = new Dictionary<Type, ScriptInfo>();
@@ -25,6 +25,7 @@ namespace UnityEngine
                 Update = Messages.FindMethod(t, "Update", false, 0),
                 LateUpdate = Messages.FindMethod(t, "LateUpdate", false, 0),
                 FixedUpdate = Messages.FindMethod(t, "FixedUpdate", false, 0),
+                OnGUI = Messages.FindMethod(t, "OnGUI", false, 0),
                 OnEnable = Messages.FindMethod(t, "OnEnable", false, 0),
                 OnDisable = Messages.FindMethod(t, "OnDisable", false, 0),
                 OnDestroy = Messages.FindMethod(t, "OnDestroy", false, 0),

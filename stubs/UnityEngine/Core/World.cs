@@ -178,12 +178,20 @@ namespace UnityEngine
         internal static void RunLateUpdate() { RunPhase(1); }
         internal static void RunFixedUpdate() { RunPhase(2); }
 
+        /// <summary>One GUI pass: OnGUI to every enabled behaviour, answering the buttons pressed and text typed since the last pass.</summary>
+        internal static void RunOnGUI()
+        {
+            GUIInput.BeginPass();
+            RunPhase(3);
+            GUIInput.EndPass();
+        }
+
         private static void RunPhase(int phase)
         {
             foreach (Component c in Components())
             {
                 ScriptInfo info = c.m_info;
-                MethodInfo m = phase == 0 ? info.Update : phase == 1 ? info.LateUpdate : info.FixedUpdate;
+                MethodInfo m = phase == 0 ? info.Update : phase == 1 ? info.LateUpdate : phase == 2 ? info.FixedUpdate : info.OnGUI;
                 if (m == null || !c.m_started || !c.m_enabledState || c.m_destroyed) continue;
                 Call(c, m);
             }
