@@ -27,6 +27,14 @@ public class EquipmentStat : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The level once every upgrade of this stat is researched.
+	/// </summary>
+	public int GetMaxLevel()
+	{
+		return m_startLevel + GetUpgrades().Count;
+	}
+
+	/// <summary>
 	/// The research nodes that upgrade this stat, looked for once under the equipment it belongs
 	/// to.
 	/// </summary>
