@@ -6,12 +6,14 @@ using UnityEngine;
 internal class EquipGrenadesWidget : MonoBehaviour 
 {
 	private SoldierData m_soldier;
+	private PlusMinusWidget m_numWidget;
 	public GameObject m_parentScreen;
 	public bool m_settingDefault = true;
 
 	#region unity
 	private void Awake()
 	{
+		m_numWidget = gameObject.GetComponentInChildren<PlusMinusWidget>();
 	}
 	
 	private void OnSetSoldier(SoldierData soldier)
@@ -33,5 +35,6 @@ internal class EquipGrenadesWidget : MonoBehaviour
 	#endregion
 	public void UpdateView()
 	{
+		m_numWidget.Init(m_soldier.GetNumGrenades(), m_numWidget.m_min, m_numWidget.m_max);
 	}
 }
