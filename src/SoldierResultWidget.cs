@@ -112,8 +112,8 @@ public class SoldierResultWidget : MonoBehaviour
 		int startWarPoints = m_resultsScreen.GetWarPoints();
 
 		float fraction = 0.0f;
-		// Stops just short of 1 to avoid overshooting; the exact final XP is written after the
-		// loop. E.g. 4 s at 60 fps is about 240 frames.
+		// Stops just short of 1 to avoid overshooting; the exact final XP and war points are
+		// written after the loop. E.g. 4 s at 60 fps is about 240 frames.
 		while(fraction < 0.99f)
 		{
 			int xp = Mathf.CeilToInt(m_result.m_xp * fraction);
@@ -128,6 +128,7 @@ public class SoldierResultWidget : MonoBehaviour
 			yield return 0;
 		}
 		
+		m_resultsScreen.SetWarPoints(startWarPoints + m_result.m_xp);
 		m_xp.text = NGUIUtils.GetNiceNumber(m_result.m_xp);
 
 		//award the xp
