@@ -53,7 +53,8 @@ public abstract class PurchaseController : MonoBehaviour
     /// </summary>
     protected string[]              m_skus = new string[] { "gold_pack_1", "gold_pack_2", "gold_pack_3", "gold_pack_4",
                                                             "gold_pack_5", "gold_pack_6", "research_pack_1", "research_pack_2",
-                                                            "research_pack_3", "research_pack_4" };
+                                                            "research_pack_3", "research_pack_4", "offer_pack_1", "offer_pack_2",
+                                                            "offer_pack_3", "offer_pack_4" };
     protected ProductCatalogue      m_catalogue = new ProductCatalogue();
     protected string                m_source = String.Empty;
 
