@@ -58,6 +58,9 @@ public class R2Server
     private readonly Dictionary<string, string> m_userNames = new Dictionary<string, string>();
     private readonly Dictionary<string, string> m_nameOwners = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
+    /// <summary>Words a player name may not hold, in any case.</summary>
+    private static readonly string[] g_rudeWords = new string[] { "damn", "crap", "poop", "idiot" };
+
     /// <summary>Leaderboard players by identity (the app_uid) and by player token.</summary>
     private readonly Dictionary<string, LeaderboardPlayer> m_playersByIdentity = new Dictionary<string, LeaderboardPlayer>();
     private readonly Dictionary<string, LeaderboardPlayer> m_playersByToken = new Dictionary<string, LeaderboardPlayer>();
@@ -253,9 +256,9 @@ public class R2Server
     // ---- user names (R2User) ----
 
     /// <summary>
-    /// A name held by another app_uid is "NOT AVAILABLE"; the name this app_uid already holds is
-    /// "ALREADY UP-TO-DATE"; a new name for an app_uid that had one is "UPDATED" (the old one is freed);
-    /// a first name is "CREATED".
+    /// A name holding a word of g_rudeWords is "NOT PERMITTED"; a name held by another app_uid is
+    /// "NOT AVAILABLE"; the name this app_uid already holds is "ALREADY UP-TO-DATE"; a new name for an
+    /// app_uid that had one is "UPDATED" (the old one is freed); a first name is "CREATED".
     /// </summary>
     private void RegisterUserName(HttpListenerContext context, JsonObject body)
     {
@@ -271,7 +274,11 @@ public class R2Server
         string owner;
         string current;
         m_userNames.TryGetValue(appUid, out current);
-        if (m_nameOwners.TryGetValue(name, out owner) && owner != appUid)
+        if (Array.Exists(g_rudeWords, word => name.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0))
+        {
+            status = "NOT PERMITTED";
+        }
+        else if (m_nameOwners.TryGetValue(name, out owner) && owner != appUid)
         {
             status = "NOT AVAILABLE";
         }
