@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// Keeps the server's copy of the player's bought gold in step. Gold bought and spent is queued as
 /// inventory transactions (saved with the profile, so none are lost on a quit) and sent one at a
-/// time through R2Inventory; every answer carries the server's balances, which are kept.
+/// time through R2Inventory.
 /// </summary>
 public class PlayerInventory : MonoBehaviour
 {
@@ -28,8 +28,6 @@ public class PlayerInventory : MonoBehaviour
     /// True while transactions are being sent.
     /// </summary>
     private bool m_sending = false;
-
-    private Hashtable m_serverBalances = null;
 
     private static PlayerInventory g_instance = null;
 
@@ -64,8 +62,7 @@ public class PlayerInventory : MonoBehaviour
     }
 
     /// <summary>
-    /// Sends the queued transactions and takes the balances the server answers with. With none
-    /// queued, an empty purchase asks for the balances alone.
+    /// Sends the queued transactions. With none queued, an empty purchase is sent alone.
     /// </summary>
     public void ReadFromServer()
     {
@@ -101,10 +98,6 @@ public class PlayerInventory : MonoBehaviour
             {
                 done = true;
                 succeeded = success;
-                if (success && balances != null)
-                {
-                    m_serverBalances = balances;
-                }
             };
 
             bool started;
@@ -165,7 +158,6 @@ public class PlayerInventory : MonoBehaviour
     private void OnResetProfile()
     {
         m_pending = new List<Transaction>();
-        m_serverBalances = null;
     }
 
     private void OnSaveProfile(SaveProfileUtil profile)
