@@ -82,11 +82,27 @@ public class FrontEndStateController : MonoBehaviour
 		m_currentScreen.TransitionToScreenStarted();
 		m_currentScreen.TransitionToScreenFinished();
 
+		// Doomsday may also come while the front end is up.
+		SigslotController.RegisterSlot( this, "OnDoomsday" );
+
 		// If we quit and player points changed, register a new score
 		if( PlayerData15.Instance().GetPointsDirty() )
 		{
 			LeaderboardData.Instance().UploadNewScore( PlayerData15.Instance().GetPoints() );
 		}
+	}
+
+	void OnDestroy()
+	{
+		SigslotController.UnRegisterSlot( this, "OnDoomsday" );
+	}
+
+	/// <summary>
+	/// The stage's time has run out: on to the doomsday screen, as when a campaign is quit.
+	/// </summary>
+	void OnDoomsday()
+	{
+		TransitionToNewScreen( "DoomsdayScreen" );
 	}
 
 	IEnumerator DebugTestLoadSave()
