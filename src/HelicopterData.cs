@@ -190,6 +190,14 @@ public class HelicopterData : MonoBehaviour
 		m_fuel = m_maxFuel;
 	}
 
+	/// <summary>
+	/// The fuel the flight from where the helicopter is to the location burns.
+	/// </summary>
+	public float GetFuelNeeded(GlobeLocationData location)
+	{
+		return GetDegreesBetween(m_currentCoords, location.GetCoords()) * m_fuelPerDegree;
+	}
+
 	public float GetFirepower()
 	{
 		return m_firepower;
@@ -259,7 +267,7 @@ public class HelicopterData : MonoBehaviour
 		}
 
 		Quaternion coords = location.GetCoords();
-		if (GetDegreesBetween(m_currentCoords, coords) * m_fuelPerDegree > m_fuel)
+		if (GetFuelNeeded(location) > m_fuel)
 		{
 			return false;
 		}
