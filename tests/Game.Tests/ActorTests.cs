@@ -502,8 +502,8 @@ public class ActorTests
 		Assert.True(state.m_isActuallyShooting);
 		Assert.Equal(spec.m_clipSize, rifle.GetComponent<GunAmmo>().GetAmmo());
 
-		// The physics stand-in finds no hits, so each bullet's hit is reported to the gun as the
-		// bullet would report it.
+		// The pod has no collider here, so each bullet's hit is reported to the gun as the bullet
+		// would report it.
 		BulletHitCallback bulletHit = (BulletHitCallback)Delegate.CreateDelegate(typeof(BulletHitCallback), gun,
 			typeof(LocalAutomaticGun).GetMethod("OnBulletHitCallback", BindingFlags.NonPublic | BindingFlags.Instance));
 		for (int shot = 0; shot < 4; ++shot)

@@ -1,7 +1,15 @@
 // Stand-in for the Unity engine's Physics, RaycastHit, Collision and ContactPoint.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
-    /// <summary>No physics world is kept: every query finds no hits. Layer collision settings are held.</summary>
+    /// <summary>
+    /// Geometric queries against the enabled colliders of active objects on the layers of the mask, triggers
+    /// included; no bodies are simulated. Casts report the nearest hit. A sphere cast is a ray against each shape
+    /// grown by the radius, so past a box's edges and corners it reaches further than a true sphere would (by
+    /// up to 0.41 of the radius beside an edge, 0.73 beside a corner). Layer collision settings are held; queries
+    /// do not read them, as in the engine.
+    /// </summary>
     public sealed class Physics
     {
         public const int DefaultRaycastLayers = ~4;
@@ -10,45 +18,72 @@ namespace UnityEngine
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
-            return false;
+            RaycastHit hitInfo;
+            return Cast(new Ray(origin, direction), 0f, out hitInfo, distance, layerMask);
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Cast(new Ray(origin, direction), 0f, out hitInfo, distance, layerMask);
         }
 
         public static bool Raycast(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
-            return false;
+            RaycastHit hitInfo;
+            return Cast(ray, 0f, out hitInfo, distance, layerMask);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Cast(ray, 0f, out hitInfo, distance, layerMask);
         }
 
         public static bool SphereCast(Ray ray, float radius, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
-            return false;
+            RaycastHit hitInfo;
+            return Cast(ray, radius, out hitInfo, distance, layerMask);
         }
 
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
-            hitInfo = new RaycastHit();
-            return false;
+            return Cast(ray, radius, out hitInfo, distance, layerMask);
         }
 
         public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)
         {
-            return false;
+            return OverlapSphere(position, radius, layerMask).Length > 0;
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1)
         {
-            return new Collider[0];
+            return Colliders(layerMask).FindAll(c => c.Overlaps(position, radius)).ToArray();
+        }
+
+        private static bool Cast(Ray ray, float radius, out RaycastHit hitInfo, float distance, int layerMask)
+        {
+            hitInfo = new RaycastHit();
+            bool found = false;
+            foreach (Collider collider in Colliders(layerMask))
+            {
+                RaycastHit hit;
+                if (collider.Cast(ray, radius, out hit, distance))
+                {
+                    hitInfo = hit;
+                    distance = hit.distance;
+                    found = true;
+                }
+            }
+            return found;
+        }
+
+        private static List<Collider> Colliders(int layerMask)
+        {
+            List<Collider> found = new List<Collider>();
+            foreach (Collider collider in Object.FindObjectsOfType(typeof(Collider)))
+            {
+                if (collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0) found.Add(collider);
+            }
+            return found;
         }
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
