@@ -161,7 +161,7 @@ internal class StageIntroScreen : MonoBehaviour
 		GlobeTowerRenderer.Instance().TurnOnTowerBuyButtons();
 		if (BuildSettings.UseLocalisedStrings())
 		{
-			DialogManager.Instance().ShowCharacter(Localization.instance.Get("TEXT_Clock_Is_Ticking"), true, 0f);
+			DialogManager.Instance().ShowCharacter(Localization.instance.Get("TEXT_Select_First_Outpost"), true, 0f);
 		}
 		else
 		{
