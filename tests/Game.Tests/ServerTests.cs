@@ -173,7 +173,7 @@ public class ServerTests : IDisposable
         dump.DownloadData(accountToken, downloaded);
         RunUntil(() => restored != null);
         Assert.False(restored);
-        Assert.Equal("TEXT_Cloud_No_Backup_Found", restoredMessage);
+        Assert.Equal(Localization.instance.Get("TEXT_Cloud_No_Backup_Found"), restoredMessage);
 
         string backup = "Profile[JOIN]eJzLSM3JyVcozy/KSQEAGgQEXQ+/w==[JOIN]app_uid[JOIN]device-a[JOIN]playername[JOIN]Zed";
         bool? stored = null;
@@ -209,13 +209,13 @@ public class ServerTests : IDisposable
         account.Create("Player@Example.com", "other", answered);
         RunUntil(() => ok != null);
         Assert.False(ok);
-        Assert.Equal("TEXT_Cloud_Email_Taken", message);
+        Assert.Equal(Localization.instance.Get("TEXT_Cloud_Email_Taken"), message);
 
         ok = null;
         account.Authenticate("player@example.com", "wrong", answered);
         RunUntil(() => ok != null);
         Assert.False(ok);
-        Assert.Equal("TEXT_Cloud_Email_Not_Found", message);
+        Assert.Equal(Localization.instance.Get("TEXT_Cloud_Email_Not_Found"), message);
 
         ok = null;
         account.Authenticate("player@example.com", "secret", answered);
