@@ -104,13 +104,18 @@ namespace UnityEngine
             Call(c, c.m_info.OnDisable);
         }
 
-        /// <summary>The object's activeInHierarchy changed: the object and its children that follow it switch.</summary>
+        /// <summary>
+        /// The object's activeInHierarchy changed: the object and its children that follow it switch. The
+        /// children are taken before any Awake runs, so one that an Awake moves elsewhere still switches
+        /// there (when it ends up in the new state); one moved in was switched by its move.
+        /// </summary>
         internal static void ChangeActivation(GameObject go, bool nowActive)
         {
-            ChangeActivationSingle(go, nowActive);
-            foreach (Transform child in go.transform.m_children.ToArray())
+            List<GameObject> all = new List<GameObject>();
+            go.CollectSubtree(all);
+            foreach (GameObject o in all)
             {
-                if (child.gameObject.m_activeSelf && !child.gameObject.m_destroyed) ChangeActivation(child.gameObject, nowActive);
+                if (!o.m_destroyed && o.activeInHierarchy == nowActive) ChangeActivationSingle(o, nowActive);
             }
         }
 
