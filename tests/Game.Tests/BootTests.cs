@@ -40,6 +40,18 @@ public class BootTests
             Assert.True(title.m_tapToStart.activeInHierarchy);
             Assert.True(R2TimeSync.Instance().HasSynced());
             Assert.Equal(0, Engine.ExceptionCount);
+
+            // The tweak objects, moved under the first ExtractionData in the second one's Awake, woke
+            // there; and the scene's objects hold their serialised fields, as the engine's serializer
+            // leaves them.
+            Assert.True(MetaGameParams.Instance() != null);
+            Assert.True(WarPointParams.Instance() != null);
+            Assert.True(ZomberryParams.Instance() != null);
+            Assert.True(DifficultySettings.Instance() != null);
+            Assert.True(InAppPurchaseParams.Instance() != null);
+            Assert.NotNull(InAppPurchaseParams.Instance().m_mostPopular);
+            Assert.NotNull(OutbreakDataController.Instance().m_outbreakParamsNew);
+            Assert.NotNull(GameStateDataController.Instance().m_stages);
         }
         finally
         {

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's GameObject: components, activation, component lookups and messages.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -111,10 +112,39 @@ namespace UnityEngine
             if (componentType == typeof(Transform)) return transform;
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.gameObject = this;
+            FillSerialized(c, 0);
             m_components.Add(c);
             World.RegisterComponent(c);
             if (activeInHierarchy) World.Activate(c);
             return c;
+        }
+
+        /// <summary>
+        /// As the engine's serializer leaves a new component (or a [Serializable] object in it, a few levels
+        /// down): no public field of an array, a List or a [Serializable] class type is null.
+        /// </summary>
+        private static void FillSerialized(object target, int depth)
+        {
+            foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                Type t = f.FieldType;
+                if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(target) != null) continue;
+                if (t.IsArray && t.GetArrayRank() == 1)
+                {
+                    f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                }
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    f.SetValue(target, Activator.CreateInstance(t));
+                }
+                else if (depth < 7 && t.IsClass && !t.IsAbstract && !t.IsGenericType && !typeof(Object).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly
+                    && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                {
+                    object value = Activator.CreateInstance(t, true);
+                    FillSerialized(value, depth + 1);
+                    f.SetValue(target, value);
+                }
+            }
         }
 
         public T GetComponent<T>()
