@@ -57,8 +57,6 @@ public class MessageManager2d : MonoBehaviour
         {
             language = Localization.instance.currentLanguage;
         }
-        // The font must exist under this language folder; a missing resource makes prefab null and
-        // this throws.
         GameObject prefab = (GameObject)Resources.Load("Fonts/" + language +"/HUDMessage_Font_with_z", typeof(GameObject));
         UIFont hudFont = prefab.GetComponent<UIFont>();
         m_primaryMessage.font = hudFont;

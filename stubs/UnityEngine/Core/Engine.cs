@@ -1,5 +1,5 @@
 // The frame loop of the Unity engine stand-in: runs frames, holds the scenes (an action that creates a
-// scene's objects, by name) and counts the exceptions that scripts threw.
+// scene's objects, by name) and the prefabs (by Resources path), and counts the exceptions that scripts threw.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +17,8 @@ namespace UnityEngine
         }
 
         private static readonly List<KeyValuePair<string, Action>> s_scenes = new List<KeyValuePair<string, Action>>();
+        private static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
+        private static GameObject s_prefabHolder;
         private static List<PendingLoad> s_pending = new List<PendingLoad>();
         private static string s_tempDataPath;
         private static bool s_quitSent;
@@ -36,6 +38,7 @@ namespace UnityEngine
             Coroutines.Clear();
             Invokes.Clear();
             s_scenes.Clear();
+            s_prefabs.Clear();
             s_pending = new List<PendingLoad>();
             s_loadedLevel = -1;
             s_loadedLevelName = "";
@@ -65,6 +68,30 @@ namespace UnityEngine
                 }
             }
             s_scenes.Add(new KeyValuePair<string, Action>(name, create));
+        }
+
+        /// <summary>
+        /// The object that the project's prefab at that Resources path holds, built inactive (its components and
+        /// the fields its inspector sets): Resources.Load gives it. It is kept active under an inactive holder
+        /// that outlives scene loads, so it never runs itself and Instantiate makes live copies of it.
+        /// </summary>
+        public static void RegisterPrefab(string path, GameObject prefab)
+        {
+            if (s_prefabHolder == null)
+            {
+                s_prefabHolder = new GameObject("Prefabs");
+                s_prefabHolder.SetActive(false);
+                Object.DontDestroyOnLoad(s_prefabHolder);
+            }
+            prefab.transform.parent = s_prefabHolder.transform;
+            prefab.SetActive(true);
+            s_prefabs[path] = prefab;
+        }
+
+        internal static GameObject FindPrefab(string path)
+        {
+            GameObject prefab;
+            return s_prefabs.TryGetValue(path, out prefab) ? prefab : null;
         }
 
         /// <summary>One frame: scene loads, Start, FixedUpdate, Update, coroutines and Invokes, LateUpdate, destroys.</summary>

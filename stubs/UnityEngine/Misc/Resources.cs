@@ -8,7 +8,8 @@ namespace UnityEngine
 {
     /// <summary>
     /// The project holds data files only (no art, no prefabs): Load gives a TextAsset for a file under
-    /// Engine.ResourcesPath and null for anything else.
+    /// Engine.ResourcesPath, the prefab registered for the path (Engine.RegisterPrefab) and, for any other
+    /// GameObject path, a blank placeholder object (missing art) named after the path's last part.
     /// </summary>
     public sealed class Resources
     {
@@ -19,19 +20,31 @@ namespace UnityEngine
 
         /// <summary>
         /// The file at path, or else one whose name without its extension is the last part of path
-        /// (Unity paths leave the extension off); null when there is none or the type asked for is not a TextAsset.
+        /// (Unity paths leave the extension off); failing that, when a GameObject may be given, the prefab
+        /// registered for path or a blank placeholder kept for it; otherwise null.
         /// </summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
-            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
+            string file = systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) ? FindFile(path) : null;
+            if (file != null)
+            {
+                return new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
+            }
+            if (!systemTypeInstance.IsAssignableFrom(typeof(GameObject)) || string.IsNullOrEmpty(path))
             {
                 return null;
             }
-            string file = FindFile(path);
-            return file == null ? null : new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
+            GameObject prefab = Engine.FindPrefab(path);
+            if (prefab == null)
+            {
+                prefab = new GameObject(Path.GetFileName(path));
+                prefab.SetActive(false);
+                Engine.RegisterPrefab(path, prefab);
+            }
+            return prefab;
         }
 
-        /// <summary>Loaded assets are not kept here, so there is nothing to unload: the operation is done at once.</summary>
+        /// <summary>Data files are read afresh on each Load and prefabs stay registered, so there is nothing to unload: the operation is done at once.</summary>
         public static AsyncOperation UnloadUnusedAssets()
         {
             AsyncOperation op = new AsyncOperation(0);
