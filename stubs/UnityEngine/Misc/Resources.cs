@@ -30,7 +30,7 @@ namespace UnityEngine
             {
                 return new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
             }
-            if (!systemTypeInstance.IsAssignableFrom(typeof(GameObject)) || string.IsNullOrEmpty(path))
+            if (!systemTypeInstance.IsAssignableFrom(typeof(GameObject)))
             {
                 return null;
             }
