@@ -19,22 +19,8 @@ public class BootTests
     [Fact]
     public void BootReachesTheTitleScreen()
     {
-        R2Server server = new R2Server();
-        server.Start(0);
-        try
+        TestScene.BootToTitle(title =>
         {
-            Scenes.Register(server.Url);
-            Application.LoadLevel("BootFrontEnd");
-
-            // About 6 seconds: the splash shows for 3 seconds of real time, then the loading screen
-            // fades; 20 seconds at most.
-            TitleScreen15 title = null;
-            Frames.Run(600, () =>
-            {
-                title = Object.FindObjectOfType(typeof(TitleScreen15)) as TitleScreen15;
-                return title != null && title.m_tapToStart.activeInHierarchy;
-            });
-
             Assert.Equal(FlowController.eState.TITLE_SCREEN, FlowController.Instance().GetState());
             Assert.NotNull(title);
             Assert.True(title.m_tapToStart.activeInHierarchy);
@@ -52,10 +38,6 @@ public class BootTests
             Assert.NotNull(InAppPurchaseParams.Instance().m_mostPopular);
             Assert.NotNull(OutbreakDataController.Instance().m_outbreakParamsNew);
             Assert.NotNull(GameStateDataController.Instance().m_stages);
-        }
-        finally
-        {
-            server.Stop();
-        }
+        });
     }
 }

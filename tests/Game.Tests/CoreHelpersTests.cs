@@ -6,6 +6,7 @@ using Xunit;
 namespace Game.Tests;
 
 using Assert = Xunit.Assert;
+using static Game.Tests.TestScene;
 
 /// <summary>
 /// The core helpers through the game's classes that lean on them: a dialog answered and calling
@@ -28,13 +29,6 @@ public class CoreHelpersTests
 		{
 			m_received.Add("OnProfileUpdated");
 		}
-	}
-
-	private static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = parent.transform;
-		return child;
 	}
 
 	private static TimeScaleController MakeTimeScaleController()

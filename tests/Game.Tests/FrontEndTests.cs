@@ -4,6 +4,7 @@ using Xunit;
 namespace Game.Tests;
 
 using Assert = Xunit.Assert;
+using static Game.Tests.TestScene;
 
 /// <summary>
 /// The front end's screens under FrontEndStateController, with the data scene beneath
@@ -17,18 +18,6 @@ public class FrontEndTests
 	public FrontEndTests()
 	{
 		Engine.Reset();
-	}
-
-	private static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = parent.transform;
-		return child;
-	}
-
-	private static T AddChild<T>(GameObject parent, string name) where T : Component
-	{
-		return Child(parent, name).AddComponent<T>();
 	}
 
 	/// <summary>

@@ -4,6 +4,7 @@ using Xunit;
 namespace Game.Tests;
 
 using Assert = Xunit.Assert;
+using static Game.Tests.TestScene;
 
 /// <summary>
 /// The globe through its data controllers, set up as the data scene holds them under
@@ -19,13 +20,6 @@ public class GlobeTests
 	public GlobeTests()
 	{
 		Engine.Reset();
-	}
-
-	private static GameObject Child( GameObject parent, string name )
-	{
-		GameObject child = new GameObject( name );
-		child.transform.parent = parent.transform;
-		return child;
 	}
 
 	/// <summary>

@@ -26,18 +26,8 @@ public class LocalizationTests
     [Fact]
     public void EachLanguageButtonShowsTapToStartInThatLanguage()
     {
-        R2Server server = new R2Server();
-        server.Start(0);
-        try
+        TestScene.BootToTitle(title =>
         {
-            Scenes.Register(server.Url);
-            Application.LoadLevel("BootFrontEnd");
-            TitleScreen15 title = null;
-            Frames.Run(600, () =>
-            {
-                title = UnityEngine.Object.FindObjectOfType(typeof(TitleScreen15)) as TitleScreen15;
-                return title != null && title.m_tapToStart.activeInHierarchy;
-            });
             UILabel tap = title.m_tapToStart.GetComponentInChildren<UILabel>();
 
             title.SelectChinese();
@@ -49,11 +39,7 @@ public class LocalizationTests
             title.SelectEnglish();
             Assert.Equal("Tap to start", tap.text);
             Assert.Equal(0, Engine.ExceptionCount);
-        }
-        finally
-        {
-            server.Stop();
-        }
+        });
     }
 
     /// <summary>

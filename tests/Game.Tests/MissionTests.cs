@@ -5,6 +5,7 @@ using Xunit;
 namespace Game.Tests;
 
 using Assert = Xunit.Assert;
+using static Game.Tests.TestScene;
 
 /// <summary>
 /// Missions: one set up for a location and mode, won and lost missions through the results screen
@@ -42,13 +43,6 @@ public class MissionTests
 	private static MissionRewards RewardsPaid(MissionRewards missionRewards, ModeResults results)
 	{
 		return new MissionRewards(missionRewards, results.GetRewardPercentage());
-	}
-
-	private static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = parent.transform;
-		return child;
 	}
 
 	private static MissionSpec AddSpec(GameObject controller, eMode mode)

@@ -5,6 +5,7 @@ using Xunit;
 namespace Game.Tests;
 
 using Assert = Xunit.Assert;
+using static Game.Tests.TestScene;
 
 /// <summary>
 /// The squad, its equipment, research and helicopters through the game's classes: a recruit earning
@@ -60,18 +61,6 @@ public class SoldierTests
 		void OnEquipmentResearched(Equipment equipment) { m_researched.Add(equipment); }
 		void OnEquipmentUpgraded(Equipment equipment) { m_upgraded.Add(equipment); }
 		void OnHelicopterReadyForMission(int helicopterID) { m_readyForMission.Add(helicopterID); }
-	}
-
-	private static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = parent.transform;
-		return child;
-	}
-
-	private static T AddChild<T>(GameObject parent, string name) where T : Component
-	{
-		return Child(parent, name).AddComponent<T>();
 	}
 
 	/// <summary>

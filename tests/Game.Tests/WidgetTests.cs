@@ -4,6 +4,7 @@ using Xunit;
 namespace Game.Tests;
 
 using Assert = Xunit.Assert;
+using static Game.Tests.TestScene;
 
 /// <summary>
 /// Front-end and results widgets: a gun's stat bars, the grenade counter of the squad screens and
@@ -14,13 +15,6 @@ public class WidgetTests
 	public WidgetTests()
 	{
 		Engine.Reset();
-	}
-
-	private static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = parent.transform;
-		return child;
 	}
 
 	/// <summary>A class internal to the game, to be added by name.</summary>
