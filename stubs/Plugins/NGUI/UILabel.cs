@@ -53,10 +53,10 @@ public class UILabel : UIWidget
 		set { mSymbols = value; }
 	}
 
-	/// <summary>A label draws with its font's material.</summary>
+	/// <summary>A label draws with its font's material; with no font (its art is a blank placeholder), with a blank one of its own.</summary>
 	public override Material material
 	{
-		get { return (mFont != null) ? mFont.material : base.material; }
+		get { return (mFont != null) ? mFont.material : (base.material ?? (base.material = new Material((Shader)null))); }
 		set { base.material = value; }
 	}
 
