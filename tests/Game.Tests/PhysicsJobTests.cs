@@ -90,13 +90,9 @@ public class PhysicsJobTests : IDisposable
 		soldier.AddComponent<LocalPlayer>();
 		soldier.AddComponent<LocalPlayerMovement>();
 		soldier.AddComponent<CanBeAttackedByEnemy>();
-		soldier.SetActive(true);
-		squad.AddSoldier(soldier.GetComponent<LocalPlayer>());
-		squad.SetLeader(0);
-
-		// The rifle as its prefab has it (spec, sound, bullet effect, muzzle), put together before the
-		// soldier takes it, so its bullet effect has woken before the gun moves it out.
+		// The soldier's rifle as its prefab has it (spec, sound, bullet effect, muzzle).
 		GameObject rifle = new GameObject("Rifle");
+		rifle.transform.parent = soldier.transform;
 		rifle.AddComponent<AutomaticGunSpec>();
 		rifle.AddComponent<AudioSource>();
 		GameObject bullet = new GameObject("Bullet");
@@ -105,15 +101,15 @@ public class PhysicsJobTests : IDisposable
 		bullet.AddComponent<Bullet>();
 		GameObject effect = new GameObject("BulletEffect");
 		effect.transform.parent = rifle.transform;
-		effect.SetActive(false);
 		effect.AddComponent<BulletManager>().m_bulletPrefab = bullet;
-		effect.SetActive(true);
 		GameObject muzzle = new GameObject("Muzzle");
 		muzzle.transform.parent = rifle.transform;
 		muzzle.transform.localPosition = new Vector3(0.0f, 1.2f, 0.5f);
 		muzzle.AddComponent<Muzzle>();
 		rifle.AddComponent<LocalAutomaticGun>();
-		rifle.transform.parent = soldier.transform;
+		soldier.SetActive(true);
+		squad.AddSoldier(soldier.GetComponent<LocalPlayer>());
+		squad.SetLeader(0);
 		GunAmmo ammo = rifle.GetComponent<GunAmmo>();
 
 		// Aimed at the pod behind the wall, the gun holds its fire; with the wall gone it shoots the pod
