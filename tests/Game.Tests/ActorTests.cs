@@ -463,6 +463,7 @@ public class ActorTests
 	public void LeadersGunKillsTheEnemyTheSquadAimsAt()
 	{
 		new GameObject("WorldGrid").AddComponent<WorldGrid>();
+		new GameObject("ZomPodController").AddComponent<ZomPodController>();
 		new GameObject("StatsData").AddComponent<StatsData>();
 		LocalSoldierController squad = MakeSquad(1, Vector3.zero);
 		LocalPlayer soldier = squad.GetSoldier(0);

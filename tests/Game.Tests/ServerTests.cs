@@ -257,6 +257,7 @@ public class ServerTests : IDisposable
     [Fact]
     public void InAppPaymentIsRefused()
     {
+        AddTo<LeaderboardData>("LeaderboardData");
         GameObject store = new GameObject("Store");
         store.AddComponent<Purchases>();
         R2InAppPayments payments = store.AddComponent<R2InAppPayments>();
