@@ -31,7 +31,10 @@ namespace UnityEngine
 
         internal static bool HasPendingLoads { get { return s_pending.Count > 0; } }
 
-        /// <summary>Destroys every object and starts a fresh world: no scenes, time 0, an empty persistent data folder.</summary>
+        /// <summary>
+        /// Destroys every object and starts a fresh world: no scenes, time 0, an empty persistent data folder, no
+        /// layer collision set, no keyboard open, nothing pressed or typed for the GUI.
+        /// </summary>
         public static void Reset()
         {
             World.Clear();
@@ -55,6 +58,10 @@ namespace UnityEngine
             Directory.CreateDirectory(s_tempDataPath);
             Application.persistentDataPath = s_tempDataPath;
             PlayerPrefs.ResetWorld();
+            Physics.ResetWorld();
+            TouchScreenKeyboard.ResetWorld();
+            GUIInput.BeginPass();
+            GUIInput.EndPass();
         }
 
         public static void RegisterScene(string name, Action create)

@@ -96,6 +96,8 @@ namespace UnityEngine
         {
             return g_ignoredLayers[layer1, layer2];
         }
+
+        internal static void ResetWorld() { System.Array.Clear(g_ignoredLayers); }
     }
 
     public struct RaycastHit

@@ -30,6 +30,8 @@ namespace UnityEngine
             g_open = new TouchScreenKeyboard(text);
             return g_open;
         }
+
+        internal static void ResetWorld() { g_open = null; }
     }
 
     public enum TouchScreenKeyboardType
