@@ -469,24 +469,10 @@ public class ActorTests
 		LocalPlayer soldier = squad.GetSoldier(0);
 		soldier.gameObject.AddComponent<CanBeAttackedByEnemy>();
 
-		// The rifle as its prefab has it: spec, sound, bullet effect, muzzle.
-		GameObject rifle = new GameObject("Rifle");
-		rifle.transform.parent = soldier.transform;
-		rifle.SetActive(false);
-		AutomaticGunSpec spec = rifle.AddComponent<AutomaticGunSpec>();
+		GameObject rifle = TestScene.AddRifle(soldier.gameObject);
+		AutomaticGunSpec spec = rifle.GetComponent<AutomaticGunSpec>();
 		spec.m_damage = 0.25f;
-		rifle.AddComponent<AudioSource>();
-		GameObject bullet = new GameObject("Bullet");
-		bullet.SetActive(false);
-		bullet.AddComponent<LineRenderer>();
-		bullet.AddComponent<Bullet>();
-		GameObject effect = new GameObject("BulletEffect");
-		effect.transform.parent = rifle.transform;
-		effect.AddComponent<BulletManager>().m_bulletPrefab = bullet;
-		GameObject muzzle = new GameObject("Muzzle");
-		muzzle.transform.parent = rifle.transform;
-		muzzle.AddComponent<Muzzle>();
-		LocalAutomaticGun gun = rifle.AddComponent<LocalAutomaticGun>();
+		LocalAutomaticGun gun = rifle.GetComponent<LocalAutomaticGun>();
 		rifle.SetActive(true);
 
 		Health enemy = MakePod(new Vector3(6.0f, 0.0f, 6.0f));

@@ -4,6 +4,7 @@ using Xunit;
 namespace Game.Tests;
 
 using Assert = Xunit.Assert;
+using static Game.Tests.TestScene;
 
 /// <summary>
 /// The mission modes, each added as LevelBootup15 adds it once the level, the squad and the HUD are
@@ -15,13 +16,6 @@ public class ModeTests
 	public ModeTests()
 	{
 		Engine.Reset();
-	}
-
-	private static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = parent.transform;
-		return child;
 	}
 
 	/// <summary>

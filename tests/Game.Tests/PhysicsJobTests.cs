@@ -90,23 +90,9 @@ public class PhysicsJobTests : IDisposable
 		soldier.AddComponent<LocalPlayer>();
 		soldier.AddComponent<LocalPlayerMovement>();
 		soldier.AddComponent<CanBeAttackedByEnemy>();
-		// The soldier's rifle as its prefab has it (spec, sound, bullet effect, muzzle).
-		GameObject rifle = new GameObject("Rifle");
-		rifle.transform.parent = soldier.transform;
-		rifle.AddComponent<AutomaticGunSpec>();
-		rifle.AddComponent<AudioSource>();
-		GameObject bullet = new GameObject("Bullet");
-		bullet.SetActive(false);
-		bullet.AddComponent<LineRenderer>();
-		bullet.AddComponent<Bullet>();
-		GameObject effect = new GameObject("BulletEffect");
-		effect.transform.parent = rifle.transform;
-		effect.AddComponent<BulletManager>().m_bulletPrefab = bullet;
-		GameObject muzzle = new GameObject("Muzzle");
-		muzzle.transform.parent = rifle.transform;
-		muzzle.transform.localPosition = new Vector3(0.0f, 1.2f, 0.5f);
-		muzzle.AddComponent<Muzzle>();
-		rifle.AddComponent<LocalAutomaticGun>();
+		GameObject rifle = TestScene.AddRifle(soldier);
+		rifle.transform.Find("Muzzle").localPosition = new Vector3(0.0f, 1.2f, 0.5f);
+		rifle.SetActive(true);
 		soldier.SetActive(true);
 		squad.AddSoldier(soldier.GetComponent<LocalPlayer>());
 		squad.SetLeader(0);

@@ -19,6 +19,26 @@ internal static class TestScene
 	}
 
 	/// <summary>
+	/// The soldier's rifle as its prefab has it (spec, sound, bullet effect, muzzle), built inactive under the
+	/// soldier so that its spec can be set before the gun wakes.
+	/// </summary>
+	public static GameObject AddRifle(GameObject soldier)
+	{
+		GameObject rifle = Child(soldier, "Rifle");
+		rifle.SetActive(false);
+		rifle.AddComponent<AutomaticGunSpec>();
+		rifle.AddComponent<AudioSource>();
+		GameObject bullet = new GameObject("Bullet");
+		bullet.SetActive(false);
+		bullet.AddComponent<LineRenderer>();
+		bullet.AddComponent<Bullet>();
+		AddChild<BulletManager>(rifle, "BulletEffect").m_bulletPrefab = bullet;
+		AddChild<Muzzle>(rifle, "Muzzle");
+		rifle.AddComponent<LocalAutomaticGun>();
+		return rifle;
+	}
+
+	/// <summary>
 	/// The scenes of the boot flow as the host registers them, against a server stand-in, BootFrontEnd loaded
 	/// and frames run until the title screen offers tap-to-start (about 6 seconds: the splash shows for 3
 	/// seconds of real time, then the loading screen fades; 20 seconds at most); then the title screen is
