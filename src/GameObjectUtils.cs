@@ -187,6 +187,15 @@ public static class GameObjectUtils
 	}
 
 	/// <summary>
+	/// As above, sending an object to every object below root; without it, an object passed with
+	/// no recursive flag would bind to the bool form through its conversion to bool.
+	/// </summary>
+	public static void SendMessageToChildren(Transform root, string message, UnityEngine.Object value)
+	{
+		SendMessageToChildren(root, message, (object)value, true);
+	}
+
+	/// <summary>
 	/// Puts root and everything below it on the layer.
 	/// </summary>
 	public static void SetLayersRecursive(Transform root, int layer)

@@ -252,10 +252,12 @@ public class HelicopterData : MonoBehaviour
 	/// <summary>
 	/// Sends the helicopter from its outpost, or from the location where it waits, to the location.
 	/// Refused while it is flying or attacking, when another helicopter is already sent there, and
-	/// when the fuel left would not get it there. A location it leaves is told it has gone.
+	/// when the fuel left would not get it there (then only is fuelShort set). A location it leaves is
+	/// told it has gone.
 	/// </summary>
-	public bool SendToLocation(GlobeLocationData location)
+	public bool SendToLocation(GlobeLocationData location, out bool fuelShort)
 	{
+		fuelShort = false;
 		if (location == null || !(IsAtBase() || IsAtLocation()) || location.GetID() == m_locationID)
 		{
 			return false;
@@ -269,6 +271,7 @@ public class HelicopterData : MonoBehaviour
 		Quaternion coords = location.GetCoords();
 		if (GetFuelNeeded(location) > m_fuel)
 		{
+			fuelShort = true;
 			return false;
 		}
 

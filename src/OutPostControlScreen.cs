@@ -29,13 +29,13 @@ class OutPostControlScreen : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A refuel is offered only when a full tank would make the flight.
+	/// A refuel is offered only when the fuel alone stops the send and a full tank would make the flight.
 	/// </summary>
 	private void SendHelicopter(GlobeLocationData locationData)
 	{
 		HelicopterData helicopter = FrontEndStateController.Instance().GetSelectedHelicopter();
-		float fuelNeeded = helicopter.GetFuelNeeded(locationData);
-		if ( !helicopter.SendToLocation(locationData) && fuelNeeded > helicopter.GetFuel() && fuelNeeded <= helicopter.m_maxFuel )
+		bool fuelShort;
+		if ( !helicopter.SendToLocation(locationData, out fuelShort) && fuelShort && helicopter.GetFuelNeeded(locationData) <= helicopter.m_maxFuel )
 		{
 			DialogManager.Instance().ShowRefuelDialog(OnHelicopterRefueled, locationData);
 		}
@@ -43,6 +43,7 @@ class OutPostControlScreen : MonoBehaviour
 
 	private void OnHelicopterRefueled(GlobeLocationData locationData)
 	{
-		FrontEndStateController.Instance().GetSelectedHelicopter().SendToLocation(locationData);
+		bool fuelShort;
+		FrontEndStateController.Instance().GetSelectedHelicopter().SendToLocation(locationData, out fuelShort);
 	}
 }

@@ -8,8 +8,8 @@ using static Game.Tests.TestScene;
 
 /// <summary>
 /// The front end's screens under FrontEndStateController, with the data scene beneath
-/// ExtractionData: doomsday coming while the front end is up, and the outpost screen sending its
-/// helicopter to locations chosen on the globe.
+/// ExtractionData: doomsday coming while the front end is up, the outpost screen sending its
+/// helicopter to locations chosen on the globe, and the upgrade screen showing the selected gun.
 /// </summary>
 public class FrontEndTests
 {
@@ -208,6 +208,58 @@ public class FrontEndTests
 		refuel.SendMessage("OnYesClicked");
 		Assert.True(helicopter.IsOnRouteToMission());
 		Assert.Equal(2, helicopter.GetLocationID());
+
+		// Twenty degrees on, with 0.8 left, a city 95 degrees back is out of reach; but while it
+		// flies no location can take it, so no refuel is offered.
+		GlobeLocationData city = globe.FindOrCreateGlobeLocationData(3, "City", eLocale.CITY, new Vector2(-25.0f, 0.0f), Vector3.zero);
+		for (int i = 0; i < 90; ++i)
+		{
+			GameObjectUtils.SendMessageToChildren(m_data.transform, "OnApplyTimeLapse", 20.0f, false);
+		}
+		Assert.Equal(0.8f, helicopter.GetFuel(), 3);
+		Assert.False(refuel.gameObject.activeInHierarchy);
+		FrontEndStateController.Instance().OnInfectedNodeSelected(city);
+		Assert.False(refuel.gameObject.activeInHierarchy);
+		Assert.Equal(2, helicopter.GetLocationID());
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void UpgradeScreen_ShowsTheSelectedGunsNameAndStatLevel()
+	{
+		// A gun whose damage starts at level 1, with three upgrades in its tree.
+		Equipment gun = new GameObject("M4").AddComponent<Equipment>();
+		GameObject damage = Child(gun.gameObject, "Damage");
+		damage.AddComponent<EquipmentStat>().m_startLevel = 1;
+		GameObject tree = Child(gun.gameObject, "UpgradeTree");
+		for (int i = 0; i < 3; ++i)
+		{
+			Child(tree, "Damage" + i).AddComponent<Researchable>().m_itemToResearch = damage;
+		}
+
+		// The screen: its gun info panel with a damage bar, and the tree widget with its node prefab.
+		BuildDataScene();
+		GameObject screen = BuildFrontEnd("MissionScreen", "UpgradeTreeScreen").transform.Find("UpgradeTreeScreen").gameObject;
+		screen.SetActive(false);
+		GameObject gunInfo = Child(Child(screen, "GunInfo"), "GunStats");
+		UILabel nameLabel = AddChild<UILabel>(gunInfo, "GunNameLabel");
+		AddChild<StatBarWidget>(gunInfo, "DamageBar");
+		UISlider slider = AddChild<UISlider>(gunInfo.transform.Find("DamageBar").gameObject, "Slider");
+		gunInfo.AddComponent<GunStatsWidget>();
+		GameObject node = new GameObject("UpgradeNode");
+		node.SetActive(false);
+		Child(node, "EquipmentIcon");
+		node.AddComponent<UpgradeTreeNodeWidget>();
+		AddChild<UpgradeTreeWidget>(screen, "UpgradeTree").m_nodeWidget = node;
+		screen.AddComponent<UpgradeTreeScreen>();
+		screen.SetActive(true);
+		Engine.Step();
+
+		FrontEndStateController.Instance().SetSelectedEquipment(gun);
+		FrontEndStateController.Instance().PushScreen("UpgradeTreeScreen");
+		Engine.Step();
+		Assert.Equal("M4", nameLabel.text);
+		Assert.Equal(1.0f / 4.0f, slider.sliderValue);
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 }

@@ -204,6 +204,7 @@ public class SoldierTests
 		GameObject button = Child(row, "UpgradeButton");
 		AddChild<UILabel>(button, "XPLabel");
 		AddChild<UILabel>(row, "LevelLabel");
+		AddChild<UISlider>(AddChild<StatBarWidget>(row, "StatBar").gameObject, "Slider");
 		GameObject bar = Child(row, "LevelBar");
 		bar.AddComponent<SoldierLevelBarWidget>();
 		AddChild<UISlider>(bar, "Slider");
@@ -260,9 +261,14 @@ public class SoldierTests
 		Assert.Equal(0, soldier.GetLevel());
 		Assert.True(soldier.GetTrainingPercentage() > 0.9f);
 
+		UISlider statBar = row.transform.Find("StatBar").GetComponentInChildren<UISlider>();
+		Assert.Equal(0.0f, statBar.sliderValue);
 		PassGameTime(20.0f);
 		Assert.Equal(1, soldier.GetLevel());
 		Assert.Equal(1, soldier.GetStatLevel(eSoldierStat.ARMOR));
+		// The open screen's bar follows the trained stat, as its level label does.
+		Assert.Equal(soldier.GetStat(eSoldierStat.ARMOR).GetNormalisedLevel(), statBar.sliderValue);
+		Assert.True(statBar.sliderValue > 0.0f);
 		Assert.False(soldier.HasStatSelectedForTraining());
 		Assert.Equal(new List<SoldierData> { soldier }, m_signals.m_levelledUp);
 	}
@@ -372,7 +378,7 @@ public class SoldierTests
 		Assert.True(helicopter.IsAtBase());
 		Assert.Equal(1.0f, helicopter.GetFuel());
 
-		Assert.True(helicopter.SendToLocation(city));
+		Assert.True(helicopter.SendToLocation(city, out _));
 		Assert.Equal(helicopter.GetID(), city.GetHelicopterID());
 		Assert.Equal(city.GetID(), helicopter.GetLocationID());
 		Assert.True(helicopter.IsOnRouteToMission());
@@ -501,7 +507,9 @@ public class SoldierTests
 		HelicopterData helicopter = m_helicopters.CreateHelicopter("BRAVO", outpost.GetID(), outpost.GetCoords(), m_helicopterPrefab,
 			m_database.FindEquipment("Littlebird"));
 
-		Assert.False(helicopter.SendToLocation(farCity));
+		bool fuelShort;
+		Assert.False(helicopter.SendToLocation(farCity, out fuelShort));
+		Assert.True(fuelShort);
 		Assert.True(helicopter.IsAtBase());
 		Assert.Equal(-1, farCity.GetHelicopterID());
 	}

@@ -7,7 +7,7 @@ using Assert = Xunit.Assert;
 using static Game.Tests.TestScene;
 
 /// <summary>
-/// Front-end and results widgets: a gun's stat bars, the grenade counter of the squad screens and
+/// Front-end and results widgets: the grenade counter of the squad screens and
 /// the XP ticker of the results screen's soldier rows.
 /// </summary>
 public class WidgetTests
@@ -37,33 +37,6 @@ public class WidgetTests
 		GameObject template = Child(container, name);
 		template.SetActive(false);
 		return template;
-	}
-
-	[Fact]
-	public void GunStatsWidgetShowsTheStatLevelOnItsBar()
-	{
-		// A gun whose damage starts at level 1, with three upgrades in its tree.
-		Equipment gun = new GameObject("M4").AddComponent<Equipment>();
-		GameObject damage = Child(gun.gameObject, "Damage");
-		damage.AddComponent<EquipmentStat>().m_startLevel = 1;
-		GameObject tree = Child(gun.gameObject, "UpgradeTree");
-		for (int i = 0; i < 3; ++i)
-		{
-			Child(tree, "Damage" + i).AddComponent<Researchable>().m_itemToResearch = damage;
-		}
-
-		GameObject panel = new GameObject("GunStats");
-		panel.SetActive(false);
-		Child(panel, "GunNameLabel").AddComponent<UILabel>();
-		GameObject bar = Child(panel, "DamageBar");
-		bar.AddComponent(GameType("StatBarWidget"));
-		UISlider slider = Child(bar, "Slider").AddComponent<UISlider>();
-		panel.AddComponent(GameType("GunStatsWidget"));
-		panel.SetActive(true);
-
-		panel.SendMessage("OnSetEquipment", gun);
-		Assert.Equal(1.0f / 4.0f, slider.sliderValue);
-		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
 	[Fact]
