@@ -141,11 +141,12 @@ public static class Scenes
         Activate(title);
     }
 
-    /// <summary>The globe and the controller of its camera.</summary>
+    /// <summary>The globe with the helicopters' map objects on it, and the controller of its camera.</summary>
     private static void Globe()
     {
         GameObject globe = Root("Globe");
         globe.AddComponent<Globe>();
+        Child(globe, "Helicopters").AddComponent<GlobeHelicopterRenderer>();
 
         GameObject controller = Root("GlobeController");
         controller.AddComponent<GlobeController>();

@@ -8,8 +8,9 @@ using static Game.Tests.TestScene;
 
 /// <summary>
 /// The front end's screens under FrontEndStateController, with the data scene beneath
-/// ExtractionData: doomsday coming while the front end is up, the outpost screen sending its
-/// helicopter to locations chosen on the globe, and the upgrade screen showing the selected gun.
+/// ExtractionData: doomsday coming while the front end is up, an outpost's aircraft list and its
+/// helicopter on the globe, the outpost screen sending its helicopter to locations chosen on the
+/// globe, and the upgrade screen showing the selected gun.
 /// </summary>
 public class FrontEndTests
 {
@@ -22,10 +23,10 @@ public class FrontEndTests
 
 	/// <summary>
 	/// The data scene: ExtractionData (which registers the signals) and the data objects the front
-	/// end reads, reset for a new profile once the (here empty) tweak scene has loaded; then a stage
-	/// past the tutorial is selected.
+	/// end reads, with the equipment in the database, reset for a new profile once the (here empty)
+	/// tweak scene has loaded; then a stage past the tutorial is selected.
 	/// </summary>
-	private void BuildDataScene()
+	private void BuildDataScene(params Equipment[] equipment)
 	{
 		Engine.RegisterScene("TweakFilesA", () => new GameObject("TweakFiles").AddComponent<ExtractionData>());
 
@@ -37,9 +38,20 @@ public class FrontEndTests
 		AddChild<TimeScaleController>(m_data, "TimeScaleController");
 		AddChild<GameStateDataController>(m_data, "GameStateDataController");
 		AddChild<InGameProgressionData>(m_data, "InGameProgressionData");
+		m_data.AddComponent<ProfileManager>();
+		AddChild<R2Settings>(m_data, "R2Settings");
+		AddChild<AnalyticsTracker>(m_data, "AnalyticsTracker");
+		AddChild<GPSController>(m_data, "GPSController");
 		GameObject player = Child(m_data, "PlayerData");
 		player.AddComponent<PlayerData15>();
+		player.AddComponent<PettyData>();
 		player.AddComponent<SpecialOfferData>();
+		GameObject database = Child(m_data, "EquipmentDatabase");
+		foreach (Equipment item in equipment)
+		{
+			item.transform.parent = database.transform;
+		}
+		database.AddComponent<EquipmentDatabase>();
 		AddChild<ZomberryParams>(m_data, "ZomberryParams");
 		AddChild<HelicopterDataController>(m_data, "HelicopterDataController");
 		GameObject globeData = Child(m_data, "GlobeDataController");
@@ -53,8 +65,8 @@ public class FrontEndTests
 	}
 
 	/// <summary>
-	/// Equipment whose data prefab the game copies: an outpost tower, or a helicopter with the
-	/// default tank (1, burning 0.01 a degree of the globe).
+	/// Equipment whose data prefab the game copies: an outpost tower, or a helicopter (of that model,
+	/// owned unless it costs research) with the default tank (1, burning 0.01 a degree of the globe).
 	/// </summary>
 	private static Equipment BuildOutpostEquipment()
 	{
@@ -66,13 +78,26 @@ public class FrontEndTests
 		return equipment;
 	}
 
-	private static Equipment BuildHelicopterEquipment()
+	private static Equipment BuildHelicopterEquipment(string model = "Chinook", int cost = 0, int researchPointCost = 0)
 	{
-		GameObject prefab = new GameObject("ChinookData");
-		prefab.AddComponent<HelicopterData>();
-		Equipment equipment = new GameObject("Chinook").AddComponent<Equipment>();
+		GameObject prefab = new GameObject(model + "Data");
+		prefab.AddComponent<HelicopterData>().m_modelName = model;
+		Equipment equipment = new GameObject(model).AddComponent<Equipment>();
+		equipment.m_type = Equipment.eType.HELICOPTER;
+		equipment.m_cost = cost;
+		equipment.m_researchPointCost = researchPointCost;
 		equipment.gameObject.AddComponent<HelicopterEquipment>().m_helicopterDataPrefab = prefab;
 		return equipment;
+	}
+
+	/// <summary>
+	/// An outpost built at the base, location 0 at long 0, lat 0.
+	/// </summary>
+	private static GlobeOutPostTowerData BuildOutpost()
+	{
+		GlobeDataController.Instance().FindOrCreateGlobeLocationData(0, "Base", eLocale.CITY, new Vector2(0.0f, 0.0f), Vector3.zero);
+		TowerLocationDataController.Instance().FindOrCreateGlobeTowerLocationData(0);
+		return TowerLocationDataController.Instance().InstantBuildTower(0, BuildOutpostEquipment()).GetComponent<GlobeOutPostTowerData>();
 	}
 
 	/// <summary>
@@ -152,6 +177,30 @@ public class FrontEndTests
 		return refuel;
 	}
 
+	/// <summary>
+	/// The front end opening on the mission screen that takes the globe's taps (with its title and
+	/// outbreak button, the globe's camera controller, the music and the purchase check), the other
+	/// screens bare, and the dialogs; five frames run, so that the opening's purchase check with the
+	/// billing stand-in (which answers a frame later each time) ends within the test.
+	/// </summary>
+	private static GameObject BuildMissionScreen(params string[] screenNames)
+	{
+		new GameObject("MusicManager").AddComponent<MusicManager>();
+		new GameObject("Purchases").AddComponent<Purchases>();
+		GameObject globeController = new GameObject("GlobeController");
+		AddChild<Camera>(globeController, "GlobeCamera");
+		Child(globeController, "Grid");
+		globeController.AddComponent<GlobeController>();
+		GameObject frontEnd = BuildFrontEnd(screenNames);
+		GameObject mission = frontEnd.transform.Find("MissionScreen").gameObject;
+		AddChild<UILabel>(mission, "MissionLabel");
+		Child(mission, "OutbreakButton");
+		mission.AddComponent<MissionScreen>();
+		BuildDialogs();
+		Engine.Run(5);
+		return frontEnd;
+	}
+
 	[Fact]
 	public void Doomsday_StageTimeRunsOutOnTheMissionScreen_TheDoomsdayScreenOpens()
 	{
@@ -171,14 +220,22 @@ public class FrontEndTests
 	public void OutpostScreen_LocationsChosenOnTheGlobe_TheHelicopterIsSentAndRefuelledForTheFarOne()
 	{
 		BuildDataScene();
+		GlobeOutPostTowerData outpost = BuildOutpost();
 		GlobeDataController globe = GlobeDataController.Instance();
-		globe.FindOrCreateGlobeLocationData(0, "Base", eLocale.CITY, new Vector2(0.0f, 0.0f), Vector3.zero);
 		GlobeLocationData farm = globe.FindOrCreateGlobeLocationData(1, "Farm", eLocale.CITY, new Vector2(50.0f, 0.0f), Vector3.zero);
 		GlobeLocationData town = globe.FindOrCreateGlobeLocationData(2, "Town", eLocale.CITY, new Vector2(110.0f, 0.0f), Vector3.zero);
 		town.Infect();
-		TowerLocationDataController.Instance().FindOrCreateGlobeTowerLocationData(0);
-		GlobeTowerData tower = TowerLocationDataController.Instance().InstantBuildTower(0, BuildOutpostEquipment());
-		HelicopterData helicopter = tower.GetComponent<GlobeOutPostTowerData>().CreateHelicopter(BuildHelicopterEquipment());
+		HelicopterData helicopter = outpost.CreateHelicopter(BuildHelicopterEquipment());
+
+		// The globe, and the route lines on it, drawn only once shown.
+		new GameObject("Globe").AddComponent<Globe>();
+		GameObject lines = new GameObject("HelicopterLines");
+		lines.SetActive(false);
+		HelicopterLineRenderer lineRenderer = lines.AddComponent<HelicopterLineRenderer>();
+		lineRenderer.m_outpostMaterialPrefab = lineRenderer.m_destinationMaterialPrefab = new Material((Shader)null);
+		lineRenderer.enabled = false;
+		lines.SetActive(true);
+		MeshRenderer destinationLine = lines.transform.Find("Destination").GetComponent<MeshRenderer>();
 
 		GameObject frontEnd = BuildFrontEnd("MissionScreen", "OutPostControlScreen");
 		frontEnd.transform.Find("OutPostControlScreen").gameObject.AddComponent<OutPostControlScreen>();
@@ -188,10 +245,12 @@ public class FrontEndTests
 		// The outpost's node tapped on the mission screen.
 		FrontEndStateController.Instance().SetSelectedLocation(0);
 		FrontEndStateController.Instance().PushScreen("OutPostControlScreen");
+		Assert.False(destinationLine.enabled);
 
 		FrontEndStateController.Instance().SendCurrentScreenMessage("OnLocationNodeSelected", farm);
 		Assert.True(helicopter.IsOnRouteToMission());
 		Assert.Equal(1, helicopter.GetLocationID());
+		Assert.True(destinationLine.enabled);
 
 		// Game time as FETimeManager sends it: fifty degrees flown burn half the tank, and the town
 		// is sixty degrees on.
@@ -221,6 +280,101 @@ public class FrontEndTests
 		FrontEndStateController.Instance().OnInfectedNodeSelected(city);
 		Assert.False(refuel.gameObject.activeInHierarchy);
 		Assert.Equal(2, helicopter.GetLocationID());
+
+		// Back to the mission screen: the route lines go.
+		Assert.True(destinationLine.enabled);
+		FrontEndStateController.Instance().PopScreen();
+		Assert.False(destinationLine.enabled);
+		Assert.False(lines.transform.Find("Outpost").GetComponent<MeshRenderer>().enabled);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void HelicopterScreen_ListsTheAircraft_AnOwnedOneIsBoughtFromItsRow()
+	{
+		BuildDataScene(BuildHelicopterEquipment("Littlebird", 500, 10), BuildHelicopterEquipment("Chinook", 100, 0));
+		GlobeOutPostTowerData outpost = BuildOutpost();
+
+		// A row as its prefab holds it, and the screen's list of rows.
+		GameObject prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		GameObject row = Child(prefabs, "HelicopterRow");
+		AddChild<UILabel>(row, "NameLabel");
+		AddChild<UILabel>(row, "CostLabel");
+		Child(row, "BuyButton");
+		Child(row, "Locked");
+		Child(row, "Unlocked");
+		AddChild<UILabel>(Child(row, "Premium"), "PriceLabel");
+		GameObject stats = Child(row, "Stats");
+		AddChild<UILabel>(stats, "CapacityLabel");
+		foreach (string slider in new string[] { "MaxFirepowerSlider", "CurrentFirepowerSlider", "FuelSlider", "MaxFuelSlider", "Speed" })
+		{
+			AddChild<UISlider>(stats, slider);
+		}
+		stats.AddComponent<HelicopterStatsWidget>();
+		row.AddComponent<HelicopterSelectListItem>();
+
+		GameObject screen = BuildMissionScreen("MissionScreen", "HelicopterSelectScreen", "SquadSelectScreen").transform.Find("HelicopterSelectScreen").gameObject;
+		screen.AddComponent<HelicopterSelectScreen>();
+		GameObject grid = Child(screen, "Grid");
+		grid.AddComponent<SRUIGrid>();
+		grid.AddComponent<HelicopterSelectList>().m_helicopterItem = row;
+
+		FrontEndStateController.Instance().OnOutpostNodeSelected(GlobeDataController.Instance().GetLocationData(0));
+		Engine.Step();
+		Assert.True(FrontEndStateController.Instance().IsAtScreen("HelicopterSelectScreen"));
+		HelicopterSelectListItem[] rows = grid.GetComponentsInChildren<HelicopterSelectListItem>();
+		Assert.Equal(2, rows.Length);
+		Transform chinook = System.Array.Find(rows, r => r.transform.Find("NameLabel").GetComponent<UILabel>().text == "Chinook").transform;
+		Transform littlebird = System.Array.Find(rows, r => r.transform.Find("NameLabel").GetComponent<UILabel>().text == "Littlebird").transform;
+		Assert.Equal(0.0f, chinook.localPosition.x);
+		Assert.True(chinook.Find("BuyButton").gameObject.activeSelf);
+		Assert.False(chinook.Find("Locked").gameObject.activeSelf);
+		Assert.Equal(200.0f, littlebird.localPosition.x);
+		Assert.False(littlebird.Find("BuyButton").gameObject.activeSelf);
+		Assert.True(littlebird.Find("Locked").gameObject.activeSelf);
+
+		int credits = PlayerData15.Instance().GetNumCredits();
+		chinook.SendMessage("OnBuyClicked");
+		Assert.Equal("Chinook", outpost.GetHelicopter().GetEquipmentID());
+		Assert.Equal(credits - 100, PlayerData15.Instance().GetNumCredits());
+		Assert.True(FrontEndStateController.Instance().IsAtScreen("SquadSelectScreen"));
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void Globe_ABoughtHelicopterShowsOnIt_ATapOpensItsOutpost_ANewProfileTakesItAway()
+	{
+		Equipment chinook = BuildHelicopterEquipment();
+		BuildDataScene(chinook);
+		GlobeOutPostTowerData outpost = BuildOutpost();
+
+		// The globe's scene with the helicopters on it, and the helicopter's model.
+		GameObject globe = new GameObject("Globe");
+		globe.AddComponent<Globe>();
+		AddChild<GlobeHelicopterRenderer>(globe, "Helicopters");
+		GameObject model = new GameObject("Chinook");
+		model.SetActive(false);
+		HelicopterMapObject modelObject = model.AddComponent<HelicopterMapObject>();
+		modelObject.m_animatedChild = AddChild<Animation>(model, "Model");
+		modelObject.m_chopperSound = AddChild<GlobeAudioClip>(model, "ChopperSound");
+		model.AddComponent<BoxCollider>();
+		Engine.RegisterPrefab("Frontend15/HelicopterModels/Chinook", model);
+		BuildMissionScreen("MissionScreen", "OutPostControlScreen");
+
+		HelicopterData helicopter = outpost.CreateHelicopter(chinook);
+		Engine.Step();
+		HelicopterMapObject mapObject = globe.GetComponentInChildren<HelicopterMapObject>();
+		Assert.Equal(Globe.Instance().GetPosition(helicopter.GetCurrentCoords()), mapObject.transform.position);
+
+		mapObject.SendMessage("OnHelicopterClicked");
+		Assert.True(FrontEndStateController.Instance().IsAtScreen("OutPostControlScreen"));
+		Assert.Equal(0, FrontEndStateController.Instance().GetSelectedLocation());
+
+		// A new profile clears the helicopters, with no signal.
+		HelicopterDataController.Instance().SendMessage("OnResetProfile");
+		Engine.Run(2);
+		Assert.Null(globe.GetComponentInChildren<HelicopterMapObject>());
 		Assert.Equal(0, Engine.ExceptionCount);
 	}
 
