@@ -157,7 +157,7 @@ public class AIWayPointTracker : MonoBehaviour
     public void StartPathToDestination(Vector3 destination)
     {
         AIWayPointLink link = m_path[0];
-        // Null when there is no reverse link, which then fails below.
+        // Null when there is no reverse link, in which case only the forward direction is used.
         AIWayPointLink oppositeLink = link.FindOppositeLink();
         m_path.Clear();
         
@@ -165,6 +165,12 @@ public class AIWayPointTracker : MonoBehaviour
         float distance = (transform.position - destination).magnitude;
         float bestScore;
         AIWayPointLink ourBestLink = link.m_end.GetLinkWithBestDestinationScore(destination, distance, 1, 2, 2, out bestScore);
+        if (oppositeLink == null)
+        {
+            m_path.Add(link);
+            m_path.Add(ourBestLink);
+            return;
+        }
         float oppBestScore;
         AIWayPointLink oppBestLink = oppositeLink.m_end.GetLinkWithBestDestinationScore(destination, distance, 1, 2, 2, out oppBestScore);
         // Each direction is scored as its current link plus the best follow-on link, a two-link
