@@ -41,6 +41,10 @@ public class ArcMesh : MonoBehaviour
 	{
 		if( index >= 0 && index < m_numPoints )
 		{
+			if( m_points == null )
+			{
+				m_points = new Vector3[m_numPoints];
+			}
 			m_points[index] = pos;
 		}
 	}
