@@ -102,7 +102,7 @@ public class AsyncGameSaver : MonoBehaviour
 
                 data.source = null;
 
-                data.dest = Encryption.Instance().EncryptToString(memoryStream.GetBuffer());
+                data.dest = Encryption.Instance().EncryptToString(memoryStream.ToArray());
             }
         }
     }

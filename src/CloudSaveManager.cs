@@ -88,7 +88,7 @@ public class CloudSaveManager : MonoBehaviour
                 }
 
                 keyvalues[2*i]  = persistantG0s[i].name;
-                keyvalues[2*i+1] = Convert.ToBase64String(dest.GetBuffer());
+                keyvalues[2*i+1] = Convert.ToBase64String(dest.ToArray());
             }
             keyvalues[2*i] = "app_uid";
             keyvalues[2*i+1] = R2Settings.Instance().AppUid();
