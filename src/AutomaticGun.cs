@@ -154,7 +154,7 @@ class GunAmmo : MonoBehaviour {
 	/// clip is empty and there is spare.
 	/// </summary>
 	public void FireShot() {
-		m_ammo -= Random.Range( 1, m_bulletsUsedPerFire);
+		m_ammo -= Random.Range( 1, m_bulletsUsedPerFire + 1);
 		m_ammo = Mathf.Max(m_ammo, 0);
 		if ( m_ammo == 0 && m_spareAmmoRemaining > 0 ) {
 			AutoReload();
