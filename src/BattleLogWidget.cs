@@ -66,6 +66,7 @@ class BattleLogWidget : MonoBehaviour
 			m_locations = GlobeDataController.Instance().GetLocations();
 			// The round robin only starts on a screen transition, and only while not disabled;
 			// Disable stops it for good.
+			StopAllCoroutines();
 			StartCoroutine(RoundRobinUpdate());
 		}
 	}
@@ -139,9 +140,9 @@ class BattleLogWidget : MonoBehaviour
 
 	bool CheckSoldiers()
 	{
-		// This returns straight away whenever the current time is past m_timeToCheckSoldier, and
+		// This returns straight away whenever the current time is before m_timeToCheckSoldier, and
 		// reaching the end of the roster pushes that value to float.MaxValue.
-		if(Time.time > m_timeToCheckSoldier)
+		if(Time.time < m_timeToCheckSoldier)
 		{
 			return(false);
 		}
