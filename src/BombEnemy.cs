@@ -230,7 +230,7 @@ public class BombEnemy : MonoBehaviour
 		if(m_state == eState.LOOKING_FOR_PREY)
 		{
 			float remainingTimeForChange = m_nextTargetPositionChangeTime- Time.time;
-			if(remainingTimeForChange > 0)
+			if(remainingTimeForChange <= 0)
 			{				
 				CalculateNewWanderTarget();
 			}
