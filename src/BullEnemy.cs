@@ -167,7 +167,7 @@ public class BullEnemy : MonoBehaviour
 			m_rigidBody.velocity = Vector3.Lerp(m_rigidBody.velocity, v, 0.05f);		
 			
 			// overshot target?
-			Vector3 travelDir = transform.position - m_objectToAttack.transform.position;
+			Vector3 travelDir = transform.position - m_targetPosition;
 			// Stops once it is m_overshoot units past the target along the charge line, or after 4
 			// seconds.
 			if(Vector3.Dot(m_targetDirection, travelDir) > m_overshoot || m_timeCharging > 4.0f)
