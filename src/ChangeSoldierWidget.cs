@@ -60,19 +60,19 @@ class ChangeSoldierWidget : MonoBehaviour
 			int dstIndex = 0;
 			for (int srcIndex = currLeaderIndex; srcIndex < m_soldierLoop.Count; ++srcIndex)
 			{
-				m_soldiersHealth[dstIndex] = m_soldierLoop[srcIndex].GetComponent<Health>();
+				if (dstIndex < m_soldiersHealth.Length) m_soldiersHealth[dstIndex] = m_soldierLoop[srcIndex].GetComponent<Health>();
 				dstIndex ++;
 			}
 			for (int srcIndex = 0; srcIndex < currLeaderIndex; ++srcIndex)
 			{
-				m_soldiersHealth[dstIndex] = m_soldierLoop[srcIndex].GetComponent<Health>();
+				if (dstIndex < m_soldiersHealth.Length) m_soldiersHealth[dstIndex] = m_soldierLoop[srcIndex].GetComponent<Health>();
 				dstIndex ++;
 			}			
 			
 			UpdateView(); 
 		}
 		
-		for (int i = 0; i < m_numSoldiers; i++)
+		for (int i = 0; i < m_numSoldiers && i < m_soldiersHealthBars.Length; i++)
 		{
 			// Bars slide toward the current health at 1 unit per second, so health must be on the
 			// same 0-1 scale as the slider.
