@@ -101,8 +101,8 @@ public class Compass : MonoBehaviour
 		
 		Vector3 screenCenter = new Vector3(0.5f, 0.5f, 0.0f);
 
-		// Indexes markers by exit, so more exits than child markers would run past the array.
-		for(int n = 0; n < m_doorLocations.Count; ++n)
+		// Indexes markers by exit; exits beyond the number of child markers are not shown.
+		for(int n = 0; n < Mathf.Min(m_doorLocations.Count, m_doorMarkers.Length); ++n)
 		{		
 			Vector3 viewportPosition = Camera.main.WorldToViewportPoint(m_doorLocations[n]);
 
