@@ -16,11 +16,12 @@ public class DeathReviveBehaviour : MonoBehaviour
 	void OnEnable()
 	{
 		StopAllCoroutines();
+		m_lives = 3;
 	}
 
 	void OnStartDeathSequence(string animationName)
 	{
-		// Lives are never reset, so a pooled object keeps its count when reused.
+		// Lives are reset in OnEnable, so a pooled object starts with its full count when reused.
 		m_lives--;
 
 		if(m_lives > 0)
