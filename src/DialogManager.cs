@@ -293,8 +293,10 @@ class DialogManager : MonoBehaviour
 	/// Show continue prompt
 	public void ShowContinue(string message, ContinueCallback callback)
 	{		
-		// Unlike the three-argument overload, this one does not call CloseAll, so any dialog
-		// already open stays up.
+		// Like the three-argument overload, this one calls CloseAll, so any dialog
+		// already open is hidden.
+		CloseAll();
+		
 		m_shared.parent = m_continue.transform;
 		GameObjectUtils.SetActiveRecursively(m_continue.gameObject, true);	
 		m_continue.Init(message, "Continue", callback);
