@@ -329,13 +329,13 @@ public class EnemyUpdateController : MonoBehaviour
             Enemy enemy = m_dyingEnemies[i];
             if(!enemy.gameObject.activeInHierarchy)
             {
-                // Enemies that may not respawn are dropped from tracking but are not returned to
-                // their pool here.
+                // Every finished enemy returns to its pool; only respawn-allowed ones wait in the
+                // respawn list.
                 if(enemy.m_allowRespawning && enemy.m_spawnSpec != null)
                 {
                     m_enemiesForRespawn.Add(enemy.m_spawnSpec);
-                    DisableEnemy(m_dyingEnemies[i]);
                 }
+                ReturnEnemyToPool(enemy);
 
                 m_dyingEnemies.RemoveAt(i);
             }

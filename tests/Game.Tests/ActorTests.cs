@@ -577,4 +577,58 @@ public class ActorTests
 		}
 		Assert.Null(soldier.GetObjectToAttack());
 	}
+
+	/// <summary>
+	/// What an enemy's own behaviour does on the update controller, and no more.
+	/// </summary>
+	private class Walker : MonoBehaviour
+	{
+		void OnEnable()
+		{
+			EnemyUpdateController.Instance().AddOwnedRoundRobinCallback(gameObject, delegate { });
+			EnemyUpdateController.Instance().AddUpdateInRangeCallback(gameObject, delegate { });
+		}
+
+		void OnRevived()
+		{
+		}
+	}
+
+	[Fact]
+	public void KilledEnemiesGoBackToTheirPoolAndRespawnOnlyOnTheTimer()
+	{
+		new GameObject("Player").AddComponent<LocalPlayer>();
+		EnemyUpdateController enemies = new GameObject("EnemyUpdateController").AddComponent<EnemyUpdateController>();
+		enemies.Init(60.0f, 10, 1.0f);
+		GameObject prefab = new GameObject("Walker");
+		prefab.SetActive(false);
+		prefab.AddComponent<Health>();
+		prefab.AddComponent<Enemy>().m_allowRespawning = false;
+		prefab.AddComponent<Walker>();
+		// One spawn point more than the pools may hold, in the ring where enemies are created.
+		for (int i = 0; i < 81; ++i)
+		{
+			enemies.AddSpawnPoint(prefab, new Vector3(37.0f, 0.0f, 0.0f));
+		}
+		enemies.CreatePools();
+		Engine.Run(2);
+		Assert.Equal(80, enemies.GetNumEnemiesAlive());
+
+		// A dead enemy's object goes back to its pool once its death has played, and the waiting
+		// spawn point gets it.
+		Enemy killed = enemies.GetAliveEnemy(0);
+		killed.GetComponent<Health>().Damage(null, 2.0f, true);
+		killed.gameObject.SetActive(false);
+		Engine.Run(2);
+		Assert.Equal(80, enemies.GetNumEnemiesAlive());
+
+		// One that may respawn waits for the respawn timer, not just for the player to come near.
+		killed = enemies.GetAliveEnemy(0);
+		killed.m_allowRespawning = true;
+		killed.GetComponent<Health>().Damage(null, 2.0f, true);
+		killed.gameObject.SetActive(false);
+		Engine.Run(30);
+		Assert.Equal(79, enemies.GetNumEnemiesAlive());
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
 }
