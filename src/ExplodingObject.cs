@@ -46,9 +46,12 @@ internal class ExplodingObject : MonoBehaviour
 	{
 		GameObjectUtils.SetActiveRecursively(m_activeModel, false);
 		GameObjectUtils.SetActiveRecursively(m_destroyedModel, true);
-		// Assumes the pool returns an instance.
+		// The pool may return no instance when all of its objects are in use.
 		GameObject gameObject = ExplosionPoolController.Instance().Create(m_explosionId, base.transform.position, base.transform.rotation);
-		gameObject.SendMessage("OnExplode");
+		if (gameObject != null)
+		{
+			gameObject.SendMessage("OnExplode");
+		}
 		TargetReticles.Instance().RemoveTargetIcon(base.transform, null);
 	}
 }
