@@ -31,6 +31,11 @@ public class ExplosionPoolController : MonoBehaviour
 	/// </summary>
 	public string CreatePool(GameObject prefab)
 	{		
+		if(m_poolController == null)
+		{
+			m_poolController = GameObjectPoolController.Instance();
+		}
+		
 		string id = prefab.GetInstanceID().ToString();
 		
 		if(m_poolController.ContainsPool(id))
