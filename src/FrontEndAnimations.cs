@@ -82,9 +82,8 @@ public class FrontEndAnimations : MonoBehaviour
 		}
 		
 		m_sliderOpenAnim.animation["FECase_SlidingLid"].speed = open ? m_caseAnimSpeed : -m_caseAnimSpeed;
-		// The closing start time is read from the main lid clip's length, not the sliding lid
-		// clip's.
-		m_sliderOpenAnim.animation["FECase_SlidingLid"].time = open ? 0.0f : m_sliderOpenAnim.animation["FECase_MainLid"].length;
+		// The closing start time is read from the sliding lid clip's length.
+		m_sliderOpenAnim.animation["FECase_SlidingLid"].time = open ? 0.0f : m_sliderOpenAnim.animation["FECase_SlidingLid"].length;
 		m_sliderOpenAnim.Play( "FECase_SlidingLid" );					
 	}
 
