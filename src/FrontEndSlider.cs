@@ -171,10 +171,11 @@ public class FrontEndSlider : MonoBehaviour
 	/// </summary>
 	public bool SetValueFromTouch(Vector2 pos, Camera frontendCamera)
 	{
-		// Uses renderer bounds, which shrink as the bar shortens, so the hit area tracks the
-		// current fill rather than the full bar.
-		Vector3 bottomLeft = m_meshFilter.renderer.bounds.center-m_meshFilter.renderer.bounds.size*0.5f;
-		Vector3 topRight = m_meshFilter.renderer.bounds.center+m_meshFilter.renderer.bounds.size*0.5f;
+		// Uses the quad's full local x range, so the hit area covers the whole track rather than
+		// the current fill.
+		Bounds localBounds = m_meshFilter.mesh.bounds;
+		Vector3 bottomLeft = m_meshFilter.transform.TransformPoint(new Vector3(m_movingVerts[0].m_posXLimits.x, localBounds.min.y, localBounds.min.z));
+		Vector3 topRight = m_meshFilter.transform.TransformPoint(new Vector3(m_movingVerts[0].m_posXLimits.y, localBounds.max.y, localBounds.max.z));
 		
 		Vector3 bottomLeftScreen = frontendCamera.WorldToScreenPoint(bottomLeft);
 		Vector3 topRightScreen = frontendCamera.WorldToScreenPoint(topRight);
@@ -182,6 +183,7 @@ public class FrontEndSlider : MonoBehaviour
 		if(pos.x >= bottomLeftScreen.x && pos.y >= bottomLeftScreen.y && pos.x <= topRightScreen.x && pos.y <= topRightScreen.y)
 		{
 			float delta = (pos.x - bottomLeftScreen.x)/(topRightScreen.x - bottomLeftScreen.x);
+			if(m_reverseSlider) delta = 1f-delta;
 			SetValue(delta);
 			return true;
 		}
@@ -191,9 +193,9 @@ public class FrontEndSlider : MonoBehaviour
 
 	public float GetValue() { return m_value; }
 	/// <summary>
-	/// Current drawn width, scaled by the stored value.
+	/// Current drawn width.
 	/// </summary>
-	public float GetWorldWidth() { return m_meshFilter.renderer.bounds.size.x*m_value; }
+	public float GetWorldWidth() { return m_meshFilter.renderer.bounds.size.x; }
 
 	public void OnEnable()
 	{
