@@ -37,6 +37,7 @@ public class GPSController : MonoBehaviour
         }
 
         m_status = eStatus.INITIALISING;
+        m_ipBusy = true;
 
         // GPS runs only on device. The IP lookup always runs, in parallel with it.
         if (JNIUtils.RunningOnAndroid())
