@@ -5,7 +5,7 @@ public class GameModeTimer : MonoBehaviour
 	/// <summary>
 	/// Remaining seconds. It keeps counting down past zero, so it can go negative.
 	/// </summary>
-	private float 	m_timeToExtraction;
+	private float 	m_timeToExtraction = 5 * 60.0f; // 5mins, matches m_extractionTime default
 
 	// bool determining wether the timer has started or not
 	private bool m_isStarted = false;
