@@ -124,8 +124,8 @@ public class GameStateDataController : MonoBehaviour
 	
 	private void OnScenarioComplete(){
 		// Unlocks at most one further stage and never beyond the one just finished plus one.
-		// Example: unlocked 3, finished stage 1 gives min(2,4) = 2, which can also lower it.
-		m_stageUnlocked =  Mathf.Min(m_currentStage+1,m_stageUnlocked+1);
+		// Example: unlocked 3, finished stage 1 gives min(2,4) = 2, so the existing 3 is kept.
+		m_stageUnlocked =  Mathf.Max(m_stageUnlocked, Mathf.Min(m_currentStage+1,m_stageUnlocked+1));
 		m_currentStage = -1;
 	}
 	

@@ -329,6 +329,22 @@ public class MissionTests
 	}
 
 	[Fact]
+	public void FinishingAStageUnlocksTheNextAndAReplayLocksNoneAgain()
+	{
+		GameStateDataController state = new GameObject("GameStateData").AddComponent<GameStateDataController>();
+		state.SelectStage(1);
+		state.SendMessage("OnScenarioComplete");
+		state.SelectStage(1);
+		state.SendMessage("OnScenarioComplete");
+		Assert.Equal(2, state.GetUnlockedStageIndex());
+
+		state.SelectStage(0);
+		state.SendMessage("OnScenarioComplete");
+		Assert.Equal(2, state.GetUnlockedStageIndex());
+		Assert.False(state.IsStageInProgress());
+	}
+
+	[Fact]
 	public void HintsComeOnTheHintBarOneAtATimeWhileEnabled()
 	{
 		// The HUD's hint bar: a label with its ticker and the pop-up animation.
