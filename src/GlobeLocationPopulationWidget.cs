@@ -87,7 +87,7 @@ public class GlobeLocationPopulationWidget : MonoBehaviour
 				m_killingAnimation.wrapMode = WrapMode.Loop;
 				m_killingAnimation.Play();
 				// Speed starts at 0.25 and rises with population times infection level.
-				m_killingAnimState.speed = 0.25f + (m_currentPopulation * m_data.GetInfectionLevel());
+				m_killingAnimState.speed = 0.25f + (m_currentPopulation * m_invMaxPopulation * m_data.GetInfectionLevel());
 			}
 			else
 			{
