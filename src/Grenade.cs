@@ -161,7 +161,7 @@ internal class Grenade : MonoBehaviour
     {
         // Collisions count only near the expected hit point, for objects whose layer bit is clear
         // in the mask; the explosion then starts on the next frame since the fuse is set to zero.
-        if ((m_flightT >= m_hitT - 0.1f) && ((collision.collider.gameObject.layer & LayerManager.m_playerBulletCollisionLayers.value) == 0))
+        if ((m_flightT >= m_hitT - 0.1f) && (((1 << collision.collider.gameObject.layer) & LayerManager.m_playerBulletCollisionLayers.value) == 0))
         {
             m_bounceBehaviour.enabled = true;
             rigidbody.isKinematic = false;
