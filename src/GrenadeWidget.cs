@@ -11,10 +11,9 @@ class GrenadeWidget : MonoBehaviour
 
     private LocalGrenadeLauncher m_launcher;
     /// <summary>
-    /// Starts at 0. If the soldier actually has 0 grenades, the first Update sees no change and the
-    /// gold button stays hidden.
+    /// Starts at -1 so the first Update always refreshes the label and the gold button.
     /// </summary>
-    private int m_numGrenades;
+    private int m_numGrenades = -1;
 
     void Start()
     {
