@@ -273,7 +273,7 @@ public class HelicopterLineRenderer : MonoBehaviour
 
         offset = m_outpostMaterial.mainTextureOffset;
         // The outpost line scrolls the other way while the helicopter returns to base.
-        if( m_helicopter.IsReturningToBase() == true )
+        if( m_helicopter != null && m_helicopter.IsReturningToBase() == true )
             offset.x = Mathf.Repeat(offset.x - Time.deltaTime, 1.0f);
         else
             offset.x = Mathf.Repeat(offset.x + Time.deltaTime, 1.0f);
