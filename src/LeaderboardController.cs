@@ -57,8 +57,10 @@ public class LeaderboardController : MonoBehaviour
 	void InitSuccess(string responseText)
 	{
 		Hashtable json = MiniJSON.JsonDecode(responseText) as Hashtable;
+		// The token key is registered again, since a read or write may have cleared the table
+		// meanwhile; a response with no token leaves it null.
+		m_valuesToFind["token"] = null;
 		ProcessResponseData(json);
-		// Throws if the response had no token key, because m_valuesToFind then holds null for it.
 		m_lastKnownPlayerToken = (string)m_valuesToFind["token"];
 		
 		R2Settings.Instance().SetPlayerToken(m_lastKnownPlayerToken);
@@ -258,7 +260,7 @@ public class LeaderboardController : MonoBehaviour
             yield return 0;
         }
 
-        // A response that is null calls neither callback. IsBusy only reflects the most recent
+        // A response that is null calls the failure callback. IsBusy only reflects the most recent
         // request to finish.
         m_isBusy = false;
 		
@@ -279,6 +281,13 @@ public class LeaderboardController : MonoBehaviour
 				{
 					failedCallback();
 				}
+            }
+        }
+        else
+        {
+            if (failedCallback != null)
+            {
+                failedCallback();
             }
         }
 	}
@@ -475,7 +484,7 @@ public class LeaderboardController : MonoBehaviour
 					string svl = val as string;
 					if (!string.IsNullOrEmpty(svl))
 					{
-						longitude = float.Parse(svl);
+						longitude = float.Parse(svl, System.Globalization.CultureInfo.InvariantCulture);
 					}
 					else
 					{
@@ -495,7 +504,7 @@ public class LeaderboardController : MonoBehaviour
 					string svl = val as string;
 					if (!string.IsNullOrEmpty(svl))
 					{
-						latitude = float.Parse(svl);
+						latitude = float.Parse(svl, System.Globalization.CultureInfo.InvariantCulture);
 					}
 					else
 					{
@@ -527,8 +536,8 @@ public class LeaderboardController : MonoBehaviour
 				}
 				else
 				{
-					float latitude = float.Parse(ht["lat"] as string);
-					float longitude = float.Parse(ht["lon"] as string);
+					float latitude = float.Parse(ht["lat"] as string, System.Globalization.CultureInfo.InvariantCulture);
+					float longitude = float.Parse(ht["lon"] as string, System.Globalization.CultureInfo.InvariantCulture);
 					WorldLocationData.Instance().AddRegion(id, name, latitude, longitude, -1);
 				}
 			}
@@ -605,7 +614,7 @@ public class LeaderboardController : MonoBehaviour
 					string svl = val as string;
 					if (!string.IsNullOrEmpty(svl))
 					{
-						longitude = float.Parse(svl);
+						longitude = float.Parse(svl, System.Globalization.CultureInfo.InvariantCulture);
 					}
 					
 				}
@@ -619,7 +628,7 @@ public class LeaderboardController : MonoBehaviour
 					string svl = val as string;
 					if (!string.IsNullOrEmpty(svl))
 					{
-						latitude = float.Parse(svl);
+						latitude = float.Parse(svl, System.Globalization.CultureInfo.InvariantCulture);
 					}
 				}
 			}

@@ -265,8 +265,8 @@ public class LeaderboardData : MonoBehaviour
         data.experience = "0";
         data.war_points = score.ToString();
         // GetLonLat stores longitude in x and latitude in y.
-        data.latitude = GPSController.Instance().GetLonLat().y.ToString();
-        data.longitude = GPSController.Instance().GetLonLat().x.ToString();
+        data.latitude = GPSController.Instance().GetLonLat().y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        data.longitude = GPSController.Instance().GetLonLat().x.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
         m_leaderboardController.Write(data);
     }

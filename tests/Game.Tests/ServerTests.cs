@@ -128,6 +128,17 @@ public class ServerTests : IDisposable
         Assert.NotNull(WorldLocationData.Instance().GetRegion(1));
     }
 
+    [Fact]
+    public void LeaderboardFailsToStartWhenTheServerDoesNotAnswer()
+    {
+        LeaderboardData leaderboardData = AddTo<LeaderboardData>("LeaderboardData");
+        LeaderboardController controller = leaderboardData.GetComponent<LeaderboardController>();
+        m_server.Stop();
+
+        leaderboardData.Initialise("Alice");
+        RunUntil(() => controller.State == LeaderboardController.eState.FAILED_TO_INITIALISE);
+    }
+
     /// <summary>Identifies the device's player, posts the score and waits for the player's regions to show it.</summary>
     private void PostScore(LeaderboardController controller, LeaderboardData leaderboardData, LeaderboardData.RegionLeaderboard world, string device, string name, int score)
     {
