@@ -323,15 +323,22 @@ class LeaderboardScreen : MonoBehaviour
 	/// </summary>
 	void SetHighlightedPlayer(int playerIndex, float timeToStartCycle)
 	{
+		int numBlips = LeaderboardGlobeRenderer.Instance().GetNumScores();
 		if(m_currentPlayer != -1)
 		{
-			LeaderboardGlobeRenderer.Instance().HideBlip(m_currentPlayer);
+			if(m_currentPlayer < numBlips)
+			{
+				LeaderboardGlobeRenderer.Instance().HideBlip(m_currentPlayer);
+			}
 			m_playerScoreButtons[m_currentPlayer].ToggleBackground(false);
 		}
 
 		m_currentPlayer = playerIndex;
 
-		LeaderboardGlobeRenderer.Instance().ShowBlip(m_currentPlayer);
+		if(m_currentPlayer < numBlips)
+		{
+			LeaderboardGlobeRenderer.Instance().ShowBlip(m_currentPlayer);
+		}
 		m_playerScoreButtons[m_currentPlayer].ToggleBackground(true);
 
 		LeaderboardData.Score score = m_shownScores[m_currentPlayer];
