@@ -43,17 +43,28 @@ public class LobbyGui : MonoBehaviour
         }
 
         m_LobbyPhotonClient = LobbyPhotonClient.Instance();
+        if (!StagingClientList.Contains(m_LobbyPhotonClient))
+        {
+            StagingClientList.Insert(0, m_LobbyPhotonClient);
+        }
     }
 
     private void Start()
     {
-        // If the client is still null here, a null entry is added and OnGUI will fail on it until
-        // the coroutine fills m_LobbyPhotonClient.
-        StagingClientList.Add(m_LobbyPhotonClient);
+        // If the client is still null here, the coroutine adds it to the list once it is found.
+        if (m_LobbyPhotonClient != null && !StagingClientList.Contains(m_LobbyPhotonClient))
+        {
+            StagingClientList.Add(m_LobbyPhotonClient);
+        }
     }
 
     private void OnGUI()
     {
+        if (m_LobbyPhotonClient == null)
+        {
+            return;
+        }
+
         HandleDebugInput();
 
         // OnGUI runs several times a frame, so each state redraws its whole layout and reads input
