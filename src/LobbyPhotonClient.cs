@@ -115,6 +115,19 @@ public class LobbyPhotonClient : PhotonClient
 				
                 
                 // change status when join succeded
+			    // A refused join goes back to where the join was asked for.
+			    if (returnCode != 0)
+			    {
+				    if (LobbyState == LobbyStateOption.JoiningStagingRoom)
+				    {
+					    LobbyState = LobbyStateOption.InLobbyRoom;
+				    }
+				    else if (LobbyState == LobbyStateOption.JoiningLobbyRoom)
+				    {
+					    LobbyState = LobbyStateOption.OutsideOfRooms;
+				    }
+				    break;
+			    }
 			    if (LobbyState == LobbyStateOption.JoiningStagingRoom)
 			    {
 				    // even to get a list of actors in this room, at least the player names, we have to update the properties here
@@ -134,8 +147,8 @@ public class LobbyPhotonClient : PhotonClient
 			
 				Hashtable actorProperties = returnValues[ParameterProperties] as Hashtable;
 				// Replaces the whole property table; if the key is missing, ActorProperties
-				// becomes null and name lookups return the placeholder text.
-				this.ActorProperties = actorProperties;
+				// becomes an empty table and name lookups return the unknown label.
+				this.ActorProperties = actorProperties ?? new Hashtable();
 				
 				// update local player's actor numbers
 				foreach (int actorNumber in this.ActorNumbersInRoom)
@@ -284,8 +297,8 @@ public class LobbyPhotonClient : PhotonClient
 	{
 		if (this.ActorProperties == null)
 		{
-			// Returns a readable placeholder instead of throwing, because the table may be null
-			// after a properties result.
+			// Returns a readable placeholder instead of throwing, because the public table may be
+			// set to null.
 			return "ActorProperties == null";
 		}
 		
