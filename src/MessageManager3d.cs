@@ -59,6 +59,7 @@ public class MessageManager3d : MonoBehaviour
 
         for (int i = 0; i < m_maxTextStrings; ++i)
         {
+            RestoreLabel(i);
             if (m_textPool[i].active == true)
             {
                 // Alpha drops by fadeSpeed per second; a slot frees once alpha reaches 0.15, so
@@ -68,19 +69,22 @@ public class MessageManager3d : MonoBehaviour
                 {
                     m_textPool[i].textComp.enabled = false;
                     m_textPool[i].active = false;
+                    m_textPool[i].textGO.transform.parent = transform;
                 }
                 else
                 {
-                    // This velocity offset is overwritten below whenever a UI camera is found,
-                    // since the label is then placed from the stored world position.
+                    // This velocity offset is overwritten below whenever a UI camera is found and the
+                    // label sits under the manager, since the label is then placed from the stored
+                    // world position, which moves by the same velocity.
                     m_textPool[i].textGO.transform.position += (m_textPool[i].velocity * Time.deltaTime);
+                    m_textPool[i].pos += (m_textPool[i].velocity * Time.deltaTime);
                     m_textPool[i].textComp.material.SetColor("_Color", m_textPool[i].color);
 
                     // The world position is projected through the main camera, then back through
                     // the UI camera so the label tracks that point on screen.
                     Vector2 mousePos = Camera.main.WorldToScreenPoint(m_textPool[i].pos);
                     UICamera _camera = UICamera.FindCameraForLayer(base.gameObject.layer);
-                    if (_camera != null)
+                    if (_camera != null && m_textPool[i].textGO.transform.parent == transform)
                         m_textPool[i].textGO.transform.position = _camera.cachedCamera.ScreenToWorldPoint(mousePos);
                 }
             }
@@ -91,9 +95,25 @@ public class MessageManager3d : MonoBehaviour
     {
         for (int i = 0; i < m_maxTextStrings; ++i)
         {
+            RestoreLabel(i);
             m_textPool[i].textComp.enabled = false;
             m_textPool[i].active = false;
+            m_textPool[i].textGO.transform.parent = transform;
         }
+    }
+
+    private void RestoreLabel(int i)
+    {
+        if (m_textPool[i].textGO != null)
+            return;
+        m_textPool[i].textGO = new GameObject("Text3dPoolItem" + i);
+        m_textPool[i].textGO.layer = LayerMask.NameToLayer("HUD");
+        m_textPool[i].textGO.transform.parent = transform;
+        m_textPool[i].textComp = m_textPool[i].textGO.AddComponent<UILabel>();
+        m_textPool[i].textComp.font = m_uiFont.GetComponent<UIFont>();
+        m_textPool[i].textGO.transform.localScale = m_fontSize * Vector3.one;
+        m_textPool[i].textComp.enabled = false;
+        m_textPool[i].active = false;
     }
 
     public void AddMessage(string message, Vector3 pos, float time, Color color, int fontId = 0)
@@ -130,8 +150,8 @@ public class MessageManager3d : MonoBehaviour
             {
                 m_textPool[i].active = true;
                 m_textPool[i].textComp.enabled = true;
-                // This overload reparents the pooled label under the given transform, and nothing
-                // shown here moves it back under the manager.
+                // This overload reparents the pooled label under the given transform; it goes back
+                // under the manager when the message ends.
                 m_textPool[i].textGO.transform.parent = parent;
                 m_textPool[i].textGO.transform.localPosition = positionOffset;
                 m_textPool[i].fadeSpeed = 1.0f / time;
@@ -154,6 +174,7 @@ public class MessageManager3d : MonoBehaviour
                 m_textPool[i].active = true;
                 m_textPool[i].textComp.enabled = true;
                 m_textPool[i].textGO.transform.position = pos;
+                m_textPool[i].pos = pos;
                 m_textPool[i].fadeSpeed = 1.0f / time;
                 m_textPool[i].textComp.text = message;
                 m_textPool[i].color = color;
