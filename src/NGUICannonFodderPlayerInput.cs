@@ -129,6 +129,7 @@ class NGUICannonFodderPlayerInput : MonoBehaviour
 		
 		if(m_controls.m_ignorePlayerInput)
 		{
+			NGUIInput.EndFrame();
 			return;
 		}
 
@@ -137,6 +138,7 @@ class NGUICannonFodderPlayerInput : MonoBehaviour
         // Touch state still updates while paused, but no commands are issued.
         if(Time.timeScale < 0.01f)
         {
+            NGUIInput.EndFrame();
             return;
         }
 
