@@ -79,6 +79,8 @@ public class NGUIInput
 		{
 			if( m_touchStates[i] == eTouchState.UNPRESS )
 				m_touchStates[i] = eTouchState.IDLE;
+			else if( m_touchStates[i] == eTouchState.PRESS && m_touches[i].phase == TouchPhase.Began )
+				m_touches[i].phase = TouchPhase.Stationary;
 		}
 	}
 	
