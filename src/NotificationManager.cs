@@ -140,7 +140,7 @@ public class NotificationManager : MonoBehaviour
 		foreach (BoostNotification boostNotification in m_boostNotifications)
 		{
 			// Only XP boosts get a warning; other boost types are stored but skipped.
-			if (boostNotification.boostType == PlayerData15.eBoostType.BOOST_XP)
+			if (boostNotification.boostType == PlayerData15.eBoostType.BOOST_XP && boostNotification.expiryWarningTime > currentTime)
 			{
 				NotificationsAndroid.SetupNotification(GetNextID(),
 					bLocalised ? Localization.instance.Get("TEXT_Boost_Expiring") : "Boost addon expiring",
