@@ -45,6 +45,7 @@ class OfferWallList : MonoBehaviour
 
     private void Refresh()
     {
+        StopAllCoroutines();
         m_downloadBaton = false;
         m_offerwallMessage.gameObject.SetActive(true);
         m_offerwallMessage.text = Localization.instance.Get("TEXT_Loading_Loading");
