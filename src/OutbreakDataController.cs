@@ -31,6 +31,7 @@ public class OutbreakDataController : MonoBehaviour
   GlobeDataController m_globeData;
 
   int m_updateIndex = 0;
+  List<float> m_cityPendingTime = new List<float>( 128 );
 
   void Awake()
   {
@@ -119,6 +120,8 @@ public class OutbreakDataController : MonoBehaviour
     m_outbreakingLocations.Clear();
     m_potentialOutbreaks.Clear();
     m_cityLocations.Clear();
+    m_zompods.Clear();
+    m_cityPendingTime.Clear();
 
     var locations = m_globeData.GetLocations();
 
@@ -135,14 +138,14 @@ public class OutbreakDataController : MonoBehaviour
 
       if( location.IsZompod() )
       {
-        // m_zompods is not cleared at the start of this method, so a zompod already in the list is
-        // added a second time.
+        // m_zompods is cleared at the start of this method, so each zompod is added once.
         m_zompods.Add( location );
       }
 
 			if( location.GetLocationType() == GlobeLocationData.eLocationType.CITY )
 			{
         m_cityLocations.Add( location );
+        m_cityPendingTime.Add( 0.0f );
 			}
     }
 
@@ -279,7 +282,12 @@ public class OutbreakDataController : MonoBehaviour
       // At most 20 cities are updated per call, starting after the last one done. With 50 cities,
       // a full pass takes three calls.
       const int maxNumPerFrame = 20;
-      for( int i = 0; i < maxNumPerFrame; ++i )
+      for( int c = 0; c < m_cityPendingTime.Count; ++c )
+      {
+        m_cityPendingTime[c] += dt;
+      }
+      int numToUpdate = Mathf.Min( maxNumPerFrame, m_cityLocations.Count );
+      for( int i = 0; i < numToUpdate; ++i )
       {
         m_updateIndex++;
         if( m_updateIndex >= m_cityLocations.Count )
@@ -287,11 +295,11 @@ public class OutbreakDataController : MonoBehaviour
           m_updateIndex = 0;
         }
 
-       	// Each city gets the dt of the current call and not the time that has passed since it was
-       	// last updated.
+       	// Each city gets the time that has passed since it was last updated.
        	var location = m_cityLocations[m_updateIndex];
 
-			  location.ApplyTimeLapse( dt, totalTime );
+			  location.ApplyTimeLapse( m_cityPendingTime[m_updateIndex], totalTime );
+			  m_cityPendingTime[m_updateIndex] = 0.0f;
       }
     }
   }

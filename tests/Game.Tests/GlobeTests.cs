@@ -115,6 +115,12 @@ public class GlobeTests
 		Assert.True( m_outbreaks.IsOutbreakInProgress() );
 		Assert.Equal( 0.0f, link.GetSpreadFromA() );
 
+		// Each city gets the game time that passed, once: from the outbreak's start level, two
+		// hours bring the zompod to 0.45, short of the level it spreads from.
+		RunGameTime( 2.0f );
+		Assert.Equal( 0.45f, alpha.GetInfectionLevel(), 0.01f );
+		Assert.Equal( 0.0f, link.GetSpreadFromA() );
+
 		// Once the zompod has grown to the level it spreads from, the infected line creeps along the
 		// link at a quarter of it an hour.
 		RunGameTime( 1.0f );
@@ -153,7 +159,7 @@ public class GlobeTests
 		// An outbreak sends its infection down the covered link, and the turret shoots at it.
 		GlobeDataController.Instance().GetLocationData( 0 ).SetOutbreakWaiting();
 		m_outbreaks.StartRandomOutbreak( 1 );
-		RunGameTime( 1.0f );
+		RunGameTime( 3.0f );
 		Assert.True( tower.GetComponent<GlobeGunTurretTowerData>().GetAmmoStateScale() < 1.0f );
 		Assert.Equal( 0, Engine.ExceptionCount );
 	}
