@@ -310,11 +310,11 @@ public class SearchAndRepairMode : MonoBehaviour
 					RaycastHit hit;
 					// A sphere cast checks the path is wide enough; a blocking hit is accepted
 					// only if it is the installation itself, identified by the collider's parent.
-					if( !Physics.SphereCast( ray, 0.5f, out hit, rayLength, LayerManager.m_solidWorldLayers ) || hit.transform.parent.gameObject == obj.gameObject )
+					if( !Physics.SphereCast( ray, 0.5f, out hit, rayLength, LayerManager.m_solidWorldLayers ) || ( hit.transform.parent != null && hit.transform.parent.gameObject == obj.gameObject ) )
 					{
 						// A thin ray then finds the exact surface point the engineer will stand in
 						// front of.
-						if( Physics.Raycast( ray, out hit, rayLength, LayerManager.m_solidWorldLayers ) && hit.transform.parent.gameObject == obj.gameObject )
+						if( Physics.Raycast( ray, out hit, rayLength, LayerManager.m_solidWorldLayers ) && hit.transform.parent != null && hit.transform.parent.gameObject == obj.gameObject )
 						{
 							m_engineer.FixObject( obj.transform, hit.point + hit.normal * ENGINEER_OFFSET_FROM_REPAIR_COLLIDER );
 
@@ -332,7 +332,7 @@ public class SearchAndRepairMode : MonoBehaviour
 
 							if( m_giveFreeSentry )
 							{
-								m_engineerState = eEngineerState.UPDATING_FREE_SENTRY;
+								m_engineerState = eEngineerState.MOVING_TO_OBJECT;
 								Debug.LogError("DEV: deprecated", this.gameObject);
 							}
 							else
