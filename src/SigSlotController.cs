@@ -70,7 +70,7 @@ public class SigslotController : MonoBehaviour
 		for(int i = slotsArray.Count-1; i >= 0; i--)
 		{
 			// Remove the entry if reference no longer exists
-			if(slotsArray[i] == null)
+			if(slotsArray[i] == null || (slotsArray[i] is UnityEngine.Object && (UnityEngine.Object)slotsArray[i] == null))
 			{
 				slotsArray.RemoveAt(i);
 			}
