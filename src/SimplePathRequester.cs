@@ -128,8 +128,8 @@ class SimplePathRequester : MonoBehaviour, IPathAgent
             // start there.
             if(gameObject.activeInHierarchy)
             {
-                m_succeededCallback(m_pathManager.PathTerrain, request);
                 StartCoroutine(RemoveRequest());
+                m_succeededCallback(m_pathManager.PathTerrain, request);
             }
         }
 
@@ -143,9 +143,13 @@ class SimplePathRequester : MonoBehaviour, IPathAgent
         {
             // Waits one frame so the manager finishes its own callback before the query is
             // removed.
+            IPathRequestQuery query = m_query;
             yield return 0;
-            m_pathManager.RemoveRequest(m_query);
+            m_pathManager.RemoveRequest(query);
 
-            m_query = null;
+            if (m_query == query)
+            {
+                m_query = null;
+            }
         }
     }
