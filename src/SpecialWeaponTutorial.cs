@@ -75,8 +75,8 @@ internal class SpecialWeaponTutorial : MonoBehaviour
             {
                 if ((m_pendingPrompts & (1 << _index)) != 0)
                 {
-                    GameObjectUtils.SetActiveRecursively(m_firstUsePrompts[_index - 1], true);
-                    GameData.GetInventory().SetSpecialWeaponUsed(_index - 1);
+                    GameObjectUtils.SetActiveRecursively(m_firstUsePrompts[_index], true);
+                    GameData.GetInventory().SetSpecialWeaponUsed(_index);
                     // Prompts are spaced 5 seconds apart; when the timer ends all first-use
                     // prompts are hidden at once.
                     m_timer = 5.0f;
