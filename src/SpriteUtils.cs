@@ -64,8 +64,8 @@ public class SpriteUtils : MonoBehaviour
 		float height = heightScale * Screen.height;
 
 		float left = screenPoint.x * Screen.width - width/2.0f;
-		// The vertical position is scaled by Screen.width here as written.
-		float bottom = screenPoint.y * Screen.width - height/2.0f;
+		// The vertical position is scaled by Screen.height.
+		float bottom = screenPoint.y * Screen.height - height/2.0f;
 
 		// Goes from red when empty to green when full; for example 0.25 gives red 0.75 and green
 		// 0.25.
