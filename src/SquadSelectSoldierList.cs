@@ -89,14 +89,17 @@ internal class SquadSelectSoldierList : MonoBehaviour
 		}
 		// Full or space is broadcast after all items exist so every new item receives it; the
 		// count is compared against m_capacity.
-		int numSoldiersOnHelicopter = SoldierRoster.Instance().GetNumSoldiersOnHelicopter(selectedHelicopter.GetID());
-		if (numSoldiersOnHelicopter < selectedHelicopter.m_capacity)
+		if (selectedHelicopter != null)
 		{
-			OnHelicopterHasSpace();
-		}
-		else
-		{
-			OnHelicopterFull();
+			int numSoldiersOnHelicopter = SoldierRoster.Instance().GetNumSoldiersOnHelicopter(selectedHelicopter.GetID());
+			if (numSoldiersOnHelicopter < selectedHelicopter.m_capacity)
+			{
+				OnHelicopterHasSpace();
+			}
+			else
+			{
+				OnHelicopterFull();
+			}
 		}
 		// Reposition and panel rebuild come last so the grid includes every item just added.
 		m_grid.repositionNow = true;
