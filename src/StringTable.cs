@@ -23,7 +23,7 @@ public class StringTable : MonoBehaviour
         m_table.Clear();
 
         //load a text file (string CSV) from editor master script
-        TextAsset textFunction = (TextAsset)Resources.Load("Localisation/Text/StringTable.csv", typeof(TextAsset));
+        TextAsset textFunction = (TextAsset)Resources.Load("Localisation/Text/StringTable", typeof(TextAsset));
         if (textFunction==null)
         {
             Debug.LogError("String file not found");
