@@ -97,6 +97,16 @@ public class TowerGunTurretMapObject : MonoBehaviour
 				}
 			}
 		}
+		else
+		{
+			foreach(GameObject attackGO in m_attackingGOs)
+			{
+				if (attackGO.activeInHierarchy)
+				{
+					GameObjectUtils.SetActiveRecursively(attackGO, false);
+				}
+			}
+		}
 		
 		// The ammo gauge is re-sampled only when the scale changes; enabling, sampling and
 		// disabling poses it at that frame without playing it.
