@@ -31,32 +31,36 @@ class TutorialWidget : MonoBehaviour
 
     public void OnGrenadesClicked()
 	{
-		// Opening a tutorial while one is showing overwrites the reference, so only the newest can
-		// be closed.
+		// Opening a tutorial while one is showing closes the previous one first.
+		CloseTutorial();
 		m_currentTutorial = Instantiate( m_grenadesPrefab ) as GameObject;
         TimeScaleController.Instance().AddPauseRequest( m_currentTutorial, 0f );
 	}
 
 	public void OnMeleeClicked()
 	{
+		CloseTutorial();
 		m_currentTutorial = Instantiate( m_meleePrefab ) as GameObject;
         TimeScaleController.Instance().AddPauseRequest( m_currentTutorial, 0f );
 	}
 
 	public void OnMovementClicked()
 	{
+		CloseTutorial();
 		m_currentTutorial = Instantiate( m_movementPrefab ) as GameObject;
         TimeScaleController.Instance().AddPauseRequest( m_currentTutorial, 0f );
 	}
 
 	public void OnTargetingClicked()
 	{
+		CloseTutorial();
 		m_currentTutorial = Instantiate( m_targetingPrefab ) as GameObject;
         TimeScaleController.Instance().AddPauseRequest( m_currentTutorial, 0f );
 	}
 
 	public void OnMovingTargetingClicked()
 	{
+		CloseTutorial();
 		m_currentTutorial = Instantiate( m_movingTargetingPrefab ) as GameObject;
         TimeScaleController.Instance().AddPauseRequest( m_currentTutorial, 0f );
 	}
