@@ -176,9 +176,9 @@ public class ZombieEnemy : MonoBehaviour
         // then 2.5 * curve(scale).
         m_attackSpeed *= DifficultySettings.Instance().m_zombieAttackSpeedFactor.Evaluate(scale);
         m_damagePerSecond *= DifficultySettings.Instance().m_zombieDamageFactor.Evaluate(scale);
-        // Scales the current budget only; the refill in resting uses m_maxDamagePerAttack, which
-        // the curve never touches.
-        m_maxAllowedDamage *= DifficultySettings.Instance().m_zombieMaxDamageFactor.Evaluate(scale);
+        // Scales the per-attack maximum that resting refills from, and resets the current budget to it.
+        m_maxDamagePerAttack *= DifficultySettings.Instance().m_zombieMaxDamageFactor.Evaluate(scale);
+        m_maxAllowedDamage = m_maxDamagePerAttack;
 
         CanBeShotByPlayer can = gameObject.GetComponent<CanBeShotByPlayer>();
         can.m_damageScale *= DifficultySettings.Instance().m_zombiePlayerBulletFactor.Evaluate(scale);
