@@ -59,11 +59,11 @@ class AIAutomaticGun : MonoBehaviour
 		
         if(m_currentRecoil < 0.0f)
         {
-            CanBeAttackedByEnemy m_target = m_soldier.GetObjectToAttack();
+            CanBeAttackedByEnemy target = m_soldier.GetObjectToAttack();
 
-            if (m_target != null)
+            if (target != null)
             {
-                Vector3 targetPos = m_target.transform.position;
+                Vector3 targetPos = target.transform.position;
 
                 Vector3 toTarget = targetPos - transform.position;
 
@@ -83,7 +83,7 @@ class AIAutomaticGun : MonoBehaviour
                     Vector3 muzzlePos = m_muzzle.transform.position;
                     // The parent's position is given as the second point, while the sentry gives
                     // the muzzle position twice.
-                    m_effect.Shoot(muzzlePos, (transform as Transform).parent.position, attackPos, OnBulletHitCallback);
+                    m_effect.Shoot(muzzlePos, transform.parent.position, attackPos, OnBulletHitCallback);
                 }
             }
         }

@@ -202,13 +202,13 @@ public class AIController : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// The frontier is re-sorted each pass by cost plus straight-line estimate, and result serves
+	/// The frontier is re-sorted each pass by cost plus straight-line estimate, and expanded serves
 	/// as the closed set. Returns waypoints from source to destination, or null when unreachable.
 	/// </summary>
 	private List<AIWayPoint> AstarRouteBetween( AIWayPoint sourcePoint, AIWayPoint destinationPoint, float maxPreferredDistance )
 	{
 		List<AstarWayPoint> frontier = new List<AstarWayPoint>();
-		List<AstarWayPoint> result = new List<AstarWayPoint>();
+		List<AstarWayPoint> expanded = new List<AstarWayPoint>();
 		
 		// The start's prev stays null, which marks where the walk back ends.
 		AstarWayPoint newPoint = new AstarWayPoint(sourcePoint, destinationPoint);
@@ -227,7 +227,7 @@ public class AIController : MonoBehaviour
 										return point.total;
 									} );
 			AstarWayPoint selected = frontier.PopFront();
-			result.Add( selected );
+			expanded.Add( selected );
 		
 			if( selected.point == destinationPoint )
 			{
@@ -248,7 +248,7 @@ public class AIController : MonoBehaviour
 			foreach( AIWayPointLink link in selected.point.m_links )
 			{
 				// Waypoints that were already expanded are skipped.
-				if( result.Find(delegate(AstarWayPoint test) {return test.point == link.m_end; }) != null )
+				if( expanded.Find(delegate(AstarWayPoint test) {return test.point == link.m_end; }) != null )
 				{
 					continue;
 				}
@@ -295,13 +295,13 @@ public class AIController : MonoBehaviour
 		if( route != null )
 		{
 			// Positions stay in route order, source first.
-			List<Vector3> reverse = new List<Vector3>();
+			List<Vector3> positions = new List<Vector3>();
 			foreach( AIWayPoint wp in route )
 			{
-				reverse.Add( wp.transform.position );
+				positions.Add( wp.transform.position );
 			}
 			
-			return reverse;
+			return positions;
 		}
 		
 		return null;

@@ -89,7 +89,7 @@ public class ArcMesh : MonoBehaviour
 		float stepLength = 1/(float)(m_numPoints - 1);
 		
 		// This is the camera position, not a direction; toCam is derived from it per point.
-		Vector3 forward = Camera.main.transform.position;
+		Vector3 cameraPos = Camera.main.transform.position;
 		
 		for( int i = 0; i < m_numPoints; i++ )
 		{
@@ -168,7 +168,7 @@ public class ArcMesh : MonoBehaviour
 				Vector3 p0 = (i==(m_numPoints-1))? m_points[i-1] : pos;
 				Vector3 p1 = (i==(m_numPoints-1))? pos : m_points[i+1];
 				Vector3 side = p1 - p0;
-				Vector3 toCam = (forward - pos);
+				Vector3 toCam = (cameraPos - pos);
 				// Perpendicular to both the segment and the view line, so the ribbon's flat side
 				// faces the camera.
 				Vector3 up = Vector3.Cross( side, toCam ).normalized;

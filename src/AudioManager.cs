@@ -170,11 +170,11 @@ internal class AudioManager : MonoBehaviour
 
             // A source that has never played has a null clip and would throw here, but
             // GetFreeSource only reaches this once all sources are playing.
-            float timeLeft = m_sources[i].m_source.time / m_sources[i].m_source.clip.length;
-            if( timeLeft > bestSoFar )
+            float fractionPlayed = m_sources[i].m_source.time / m_sources[i].m_source.clip.length;
+            if( fractionPlayed > bestSoFar )
             {
                 bestSource = m_sources[i];
-                bestSoFar = timeLeft;
+                bestSoFar = fractionPlayed;
             }
         }
 

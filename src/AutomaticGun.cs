@@ -241,12 +241,12 @@ class LocalAutomaticGun : MonoBehaviour {
 		playerGunBase.m_skillShotThreshold = m_spec.m_skillShotThreshold;
 	}
 	private void SetupGunAmmoFromSpec() {
-		m_gunAmmo.m_autoReloadTime = (float)m_spec.m_reloadTime;
-		m_gunAmmo.m_manualReloadTime = (float)m_spec.m_manualReloadTime;
-		m_gunAmmo.m_clipSize = (int)m_spec.m_clipSize;
-		m_gunAmmo.m_startAmmo = (int)m_spec.m_startAmmo;
-		m_gunAmmo.m_ammoPickupValue = (int)m_spec.m_ammoPickupValue;
-		m_gunAmmo.m_bulletsUsedPerFire = (int)m_spec.m_bulletsUsedPerFire;
+		m_gunAmmo.m_autoReloadTime = m_spec.m_reloadTime;
+		m_gunAmmo.m_manualReloadTime = m_spec.m_manualReloadTime;
+		m_gunAmmo.m_clipSize = m_spec.m_clipSize;
+		m_gunAmmo.m_startAmmo = m_spec.m_startAmmo;
+		m_gunAmmo.m_ammoPickupValue = m_spec.m_ammoPickupValue;
+		m_gunAmmo.m_bulletsUsedPerFire = m_spec.m_bulletsUsedPerFire;
 		m_gunAmmo.ApplySpec();
         // The recoil reset time is at least 2 s, or the longest fire-pattern delay plus 1 s.
         foreach (var pat in m_spec.m_firePattern)
@@ -307,13 +307,13 @@ class LocalAutomaticGun : MonoBehaviour {
 				Vector3 differenceNormal = difference.normalized;
 				// The direction is normalized, so this is the plain distance, not its square. It
 				// is compared with the range.
-				float sqrDistance = Vector3.Dot(difference, differenceNormal);
+				float distance = Vector3.Dot(difference, differenceNormal);
 				
 				// The target counts as lined up when it is within about 18 degrees of the owner's
 				// facing.
 				targetIsInline = Vector3.Dot(differenceNormal, m_owningGameObject.transform.forward) > 0.95f;
 	
-				if ( targetIsInline && m_currentRecoil < 0 && m_gunAmmo.GetAmmo() > 0 && m_playerState.m_allowShooting && sqrDistance < m_spec.m_range && m_playerState.CanSeeTarget()) {
+				if ( targetIsInline && m_currentRecoil < 0 && m_gunAmmo.GetAmmo() > 0 && m_playerState.m_allowShooting && distance < m_spec.m_range && m_playerState.CanSeeTarget()) {
 					// do recoild
 					m_currentRecoil = m_spec.m_firePattern[m_recoilIndex];
                     m_recoilIndex++;
@@ -321,9 +321,9 @@ class LocalAutomaticGun : MonoBehaviour {
                         m_recoilIndex = 0;
 
 					// inverted falloff.
-					float bulletDispersionBlend = Mathf.Min( sqrDistance / 30.0f, 1.0f);
+					float bulletDispersionBlend = Mathf.Min( distance / 30.0f, 1.0f);
 					// Leads a moving target by its velocity times the bullet's flight time.
-					float travelTime = sqrDistance / m_spec.m_bulletSpeed;
+					float travelTime = distance / m_spec.m_bulletSpeed;
 					Vector3 factoredVelocity = m_playerState.GetTargetVelocity();
 					shootPosition += factoredVelocity * travelTime;
 	
@@ -364,7 +364,7 @@ class LocalAutomaticGun : MonoBehaviour {
 					}
 					
 					m_muzzle.PlayAnimation();
-					m_canBeAttackedByEnemyBehaviour.OnSpotted( sqrDistance * sqrDistance);
+					m_canBeAttackedByEnemyBehaviour.OnSpotted( distance * distance);
 					
 					// The recoil index stays where it is while shots keep coming and goes back to
 					// 0 once this timer runs out.

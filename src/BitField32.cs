@@ -13,19 +13,19 @@ public class BitField32
 
 	public void SetOn( int i )
 	{
-		uint shift = (uint)(1 << i);
-		m_fields |= shift;
+		uint mask = (uint)(1 << i);
+		m_fields |= mask;
 	}
 
 	public void SetOff( int i )
 	{
-		uint shift = ~(uint)(1 << i);
-		m_fields &= shift;
+		uint mask = ~(uint)(1 << i);
+		m_fields &= mask;
 	}
 
 	public bool IsSet( int i )
 	{
-		uint shift = (uint)(1 << i);
-		return ( m_fields & shift ) != 0;
+		uint mask = (uint)(1 << i);
+		return ( m_fields & mask ) != 0;
 	}
 };

@@ -144,17 +144,15 @@ public class BombEnemy : MonoBehaviour
 		if(m_state == eState.CHASING_VISIBLE_PREY)
 		{
 			Vector3 toPlayer = m_objectToAttack.transform.position - transform.position;
-			// This is the plain distance, not its square, despite the name; the thresholds below
-			// compare against distance.
-			float distSq = toPlayer.magnitude;
-			toPlayer *= 1.0f / distSq;
+			float distance = toPlayer.magnitude;
+			toPlayer *= 1.0f / distance;
 
 			Vector3 target = m_objectToAttack.transform.position;
-			if(distSq < 5.0f)
+			if(distance < 5.0f)
 			{
 				// Leads the target by its velocity times the random factor times the time to cover
 				// the gap at attack speed, e.g. distance 4 at speed 5 gives 0.8 s.
-				target += m_objectToAttack.rigidbody.velocity * m_targetVelocityFactor * (distSq / m_attackSpeed);
+				target += m_objectToAttack.rigidbody.velocity * m_targetVelocityFactor * (distance / m_attackSpeed);
 			}
 
 			if(m_targetPositions.Count == 0)
@@ -170,7 +168,7 @@ public class BombEnemy : MonoBehaviour
 			}
 
 			float speed = m_walkSpeed;
-			if(distSq < 6.0f)
+			if(distance < 6.0f)
 			{
 				speed = m_attackSpeed;
 			}
@@ -181,7 +179,7 @@ public class BombEnemy : MonoBehaviour
 			}
 			velocity =(m_targetPositions[0] - transform.position).normalized * speed;
  
-			if(distSq < m_distanceToExplode)
+			if(distance < m_distanceToExplode)
 			{
 				// Goes through the OnKilled message so every component on the object reacts, then
 				// Explode disables this object.
@@ -296,7 +294,7 @@ public class BombEnemy : MonoBehaviour
 
 		m_targetPositions.Clear();
 		m_targetPositions.Add(target);
-		m_nextTargetPositionChangeTime = Time.time + 5.0f;
+		m_nextTargetPositionChangeTime = Time.time + TIME_TO_CHANGE_WANDER_TARGET;
 
 		m_dirty =true;
 	}

@@ -86,8 +86,8 @@ internal class BoostAwardsWidget : MonoBehaviour
 		}
 		// Any award keeps the whole panel up for another 5 seconds.
 		m_timeToLive = 5.0f;	// the number of seconds it will take for the widget to disappear off the screen again
-		UILabel text = widget.gameObject.GetComponentInChildren<UILabel>();
-		text.text = "+" + NGUIUtils.GetNiceNumber(currentValue);
+		UILabel label = widget.gameObject.GetComponentInChildren<UILabel>();
+		label.text = "+" + NGUIUtils.GetNiceNumber(currentValue);
 	}
 
 	void Update()

@@ -26,9 +26,9 @@ class ChangeSoldierWidget : MonoBehaviour
 		m_soldiersHealthBars[2] = GameObjectUtils.GetChildComponent<UISlider>(transform, "03HealthBar");
 		m_soldiersHealthBars[3] = GameObjectUtils.GetChildComponent<UISlider>(transform, "04HealthBar");
 		
-		foreach(var sol in m_soldiersHealthBars)
+		foreach(var healthBar in m_soldiersHealthBars)
 		{
-			sol.sliderValue = 0.0f;
+			healthBar.sliderValue = 0.0f;
 		}
 		
 	}

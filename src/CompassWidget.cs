@@ -132,7 +132,7 @@ public class CompassWidget : MonoBehaviour
 						
 						angleBetween = Mathf.Min(angleBetween, m_angleForTopSpeed);
 						
-						float angleScale = (float)(angleBetween * Mathf.Deg2Rad / m_angleForTopSpeed);
+						float angleScale = angleBetween * Mathf.Deg2Rad / m_angleForTopSpeed;
 						
 						screenDir = Vector3.RotateTowards(m_lastScreenDirection, 
 							screenDir, angleScale*m_rotateSpeed*Time.deltaTime, 0);

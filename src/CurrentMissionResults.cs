@@ -184,14 +184,14 @@ public class CurrentMissionResults : MonoBehaviour {
         AnalyticsTracker.Instance().LogEvent("MissionResults", parameters);
 
         string difficulty = " EASY";
-        float iDiff = CurrentMissionSetup.Instance().GetLevelSpec().m_difficultyScale;
+        float difficultyScale = CurrentMissionSetup.Instance().GetLevelSpec().m_difficultyScale;
         // The difficulty bands split m_difficultyScale into thirds. Each label starts with a space
         // because it is appended straight after the mode name.
-        if (iDiff > 0.6666f)
+        if (difficultyScale > 0.6666f)
         {
             difficulty = " HARD";
         }
-        else if (iDiff > 0.33333f)
+        else if (difficultyScale > 0.33333f)
         {
             difficulty = " MEDIUM";
         }

@@ -41,23 +41,23 @@ internal class DeadlyExplosion : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		int num = ExplosionUtils.CreateExplosion(base.transform.position, m_exlosionRadius, m_damage, m_knockBackImpulse, true);
-		if (num > 0)
+		int numKilled = ExplosionUtils.CreateExplosion(base.transform.position, m_exlosionRadius, m_damage, m_knockBackImpulse, true);
+		if (numKilled > 0)
 		{
 			if (base.transform.parent != null && base.transform.parent.GetComponent<Missile>() != null)
 			{
-				StatsData.Instance().OnMissileDroneKill(num);
+				StatsData.Instance().OnMissileDroneKill(numKilled);
 				return;
 			}
 			if (BuildSettings.UseLocalisedStrings())
 			{
-				MessageManager2d.Instance().AddSecondaryMessage(string.Format(Localization.instance.Get("TEXT_Hud_Msg_Explosive_Kill"), num), 3f);
+				MessageManager2d.Instance().AddSecondaryMessage(string.Format(Localization.instance.Get("TEXT_Hud_Msg_Explosive_Kill"), numKilled), 3f);
 			}
 			else
 			{
-				MessageManager2d.Instance().AddSecondaryMessage("EXPLOSIVE KILL x" + num, 3f);
+				MessageManager2d.Instance().AddSecondaryMessage("EXPLOSIVE KILL x" + numKilled, 3f);
 			}
-			StatsData.Instance().OnExplosionKill(num);
+			StatsData.Instance().OnExplosionKill(numKilled);
 		}
 	}
 }

@@ -25,14 +25,13 @@ internal class DefectantExplosion : MonoBehaviour
 	/// </summary>
 	private void Explode()
 	{
-		Collider[] array = Physics.OverlapSphere(base.transform.position, m_exlosionRadius, (int)LayerManager.m_explosionEffectedLayers);
-		Collider[] array2 = array;
-		foreach (Collider collider in array2)
+		Collider[] colliders = Physics.OverlapSphere(base.transform.position, m_exlosionRadius, (int)LayerManager.m_explosionEffectedLayers);
+		foreach (Collider collider in colliders)
 		{
-			EnemySight componentInChildren = collider.GetComponentInChildren<EnemySight>();
-			if (componentInChildren != null)
+			EnemySight enemySight = collider.GetComponentInChildren<EnemySight>();
+			if (enemySight != null)
 			{
-				componentInChildren.DefectToPlayersSide();
+				enemySight.DefectToPlayersSide();
 				StatsData.Instance().OnDefectantHit();
 			}
 		}

@@ -29,9 +29,9 @@ class DeployGroundTeamQuickLinkWidget : MonoBehaviour
 		// The list is rebuilt every frame with helicopters that are ready for a ground mission and
 		// whose location lets a ground team in.
 		m_helicopters.Clear();
-		for(int helicopter = 0; helicopter < m_helicopterController.GetNumHelicopters(); helicopter++)
+		for(int i = 0; i < m_helicopterController.GetNumHelicopters(); i++)
 		{
-			HelicopterData helicopterData = m_helicopterController.GetHelicopterByIndex(helicopter);
+			HelicopterData helicopterData = m_helicopterController.GetHelicopterByIndex(i);
 			if(helicopterData.IsReadyForGroundMission() == true)
 			{
 				GlobeLocationData location = GlobeDataController.Instance().GetLocationData(helicopterData.GetLocationID());

@@ -12,8 +12,7 @@ internal class DisableComponentsWhenKilled : MonoBehaviour
 
 	private void OnKilled(bool killedByPlayer)
 	{
-		MonoBehaviour[] behaviours = m_behaviours;
-		foreach (MonoBehaviour monoBehaviour in behaviours)
+		foreach (MonoBehaviour monoBehaviour in m_behaviours)
 		{
 			// Skips itself so OnRevived can still be received.
 			if (monoBehaviour != this)
@@ -35,8 +34,7 @@ internal class DisableComponentsWhenKilled : MonoBehaviour
 
 	private void OnRevived()
 	{
-		MonoBehaviour[] behaviours = m_behaviours;
-		foreach (MonoBehaviour monoBehaviour in behaviours)
+		foreach (MonoBehaviour monoBehaviour in m_behaviours)
 		{
 			// Revival re-enables every cached behaviour, including ones that were disabled before
 			// death.

@@ -43,7 +43,7 @@ internal class DoomsdayScreen : MonoBehaviour
 
 		float startTime = Time.time;
 
-		GlobeDoomsdayMissileLocation[]	missileStartLocations = ((GlobeLocationRenderer)GlobeLocationRenderer.Instance()).GetComponentsInChildren<GlobeDoomsdayMissileLocation>();
+		GlobeDoomsdayMissileLocation[]	missileStartLocations = GlobeLocationRenderer.Instance().GetComponentsInChildren<GlobeDoomsdayMissileLocation>();
 		List<GlobeLocationData> locations = GlobeDataController.Instance().GetLocations();
 
 		foreach (GlobeLocationData location in locations)

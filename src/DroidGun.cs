@@ -59,7 +59,7 @@ internal class DroidGun : MonoBehaviour
         return (Time.time - m_lastFireTime < 0.25f);
     }
 
-    Ray g_ray = new Ray();
+    Ray m_ray = new Ray();
 
     void Update()
     {
@@ -168,14 +168,14 @@ internal class DroidGun : MonoBehaviour
             if (value < targetValue)
             {
                 // blocked
-                g_ray.origin = transform.position;
-                g_ray.direction = targetVector;
+                m_ray.origin = transform.position;
+                m_ray.direction = targetVector;
 
                 RaycastHit hitInfo;
 
                 // Visible when nothing blocks the ray or the first thing hit is the candidate
                 // itself.
-                if (Physics.Raycast(g_ray, out hitInfo, distance, LayerManager.m_playerBulletCollisionLayers) == false || hitInfo.collider == collider)
+                if (Physics.Raycast(m_ray, out hitInfo, distance, LayerManager.m_playerBulletCollisionLayers) == false || hitInfo.collider == collider)
                 {
                     target = collider.gameObject;
                     targetValue = value;
