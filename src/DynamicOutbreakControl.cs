@@ -120,8 +120,8 @@ public class DynamicOutbreakControl : MonoBehaviour
 			
 			
 			
-			float val1 = m_minNumInfections;
-			float val2 = m_maxNumInfections;
+			float minInfections = m_minNumInfections;
+			float maxInfections = m_maxNumInfections;
 			
 			if(m_numTargetsSet > 0)
 			{
@@ -133,16 +133,16 @@ public class DynamicOutbreakControl : MonoBehaviour
 				
 				if(avr >mid)
 				{
-					val1 += delta;
+					minInfections += delta;
 				}
 				else
 				{
-					val2 +=	delta;
+					maxInfections +=	delta;
 				}
 			}
 			
 			
-			m_desiredInfectionToAdd = Random.Range(val1,val2);
+			m_desiredInfectionToAdd = Random.Range(minInfections,maxInfections);
 			
 			// The running total uses the full drawn target, before the current count is
 			// subtracted, so the average tracks the targets themselves.

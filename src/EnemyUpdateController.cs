@@ -123,10 +123,10 @@ public class EnemyUpdateController : MonoBehaviour
     public void AddSpawnPoint(GameObject prefab, Vector3 position)
     {
 
-        int num = 0;
-        // TryGetValue leaves num at 0 for a prefab not seen before.
-        m_numEnemies.TryGetValue(prefab, out num);
-        m_numEnemies[prefab] = num + 1;
+        int numSpawnPoints = 0;
+        // TryGetValue leaves numSpawnPoints at 0 for a prefab not seen before.
+        m_numEnemies.TryGetValue(prefab, out numSpawnPoints);
+        m_numEnemies[prefab] = numSpawnPoints + 1;
 
         int key = prefab.name.GetHashCode();
 
@@ -170,12 +170,12 @@ public class EnemyUpdateController : MonoBehaviour
         foreach(var kvp in m_numEnemies)
         {
             GameObject prefab = kvp.Key;
-            int num = kvp.Value;
+            int numSpawnPoints = kvp.Value;
             int key = prefab.name.GetHashCode();
 
             // CeilToInt keeps at least one object per prefab, so the total can go a little over
             // MAX_ENEMY_OBJECTS.
-            GameObjectPool pool = new GameObjectPool(prefab, transform, Mathf.CeilToInt(num * scale), false);
+            GameObjectPool pool = new GameObjectPool(prefab, transform, Mathf.CeilToInt(numSpawnPoints * scale), false);
             m_ememyPools[key] = pool;
         }
     }
@@ -353,9 +353,9 @@ public class EnemyUpdateController : MonoBehaviour
         // callback.
         int totalSlice = 1;
         int curSlice = 0;
-        float m_meetingsPerSlice = (float)m_ownedRoundRobinCallbacks.Count / (float)totalSlice;
-        int startingMeeting = Mathf.FloorToInt(curSlice * m_meetingsPerSlice);
-        int finishingMeeting = Mathf.CeilToInt(startingMeeting + m_meetingsPerSlice);
+        float meetingsPerSlice = (float)m_ownedRoundRobinCallbacks.Count / (float)totalSlice;
+        int startingMeeting = Mathf.FloorToInt(curSlice * meetingsPerSlice);
+        int finishingMeeting = Mathf.CeilToInt(startingMeeting + meetingsPerSlice);
 
         m_nextEnemyOwnedRoundRobinToUpdate++;
 

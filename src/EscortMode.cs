@@ -293,22 +293,22 @@ public class EscortMode : MonoBehaviour
 		if (m_dropOffSetPiece.gameObject.activeInHierarchy == false || m_dropOffSetPiece.HasLanded())
         {
 			m_numSavedCivilians = 0;
-			int activeCount = 0;
+			int inactiveCount = 0;
 			int deadCount = 0;
 			foreach(Health civilianHealth in m_civilianHealth)
 			{
-				// Dead and saved (inactive) escortees both count in activeCount, which is really
-				// the number no longer in play; it is compared against m_numInactiveCivilians.
+				// Dead and saved (inactive) escortees both count in inactiveCount, the number no longer
+				// in play; it is compared against m_numInactiveCivilians.
 				if(civilianHealth.IsDead())
 				{
 					deadCount ++;
-					activeCount ++;
+					inactiveCount ++;
 				}
 				else
 				{
 					if(!civilianHealth.gameObject.activeInHierarchy)
 					{
-						activeCount++;
+						inactiveCount++;
 					}
 				}
 
@@ -349,10 +349,10 @@ public class EscortMode : MonoBehaviour
 			}
 
             // The chain is rebuilt only when someone leaves play, not every frame.
-            if (m_numInactiveCivilians != activeCount)
+            if (m_numInactiveCivilians != inactiveCount)
             {
                 SetFollowingChain();
-                m_numInactiveCivilians = activeCount;
+                m_numInactiveCivilians = inactiveCount;
             }
 
             // Mission ends once every escortee is dead or saved; results wait 5 s if any were

@@ -47,10 +47,10 @@ internal class ExplodingObject : MonoBehaviour
 		GameObjectUtils.SetActiveRecursively(m_activeModel, false);
 		GameObjectUtils.SetActiveRecursively(m_destroyedModel, true);
 		// The pool may return no instance when all of its objects are in use.
-		GameObject gameObject = ExplosionPoolController.Instance().Create(m_explosionId, base.transform.position, base.transform.rotation);
-		if (gameObject != null)
+		GameObject explosion = ExplosionPoolController.Instance().Create(m_explosionId, base.transform.position, base.transform.rotation);
+		if (explosion != null)
 		{
-			gameObject.SendMessage("OnExplode");
+			explosion.SendMessage("OnExplode");
 		}
 		TargetReticles.Instance().RemoveTargetIcon(base.transform, null);
 	}

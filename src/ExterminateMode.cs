@@ -132,9 +132,9 @@ public class ExterminateMode : MonoBehaviour
 				{
 					// Computed from the remaining pods over the total, so it is the fraction left
 					// rather than killed; a total of zero would divide by zero.
-					float percentageKilled = (float)numberOfRemainingPods / (float)m_zomPodController.GetTotalNumZomPods();
+					float fractionRemaining = (float)numberOfRemainingPods / (float)m_zomPodController.GetTotalNumZomPods();
 					
-					ExterminationResults extermResults = new ExterminationResults( CurrentMissionSetup.Instance().GetInfectionLevel(), percentageKilled * CurrentMissionSetup.Instance().GetInfectionLevel() );
+					ExterminationResults extermResults = new ExterminationResults( CurrentMissionSetup.Instance().GetInfectionLevel(), fractionRemaining * CurrentMissionSetup.Instance().GetInfectionLevel() );
 					CurrentMissionResults results = CurrentMissionResults.Instance();
 					
 					results.MissionFinished( extermResults, m_extractionLogic.IsPlayerExtracted() );

@@ -30,18 +30,18 @@ public class ExtractionArea : MonoBehaviour
 
 	private void OnTriggerEnter(Collider other)
 	{
-		Civilian component = other.gameObject.GetComponent<Civilian>();
-		if (component != null && !m_collectedCivilians.Contains(component))
+		Civilian civilian = other.gameObject.GetComponent<Civilian>();
+		if (civilian != null && !m_collectedCivilians.Contains(civilian))
 		{
 			if (m_safePoint != null && m_takeCiviliansToSafePoint)
 			{
-				CharacterFollowObject component2 = component.GetComponent<CharacterFollowObject>();
-				component2.SetTargetPosition(m_safePoint.position);
+				CharacterFollowObject followObject = civilian.GetComponent<CharacterFollowObject>();
+				followObject.SetTargetPosition(m_safePoint.position);
 			}
-			m_collectedCivilians.Add(component);
+			m_collectedCivilians.Add(civilian);
 		}
-		LocalPlayer component3 = other.gameObject.GetComponent<LocalPlayer>();
-		if (component3 != null)
+		LocalPlayer localPlayer = other.gameObject.GetComponent<LocalPlayer>();
+		if (localPlayer != null)
 		{
 			m_playerInExtractionArea = true;
 		}
@@ -49,28 +49,28 @@ public class ExtractionArea : MonoBehaviour
 
 	private void OnTriggerStay(Collider other)
 	{
-		CanPerformAction component = other.gameObject.GetComponent<CanPerformAction>();
-		if (component != null && component.m_wantingAction)
+		CanPerformAction actionPerformer = other.gameObject.GetComponent<CanPerformAction>();
+		if (actionPerformer != null && actionPerformer.m_wantingAction)
 		{
-			Debug.Log("Exit the world " + component.gameObject.name);
+			Debug.Log("Exit the world " + actionPerformer.gameObject.name);
 			// Objects that request an action inside the area leave the world by being deactivated.
-			component.gameObject.SetActive(false);
+			actionPerformer.gameObject.SetActive(false);
 		}
 	}
 
 	private void OnTriggerExit(Collider other)
 	{
-		LocalPlayer component = other.gameObject.GetComponent<LocalPlayer>();
-		if (component != null)
+		LocalPlayer localPlayer = other.gameObject.GetComponent<LocalPlayer>();
+		if (localPlayer != null)
 		{
 			m_playerInExtractionArea = false;
 			// The player exit returns early; the player is never treated as a civilian.
 			return;
 		}
-		Civilian component2 = other.gameObject.GetComponent<Civilian>();
-		if (component2 != null)
+		Civilian civilian = other.gameObject.GetComponent<Civilian>();
+		if (civilian != null)
 		{
-			m_collectedCivilians.Remove(component2);
+			m_collectedCivilians.Remove(civilian);
 		}
 	}
 

@@ -17,12 +17,12 @@ public class ExtractionData : MonoBehaviour
     if(g_instance != null)
     {
       // Make sure objects under this go to gInstance.
-      Transform transparent = g_instance.transform;
+      Transform newParent = g_instance.transform;
       // Reparenting removes the child from this transform, so index 0 is always the next one and
       // the loop ends when the count reaches zero.
       while(transform.childCount > 0)
       {
-	transform.GetChild(0).parent = transparent;
+	transform.GetChild(0).parent = newParent;
       }
 
       // Setting the flag on the surviving instance is what releases its Start coroutine.

@@ -38,8 +38,8 @@ internal class FETimeManager : MonoBehaviour
 		{
 			dt = 20.0f;	
 		}		
-		Transform transparent = ExtractionData.Instance().transform;
-		GameObjectUtils.SendMessageToChildren(transparent, "OnApplyTimeLapse", dt, false);
+		Transform dataRoot = ExtractionData.Instance().transform;
+		GameObjectUtils.SendMessageToChildren(dataRoot, "OnApplyTimeLapse", dt, false);
 
         // For example, dt 0.25 gives 3 sub-ticks of about 0.083 s; dt 5 is clamped to 10 sub-ticks
         // of 0.5 s each.
@@ -48,6 +48,6 @@ internal class FETimeManager : MonoBehaviour
         float fixedSubTick = dt / subTicks;
 
         for (int i = 0; i < subTicks; i++)
-    		GameObjectUtils.SendMessageToChildren(transparent, "OnApplyFixedTimeLapse", fixedSubTick, false);
+    		GameObjectUtils.SendMessageToChildren(dataRoot, "OnApplyFixedTimeLapse", fixedSubTick, false);
     }
 }

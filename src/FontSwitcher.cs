@@ -50,7 +50,7 @@ public class FontSwitcher : MonoBehaviour
 			GameObject frontEndFabFont = Resources.Load("Fonts/" + language + "/FE_Font", typeof(GameObject)) as GameObject;
 			if (frontEndFabFont)
 			{
-				m_frontendFont.replacement = frontEndFabFont.GetComponent<UIFont>() as UIFont;
+				m_frontendFont.replacement = frontEndFabFont.GetComponent<UIFont>();
 			}
 		}
 		
@@ -59,15 +59,15 @@ public class FontSwitcher : MonoBehaviour
 		{
 			if (m_heroFont)
 			{
-				m_heroFont.replacement = heroFabFont.GetComponent<UIFont>() as UIFont;
+				m_heroFont.replacement = heroFabFont.GetComponent<UIFont>();
 			}
 			if (m_feHeroFont)
 			{
-				m_feHeroFont.replacement = heroFabFont.GetComponent<UIFont>() as UIFont;
+				m_feHeroFont.replacement = heroFabFont.GetComponent<UIFont>();
 			}
 			if (m_inAppHeroFont)
 			{
-				m_inAppHeroFont.replacement = heroFabFont.GetComponent<UIFont>() as UIFont;
+				m_inAppHeroFont.replacement = heroFabFont.GetComponent<UIFont>();
 			}
 		}
 	}

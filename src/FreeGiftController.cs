@@ -46,17 +46,17 @@ public class FreeGiftController : MonoBehaviour {
 	
 	private void CheckForFreeZomberry() {
 		if(ZomberryPot.Instance().m_useConstantValues) {
-			int val = ZomberryPot.Instance().GetNumForRandomReward();
-			if(val > 0)
-				RandomZomberryRewardWidget.Instance().Show(val);
+			int numToReward = ZomberryPot.Instance().GetNumForRandomReward();
+			if(numToReward > 0)
+				RandomZomberryRewardWidget.Instance().Show(numToReward);
 		}
 		else {
 			// Both soldier level-ups and research spends count as a spend here.
 			m_remainingSpendsForFreeZomberry--;
 				
 			if(m_remainingSpendsForFreeZomberry <= 0) {
-				int val = ZomberryPot.Instance().GetNumForRandomReward();
-				if(val > 0){
+				int numToReward = ZomberryPot.Instance().GetNumForRandomReward();
+				if(numToReward > 0){
 					m_freeZomberryIndex++;
 					// Once the configured list is used up, each later gap is drawn from 10 to 19
 					// spends, since the int overload of Random.Range excludes its upper bound.
@@ -67,7 +67,7 @@ public class FreeGiftController : MonoBehaviour {
 						m_remainingSpendsForFreeZomberry = m_numSpendsForFreeZomberry[m_freeZomberryIndex];	
 					}
 					
-					RandomZomberryRewardWidget.Instance().Show(val);					
+					RandomZomberryRewardWidget.Instance().Show(numToReward);					
 				}
 			}
 		}

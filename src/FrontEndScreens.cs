@@ -15,11 +15,11 @@ public class FrontEndScreens : MonoBehaviour
 	{		
 		foreach (GameObject screen in m_screens)
 		{
-			T type = screen.GetComponent<T>();
+			T component = screen.GetComponent<T>();
 			// Unity objects convert to false when missing or destroyed.
-			if (type)
+			if (component)
 			{
-				return type;
+				return component;
 			}
 		}
 		// Null when no listed screen carries a component of that type.

@@ -38,10 +38,10 @@ class GeneralAudioManager : MonoBehaviour
 		}
 		
 		m_idToClip = new Dictionary<string, Clip>(m_clips.Length);
-		foreach (Clip current in m_clips)
+		foreach (Clip clip in m_clips)
 		{
 			// Add throws on a duplicate m_ID, so IDs must be unique.
-			m_idToClip.Add(current.m_ID, current);
+			m_idToClip.Add(clip.m_ID, clip);
 		}
 	}
 	

@@ -36,10 +36,10 @@ class GrenadeWidget : MonoBehaviour
             m_ammo.text = string.Empty + m_numGrenades;
 
             // render the gold button?
-            bool property = (m_numGrenades == 0);
-            if (m_goldButton.activeInHierarchy != property)
+            bool outOfGrenades = (m_numGrenades == 0);
+            if (m_goldButton.activeInHierarchy != outOfGrenades)
             {
-                GameObjectUtils.SetActiveRecursively(m_goldButton, property);
+                GameObjectUtils.SetActiveRecursively(m_goldButton, outOfGrenades);
             }
         }
     }

@@ -30,13 +30,13 @@ internal class GunStatsWidget : MonoBehaviour
   /// </summary>
   private void InitStatWidget(string statName, string widgetName)
   {
-    EquipmentStat childComponent = GameObjectUtils.GetChildComponent<EquipmentStat>(((Component) this.m_gun).transform, statName);
-    if ((UnityEngine.Object) childComponent == (UnityEngine.Object) null)
+    EquipmentStat childComponent = GameObjectUtils.GetChildComponent<EquipmentStat>(this.m_gun.transform, statName);
+    if (childComponent == null)
       return;
-    GameObject gameObject = GameObjectUtils.FindChildGameObject(this.transform, widgetName);
-    if ((UnityEngine.Object) gameObject == (UnityEngine.Object) null)
+    GameObject statWidget = GameObjectUtils.FindChildGameObject(this.transform, widgetName);
+    if (statWidget == null)
       return;
-    gameObject.SendMessage("OnSetStat", (object) childComponent, SendMessageOptions.RequireReceiver);
+    statWidget.SendMessage("OnSetStat", childComponent, SendMessageOptions.RequireReceiver);
   }
 
   /// <summary>

@@ -23,7 +23,7 @@ internal class GunTurretStatsWidget : MonoBehaviour
 
 	public void OnSetEquipment(Equipment equipment)
 	{
-		m_towerEquipment = ((Component)equipment).GetComponent<TowerEquipment>();
+		m_towerEquipment = equipment.GetComponent<TowerEquipment>();
 		m_towerData = m_towerEquipment.m_towerDataPrefab.GetComponent<GlobeGunTurretTowerData>();
 		// Towers that are not gun turrets hide this stats widget entirely.
 		if (m_towerData == null)

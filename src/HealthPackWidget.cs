@@ -5,14 +5,14 @@ using UnityEngine;
 /// the player has no packs.
 /// </summary>
 class HealthPackWidget : MonoBehaviour {
-	private UILabel m_primaryObjectiveLabel;
+	private UILabel m_numHealthPacksLabel;
 	private GameObject m_activeState;
 	private GameObject m_inactiveState;
     private GameObject m_goldButton;
 
 	void Awake()
 	{
-		m_primaryObjectiveLabel = GameObjectUtils.GetChildComponent< UILabel >( transform, "NumLabel" );
+		m_numHealthPacksLabel = GameObjectUtils.GetChildComponent< UILabel >( transform, "NumLabel" );
 		
 		m_activeState = GameObjectUtils.FindChildGameObject( transform, "FirstAid_Available" );
 		m_inactiveState = GameObjectUtils.FindChildGameObject( transform, "FirstAid_Inactive" );
@@ -53,7 +53,7 @@ class HealthPackWidget : MonoBehaviour {
 	private void UpdateView()
 	{
 		// The count label only refreshes on enable, after applying a pack, or after buying packs.
-		m_primaryObjectiveLabel.text = string.Empty + PlayerData15.Instance().GetNumHealthPacks();
+		m_numHealthPacksLabel.text = string.Empty + PlayerData15.Instance().GetNumHealthPacks();
 	}
 	
     void OnClick()
