@@ -29,8 +29,8 @@ public class HelicopterMapObject : MonoBehaviour
 			m_hoverAnimName = m_attackAnimName;
 		}
 
-		GlobeCulledObject go = gameObject.AddComponent<GlobeCulledObject>();
-		go.m_viewAngleToCull = 0.30f;
+		GlobeCulledObject culledObject = gameObject.AddComponent<GlobeCulledObject>();
+		culledObject.m_viewAngleToCull = 0.30f;
 	}	
 
 	public void Init(HelicopterData data)

@@ -33,11 +33,11 @@ internal class HudIntroBars : MonoBehaviour
 
         // GameState may not exist yet on the first frame, so this polls once per frame until it
         // does.
-        GameState _gameState = (GameState)FindObjectOfType(typeof(GameState)) as GameState;
+        GameState _gameState = FindObjectOfType(typeof(GameState)) as GameState;
         while (_gameState == null)
         {
             yield return 0;
-            _gameState = (GameState)FindObjectOfType(typeof(GameState)) as GameState;
+            _gameState = FindObjectOfType(typeof(GameState)) as GameState;
         }
 
         while (_gameState.HasStarted() == false)

@@ -150,11 +150,11 @@ public class IAPDialog : MonoBehaviour
 		// Clears old clones first, so switching tabs does not stack items.
 		m_grid.DestroyItems();
 
-		foreach (IAPPurchaseWidget dialog in m_purchases)
+		foreach (IAPPurchaseWidget purchase in m_purchases)
 		{
-			if (dialog.GetPurchaseType() == m_filter || m_filter == ePurchaseType.ALL)
+			if (purchase.GetPurchaseType() == m_filter || m_filter == ePurchaseType.ALL)
 			{
-				GameObject newObject = Instantiate(dialog.gameObject) as GameObject;
+				GameObject newObject = Instantiate(purchase.gameObject) as GameObject;
 				GameObjectUtils.SetActiveRecursively(newObject, true);
 				// Clone widgets may deactivate themselves in OnEnable (owned gear, existing
 				// soldier); those get no OnInit but are still added to the grid.

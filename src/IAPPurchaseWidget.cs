@@ -26,12 +26,12 @@ internal class IAPPurchaseWidget : MonoBehaviour
 				float price;
 				float basePrice;
 					
-				int baseGoldCost = InAppPurchaseParams.Instance().GetGoldCost(product);
+				int goldCost = InAppPurchaseParams.Instance().GetGoldCost(product);
 				// Uses premium costs when the product has one; the base must then have a premium
 				// cost too, or basePrice 0 makes the rate infinite.
-				if (baseGoldCost > 0)
+				if (goldCost > 0)
 				{
-					price = baseGoldCost;
+					price = goldCost;
 					basePrice = InAppPurchaseParams.Instance().GetGoldCost(baseProduct);
 				}
 				else
@@ -40,10 +40,10 @@ internal class IAPPurchaseWidget : MonoBehaviour
 					basePrice = Purchases.Instance().GetProductPrice(baseProduct);
 				}
 					
-				float percentage = baseAmount / basePrice;
-				float baseCost = percentage * price;
+				float baseRate = baseAmount / basePrice;
+				float amountAtBaseRate = baseRate * price;
 					
-				float saving = packAmount - baseCost;
+				float saving = packAmount - amountAtBaseRate;
 				// Hidden when the pack is no better than the base rate.
 				if (saving <= 0)
 				{

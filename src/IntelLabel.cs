@@ -19,6 +19,6 @@ internal class IntelLabel : MonoBehaviour
   /// </summary>
   private void Update()
   {
-    this.m_label.text = string.Empty + (object) PlayerData15.Instance().GetNumResearchPoints();
+    this.m_label.text = string.Empty + PlayerData15.Instance().GetNumResearchPoints();
   }
 }

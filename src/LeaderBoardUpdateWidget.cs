@@ -31,7 +31,7 @@ internal class LeaderboardUpdateWidget : MonoBehaviour
   {
     if (this.m_showing)
     {
-      if ((double) Time.time <= (double) this.m_nextChange)
+      if (Time.time <= this.m_nextChange)
         return;
       this.StartCoroutine(this.Hide());
       this.m_nextChange = Time.time + 20f;
@@ -39,7 +39,7 @@ internal class LeaderboardUpdateWidget : MonoBehaviour
     }
     else
     {
-      if ((double) Time.time <= (double) this.m_nextChange)
+      if (Time.time <= this.m_nextChange)
         return;
       // With no leaderboard data the banner stays hidden and the check repeats in 5s.
       if (this.SetupText())
@@ -62,8 +62,8 @@ internal class LeaderboardUpdateWidget : MonoBehaviour
       if (length == -1)
         length = boardRandomPlayer.m_name.Length;
       // GetRank is zero-based, so rank 0 shows as "1" plus its suffix.
-      int num = playerScore.GetRank() + 1;
-      this.m_label.text = string.Concat(new object[] { num, NGUIUtils.GetSuffixForNumber(num), " - ", boardRandomPlayer.m_name.Substring(0, length) });
+      int rank = playerScore.GetRank() + 1;
+      this.m_label.text = string.Concat(new object[] { rank, NGUIUtils.GetSuffixForNumber(rank), " - ", boardRandomPlayer.m_name.Substring(0, length) });
       return true;
     }
     return false;
@@ -88,7 +88,7 @@ internal class LeaderboardUpdateWidget : MonoBehaviour
     state.time = state.length;
     this.m_animation.Play("LeaderboardPosition_Widget");
     while (this.m_animation.isPlaying)
-      yield return (object) 0;
+      yield return 0;
     GameObjectUtils.EnableChildren(this.transform, false, true);
   }
 
@@ -96,7 +96,7 @@ internal class LeaderboardUpdateWidget : MonoBehaviour
   {
     // Opens the leaderboard only if a front end controller exists, no tutorial is running and a
     // stage is in progress.
-    if (!((UnityEngine.Object) FrontEndStateController.Instance() != (UnityEngine.Object) null) || GameStateDataController.Instance().IsTutorial() || !GameStateDataController.Instance().IsStageInProgress())
+    if (!(FrontEndStateController.Instance() != null) || GameStateDataController.Instance().IsTutorial() || !GameStateDataController.Instance().IsStageInProgress())
       return;
     FrontEndStateController.Instance().TransitionToNewScreen("LeaderboardScreen");
   }

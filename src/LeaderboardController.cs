@@ -579,7 +579,7 @@ public class LeaderboardController : MonoBehaviour
 	void ReadSubRegion(int parentId, Hashtable ht)
 	{
 		string name = string.Empty;
-		int localPlayerUid = -1;
+		int regionId = -1;
 		float latitude = 0f;
 		float longitude = 0f;
 
@@ -596,7 +596,7 @@ public class LeaderboardController : MonoBehaviour
 			{
 				// The sub-region token comes as a string and its parsed value becomes the region
 				// id.
-				localPlayerUid = int.Parse((val as string));
+				regionId = int.Parse((val as string));
 			}
 			
 			else if (strKey == "score")
@@ -634,7 +634,7 @@ public class LeaderboardController : MonoBehaviour
 			}
 		}
 		
-		WorldLocationData.Instance().AddRegion(localPlayerUid, name, latitude, longitude, parentId);
+		WorldLocationData.Instance().AddRegion(regionId, name, latitude, longitude, parentId);
 	}
 	
 	#region public_read_only_access

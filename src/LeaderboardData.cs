@@ -142,8 +142,8 @@ public class LeaderboardData : MonoBehaviour
 
         private int FindPlayerScoreIndex(string playerToken)
         {
-            int num = m_scores.Count;
-            for (int i = 0; i < num; ++i)
+            int count = m_scores.Count;
+            for (int i = 0; i < count; ++i)
             {
                 if (m_scores[i].GetPlayerToken() == playerToken)
                 {

@@ -236,11 +236,11 @@ public class LevelCreator : MonoBehaviour
             // clean up any remaining extraction areas and spawn belonging tot he spawn/end block
             if( m_worldGrid.IsPlayerSpawnBlock(block) == false && m_worldGrid.IsExtractionEndBlock(block) == false )
             {
-                ExtractionArea ex = block.GetComponentInChildren<ExtractionArea>();
-                if (ex != null)
+                ExtractionArea extractionArea = block.GetComponentInChildren<ExtractionArea>();
+                if (extractionArea != null)
                 {
-                    GameObjectUtils.SetActiveRecursively(ex.gameObject, false);
-                    Destroy(ex.gameObject);
+                    GameObjectUtils.SetActiveRecursively(extractionArea.gameObject, false);
+                    Destroy(extractionArea.gameObject);
                 }
 
                 PlayerSpawnPoint[] spawns = block.GetComponentsInChildren<PlayerSpawnPoint>();
@@ -1135,8 +1135,8 @@ public class LevelCreator : MonoBehaviour
             {
                 // keep it!
 
-                GameObject obj = Instantiate(objectMarkers[i].m_prefab, objectMarkers[i].transform.position, objectMarkers[i].transform.rotation) as GameObject;
-                obj.transform.parent = m_worldGrid.transform;
+                GameObject explosiveObject = Instantiate(objectMarkers[i].m_prefab, objectMarkers[i].transform.position, objectMarkers[i].transform.rotation) as GameObject;
+                explosiveObject.transform.parent = m_worldGrid.transform;
             }
 
         }
@@ -1227,14 +1227,14 @@ public class LevelCreator : MonoBehaviour
         // from m_blocks.
         if (blockPrefab.m_maxNumToAllowPerLevel < 50 && m_blocksToNumRemaining.ContainsKey(blockPrefab))
         {
-            int num = m_blocksToNumRemaining[blockPrefab];
-            num = num - 1;
-            m_blocksToNumRemaining[blockPrefab] = num;
+            int numRemaining = m_blocksToNumRemaining[blockPrefab];
+            numRemaining = numRemaining - 1;
+            m_blocksToNumRemaining[blockPrefab] = numRemaining;
 
             // When the count reaches zero the template moves from m_blocks to m_removedBlocks.
             // CreateProceduralLevel adds it back on the next build, and DestroyBlock restores it
             // if one of its copies is destroyed.
-            if (num == 0)
+            if (numRemaining == 0)
             {
                 m_removedBlocks.Add(blockPrefab);
                 m_blocks.Remove(blockPrefab);
@@ -1287,18 +1287,18 @@ public class LevelCreator : MonoBehaviour
         }
         else
         {
-            int num = m_blocksToNumRemaining[found];
+            int numRemaining = m_blocksToNumRemaining[found];
 
             // A count of zero means the template sits in m_removedBlocks, so it returns to
             // m_blocks before the count goes up again.
-            if (num == 0)
+            if (numRemaining == 0)
             {
                 //put it back in
                 m_blocks.Add(found);
                 m_removedBlocks.Remove(found);
             }
 
-            m_blocksToNumRemaining[found] = num + 1;
+            m_blocksToNumRemaining[found] = numRemaining + 1;
         }
 
         DestroyImmediate(block.gameObject);
@@ -1409,9 +1409,9 @@ public class LevelCreator : MonoBehaviour
     {
         if (useSpawnBlocks)
         {
-            int seed = UnityEngine.Random.Range(0, m_spawnBlocks.Count);
+            int blockIndex = UnityEngine.Random.Range(0, m_spawnBlocks.Count);
 
-            GameObject blockGameObj = InstantiateBlock(m_spawnBlocks[seed], new Coords(m_worldGrid.GetNumColumns() / 2, m_worldGrid.GetNumRows() / 2), true);
+            GameObject blockGameObj = InstantiateBlock(m_spawnBlocks[blockIndex], new Coords(m_worldGrid.GetNumColumns() / 2, m_worldGrid.GetNumRows() / 2), true);
             // A spawn block template may lack PlayerSpawnBlock, so it is added here.
             if (blockGameObj.GetComponent<PlayerSpawnBlock>() == null)
             {
@@ -1423,8 +1423,8 @@ public class LevelCreator : MonoBehaviour
         }
         else
         {
-            int seed = UnityEngine.Random.Range(0, m_blocks.Count);
-            InstantiateBlock(m_blocks[seed], new Coords(m_levelSpec.m_gridColumns / 2, m_levelSpec.m_gridRows / 2), true);
+            int blockIndex = UnityEngine.Random.Range(0, m_blocks.Count);
+            InstantiateBlock(m_blocks[blockIndex], new Coords(m_levelSpec.m_gridColumns / 2, m_levelSpec.m_gridRows / 2), true);
         }
     }
 
@@ -2251,10 +2251,10 @@ public class LevelCreator : MonoBehaviour
 
         Vector3 position = marker.transform.position;
 
-        GameObject found = Instantiate( repairableSpec, position, marker.transform.rotation ) as GameObject;
-        found.transform.parent = parentBlock.transform;
+        GameObject repairableGameObj = Instantiate( repairableSpec, position, marker.transform.rotation ) as GameObject;
+        repairableGameObj.transform.parent = parentBlock.transform;
 
-        RepairableObject repairable = found.GetComponent<RepairableObject>();
+        RepairableObject repairable = repairableGameObj.GetComponent<RepairableObject>();
 
         m_worldGrid.m_objectsToRepair.Add( repairable );
         m_blockForRepairable[ repairable ] = parentBlock;
@@ -2488,11 +2488,11 @@ public class LevelCreator : MonoBehaviour
         List< ExitIndexToScore > storeScores = new List< ExitIndexToScore >( availableExits.Count );
         for( int spawnBlockIter = 0; spawnBlockIter < availableExits.Count; ++spawnBlockIter )
         {
-            ExitIndexToScore obj = new ExitIndexToScore();
-            obj.m_exitID = availableExits[ spawnBlockIter ];
-            obj.m_score = CalculateRepairableMakerSpawnerScore( proctectPosition, obj.m_exitID.GetWorldPosition(),
-                                                                obj.m_exitID.GetWorldExitDirection(), MIN_DISTANCE_USE_ZOMPOD_AS_SPAWN_SQ );
-            storeScores.Add( obj );
+            ExitIndexToScore exitScore = new ExitIndexToScore();
+            exitScore.m_exitID = availableExits[ spawnBlockIter ];
+            exitScore.m_score = CalculateRepairableMakerSpawnerScore( proctectPosition, exitScore.m_exitID.GetWorldPosition(),
+                                                                exitScore.m_exitID.GetWorldExitDirection(), MIN_DISTANCE_USE_ZOMPOD_AS_SPAWN_SQ );
+            storeScores.Add( exitScore );
         }
 
         // sort the exits by highest score first so we can use them in the calling function
@@ -2500,9 +2500,9 @@ public class LevelCreator : MonoBehaviour
 
         // store the order into the list
         availableExits.Clear();
-        foreach( ExitIndexToScore obj in storeScores )
+        foreach( ExitIndexToScore exitScore in storeScores )
         {
-            availableExits.Add( obj.m_exitID );
+            availableExits.Add( exitScore.m_exitID );
         }
     }
 
@@ -2530,13 +2530,13 @@ public class LevelCreator : MonoBehaviour
 
     private float CalculatePositionScore(Vector3 position, List< Vector3 > points)
     {
-        float count = 0.0f;
+        float score = 0.0f;
         foreach (Vector3 point in points)
         {
-            count += (position - point).magnitude;
+            score += (position - point).magnitude;
         }
 
-        return count;
+        return score;
     }
 
     private void CreateSpawnBlocks()

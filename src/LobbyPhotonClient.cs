@@ -240,7 +240,7 @@ public class LobbyPhotonClient : PhotonClient
 			    {
 				    // Merges into the room list: keys are added or overwritten and never removed
 				    // here.
-				    RoomHashtable[(object)key] = roomProperties[(object)key];
+				    RoomHashtable[key] = roomProperties[key];
 			    }
 				
 			    break;

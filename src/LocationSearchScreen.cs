@@ -96,8 +96,8 @@ using UnityEngine;
     {
         // GetLonLat gives x as longitude and y as latitude; the locality lookup takes latitude
         // first.
-        string locationName = LocaleAndroid.GetLocality((float)GPSController.Instance().GetLonLat().y, (float)GPSController.Instance().GetLonLat().x);
-        PlayerLocationData.Instance().SetLeaderboardLocation((float)GPSController.Instance().GetLonLat().x, (float)GPSController.Instance().GetLonLat().y, locationName);
+        string locationName = LocaleAndroid.GetLocality(GPSController.Instance().GetLonLat().y, GPSController.Instance().GetLonLat().x);
+        PlayerLocationData.Instance().SetLeaderboardLocation(GPSController.Instance().GetLonLat().x, GPSController.Instance().GetLonLat().y, locationName);
 
         if(BuildSettings.UseLocalisedStrings())
         {
@@ -227,8 +227,8 @@ using UnityEngine;
 
     void SetStateCampaignReal()
     {
-        string locationName = LocaleAndroid.GetLocality((float)GPSController.Instance().GetLonLat().y, (float)GPSController.Instance().GetLonLat().x);
-        PlayerLocationData.Instance().SetCampaignLocation((float)GPSController.Instance().GetLonLat().x, (float)GPSController.Instance().GetLonLat().y, locationName);
+        string locationName = LocaleAndroid.GetLocality(GPSController.Instance().GetLonLat().y, GPSController.Instance().GetLonLat().x);
+        PlayerLocationData.Instance().SetCampaignLocation(GPSController.Instance().GetLonLat().x, GPSController.Instance().GetLonLat().y, locationName);
 
         if(BuildSettings.UseLocalisedStrings())
         {

@@ -82,10 +82,10 @@ public class MessageManager3d : MonoBehaviour
 
                     // The world position is projected through the main camera, then back through
                     // the UI camera so the label tracks that point on screen.
-                    Vector2 mousePos = Camera.main.WorldToScreenPoint(m_textPool[i].pos);
+                    Vector2 screenPos = Camera.main.WorldToScreenPoint(m_textPool[i].pos);
                     UICamera _camera = UICamera.FindCameraForLayer(base.gameObject.layer);
                     if (_camera != null && m_textPool[i].textGO.transform.parent == transform)
-                        m_textPool[i].textGO.transform.position = _camera.cachedCamera.ScreenToWorldPoint(mousePos);
+                        m_textPool[i].textGO.transform.position = _camera.cachedCamera.ScreenToWorldPoint(screenPos);
                 }
             }
         }
@@ -126,10 +126,10 @@ public class MessageManager3d : MonoBehaviour
                 m_textPool[i].active = true;
                 m_textPool[i].textComp.enabled = true;
                 m_textPool[i].pos = pos;
-                Vector2 mousePos = Camera.main.WorldToScreenPoint(pos);
+                Vector2 screenPos = Camera.main.WorldToScreenPoint(pos);
                 UICamera _camera = UICamera.FindCameraForLayer(base.gameObject.layer);
                 if (_camera != null)
-                    m_textPool[i].textGO.transform.position = _camera.cachedCamera.ScreenToWorldPoint(mousePos);
+                    m_textPool[i].textGO.transform.position = _camera.cachedCamera.ScreenToWorldPoint(screenPos);
                 // A time of zero gives an infinite fade speed, which removes the message on its
                 // first update.
                 m_textPool[i].fadeSpeed = 1.0f / time;

@@ -29,7 +29,7 @@ internal class MetaGameTutorialWidget : MonoBehaviour
 
   private void OnDestroy()
   {
-    MetaGameTutorialWidget.g_instance = (MetaGameTutorialWidget) null;
+    MetaGameTutorialWidget.g_instance = null;
   }
 
   /// <summary>
@@ -38,14 +38,14 @@ internal class MetaGameTutorialWidget : MonoBehaviour
   /// </summary>
   public void Show(bool disableExit)
   {
-    this.m_tutorialGO = UnityEngine.Object.Instantiate((UnityEngine.Object) this.m_metaTutorialPrefab) as GameObject;
+    this.m_tutorialGO = UnityEngine.Object.Instantiate(this.m_metaTutorialPrefab) as GameObject;
     this.m_tutorialGO.transform.parent = this.transform;
     this.m_tutorialGO.transform.localPosition = Vector3.zero;
     this.m_tutorialGO.transform.localScale = Vector3.one;
     this.m_exitButton = GameObjectUtils.FindChildGameObject(this.m_tutorialGO.transform, "Exit_Button");
-    UIButtonMessage component = this.m_exitButton.GetComponent<UIButtonMessage>();
+    UIButtonMessage buttonMessage = this.m_exitButton.GetComponent<UIButtonMessage>();
     // Sends the exit button's message to this object, so OnExitClicked runs here.
-    component.target = this.gameObject;
+    buttonMessage.target = this.gameObject;
     if (disableExit)
     {
       GameObjectUtils.SetActiveRecursively(this.m_exitButton, false);
@@ -54,12 +54,12 @@ internal class MetaGameTutorialWidget : MonoBehaviour
     }
     this.m_sfxVolume = PlayerPreferences.Instance().m_sfxVolume;
     PlayerPreferences.Instance().m_sfxVolume = 0.0f;
-    ((Behaviour) FETimeManager.Instance()).enabled = false;
+    FETimeManager.Instance().enabled = false;
   }
 
   public bool IsShowing()
   {
-    return (UnityEngine.Object) this.m_tutorialGO != (UnityEngine.Object) null;
+    return this.m_tutorialGO != null;
   }
 
   public void ForceClose()
@@ -74,10 +74,10 @@ internal class MetaGameTutorialWidget : MonoBehaviour
   private void OnExitClicked()
   {
     PlayerPreferences.Instance().m_sfxVolume = this.m_sfxVolume;
-    ((Behaviour) FETimeManager.Instance()).enabled = true;
+    FETimeManager.Instance().enabled = true;
     this.StopAllCoroutines();
-    UnityEngine.Object.Destroy((UnityEngine.Object) this.m_tutorialGO);
-    this.m_tutorialGO = (GameObject) null;
+    UnityEngine.Object.Destroy(this.m_tutorialGO);
+    this.m_tutorialGO = null;
   }
 
   private System.Collections.IEnumerator EnableExitButton()
@@ -85,8 +85,8 @@ internal class MetaGameTutorialWidget : MonoBehaviour
     Animation anim = GameObjectUtils.GetChildComponent<Animation>(this.m_tutorialGO.transform, "TutorialAnimation");
     AnimationState tutorialState = anim["Tutorial_FE_01"];
     // Waits on the state's time reaching its length.
-    while ((double) tutorialState.time < (double) tutorialState.length)
-      yield return (object) 0;
+    while (tutorialState.time < tutorialState.length)
+      yield return 0;
     GameObjectUtils.SetActiveRecursively(this.m_exitButton, true);
   }
 }

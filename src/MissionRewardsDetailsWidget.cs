@@ -8,10 +8,10 @@ internal class MissionRewardsDetailsWidget : MonoBehaviour
 {
   public void Init(MissionRewards rewards)
   {
-    GameObject gameObject = GameObjectUtils.FindChildGameObject(this.transform, "Unlock_Item");
+    GameObject unlockState = GameObjectUtils.FindChildGameObject(this.transform, "Unlock_Item");
     if (rewards.m_equipmentUnlock == string.Empty)
     {
-      GameObjectUtils.SetActiveRecursively(gameObject, false);
+      GameObjectUtils.SetActiveRecursively(unlockState, false);
       // Credits are shown times 1000, as in MissionRewardsWidget; 3 credits show as "+3000".
       this.SetLabel("CreditsLabel", rewards.m_credits * 1000);
       this.SetLabel("ResearchLabel", rewards.m_researchPoints);
@@ -21,7 +21,7 @@ internal class MissionRewardsDetailsWidget : MonoBehaviour
     {
       GameObjectUtils.SetActiveRecursively(GameObjectUtils.FindChildGameObject(this.transform, "Rewards"), false);
       Equipment equipment = EquipmentDatabase.Instance().FindEquipment(rewards.m_equipmentUnlock);
-      GameObjectUtils.SendMessageToChildren(gameObject.transform, "OnSetEquipment", (object) equipment, true);
+      GameObjectUtils.SendMessageToChildren(unlockState.transform, "OnSetEquipment", equipment, true);
     }
   }
 
@@ -32,7 +32,7 @@ internal class MissionRewardsDetailsWidget : MonoBehaviour
 
   private void SetLabel(string labelName, int target)
   {
-    UILabel childComponent = GameObjectUtils.GetChildComponent<UILabel>(this.transform, labelName);
-    childComponent.text = "+" + (object) target;
+    UILabel label = GameObjectUtils.GetChildComponent<UILabel>(this.transform, labelName);
+    label.text = "+" + target;
   }
 }

@@ -31,10 +31,10 @@ internal class MissionRewardsWidget : MonoBehaviour
 
   private UILabelNumberTicker StartTicker(string labelName, int target)
   {
-    UILabelNumberTicker childComponent = GameObjectUtils.GetChildComponent<UILabelNumberTicker>(this.transform, labelName);
-    if ((UnityEngine.Object) childComponent != (UnityEngine.Object) null)
-      childComponent.Go(0, target);
-    return childComponent;
+    UILabelNumberTicker ticker = GameObjectUtils.GetChildComponent<UILabelNumberTicker>(this.transform, labelName);
+    if (ticker != null)
+      ticker.Go(0, target);
+    return ticker;
   }
 
   /// <summary>
@@ -51,13 +51,13 @@ internal class MissionRewardsWidget : MonoBehaviour
     int maxWarPoints = levelSpec.GetNumPickups(LevelSpec.ePickupType.WAR_POINTS);
     if (missionResults.GetWarPointPickupsFound() > maxWarPoints)
     {
-      Debug.LogError((object) "HACK Detected");
+      Debug.LogError("HACK Detected");
       hacked = true;
     }
     int maxCredits = levelSpec.GetNumPickups(LevelSpec.ePickupType.CREDITS);
     if (missionResults.GetCreditPickupsFound() > maxCredits)
     {
-      Debug.LogError((object) "HACK Detected");
+      Debug.LogError("HACK Detected");
       hacked = true;
     }
     // Research can also come from intel droppers, so they raise the cap: 4 pickups plus 2 droppers
@@ -65,13 +65,13 @@ internal class MissionRewardsWidget : MonoBehaviour
     int maxResearchPoints = levelSpec.GetNumPickups(LevelSpec.ePickupType.RESEARCH_POINTS) + levelSpec.m_numIntelDroppers;
     if (missionResults.GetResearchPickupsFound() > maxResearchPoints)
     {
-      Debug.LogError((object) "HACK Detected");
+      Debug.LogError("HACK Detected");
       hacked = true;
     }
     int maxZomberries = levelSpec.GetNumPickups(LevelSpec.ePickupType.ZOMBERRY);
     if (missionResults.GetZomberryPickupsFound() > maxZomberries)
     {
-      Debug.LogError((object) "HACK Detected");
+      Debug.LogError("HACK Detected");
       hacked = true;
     }
     if (hacked)
@@ -81,14 +81,14 @@ internal class MissionRewardsWidget : MonoBehaviour
       this.m_researchPoints = 0;
       this.m_zomberries = 0;
       Dictionary<string, string> eventParams = AnalyticsTracker.Instance().GetParamsDictionary();
-      eventParams.Add("WarPointsFound", string.Empty + (object) missionResults.GetWarPointPickupsFound());
-      eventParams.Add("MaxWarPoints", string.Empty + (object) maxWarPoints);
-      eventParams.Add("ResearchPointsFound", string.Empty + (object) missionResults.GetResearchPickupsFound());
-      eventParams.Add("MaxResearchPoints", string.Empty + (object) maxResearchPoints);
-      eventParams.Add("CreditsFound", string.Empty + (object) missionResults.GetCreditPickupsFound());
-      eventParams.Add("MaxCredits", string.Empty + (object) maxCredits);
-      eventParams.Add("GoldFound", string.Empty + (object) missionResults.GetZomberryPickupsFound());
-      eventParams.Add("MaxGlod", string.Empty + (object) maxZomberries);
+      eventParams.Add("WarPointsFound", string.Empty + missionResults.GetWarPointPickupsFound());
+      eventParams.Add("MaxWarPoints", string.Empty + maxWarPoints);
+      eventParams.Add("ResearchPointsFound", string.Empty + missionResults.GetResearchPickupsFound());
+      eventParams.Add("MaxResearchPoints", string.Empty + maxResearchPoints);
+      eventParams.Add("CreditsFound", string.Empty + missionResults.GetCreditPickupsFound());
+      eventParams.Add("MaxCredits", string.Empty + maxCredits);
+      eventParams.Add("GoldFound", string.Empty + missionResults.GetZomberryPickupsFound());
+      eventParams.Add("MaxGlod", string.Empty + maxZomberries);
       AnalyticsTracker.Instance().LogEvent("Pickups Hacked", eventParams);
     }
     else
@@ -129,15 +129,15 @@ internal class MissionRewardsWidget : MonoBehaviour
       // All four label tickers must exist; a missing one leaves a null that IsTickerActive
       // dereferences.
       while (this.IsTickerActive(tickers))
-        yield return (object) 0;
-      yield return (object) new WaitForSeconds(2f);
+        yield return 0;
+      yield return new WaitForSeconds(2f);
     }
     if (rewards != null && rewards.m_equipmentUnlock != string.Empty)
     {
       GameObjectUtils.SetActiveRecursively(rewardsState, false);
       GameObjectUtils.SetActiveRecursively(unlockState, true);
       Equipment equipment = EquipmentDatabase.Instance().FindEquipment(rewards.m_equipmentUnlock);
-      GameObjectUtils.SendMessageToChildren(unlockState.transform, "OnSetEquipment", (object) equipment, true);
+      GameObjectUtils.SendMessageToChildren(unlockState.transform, "OnSetEquipment", equipment, true);
       // unlockHit gives the equipment and hides "locked"; otherwise "unlocked" is hidden and
       // nothing is given.
       if (unlockHit)
@@ -151,7 +151,7 @@ internal class MissionRewardsWidget : MonoBehaviour
         GameObject unlockedLabel = GameObjectUtils.FindChildGameObject(this.transform, "UnlockedLabel");
         GameObjectUtils.SetActiveRecursively(unlockedLabel, false);
       }
-      yield return (object) new WaitForSeconds(6f);
+      yield return new WaitForSeconds(6f);
     }
     // Reached only if the coroutine runs to the end; OnDisable stops it, leaving IsFinished false.
     this.m_isFinished = true;
