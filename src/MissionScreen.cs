@@ -211,14 +211,14 @@ class MissionScreen : MonoBehaviour
 			return;
 		}
 
-		FENarrativeDirector igad = FENarrativeDirector.Instance();
+		FENarrativeDirector narrativeDirector = FENarrativeDirector.Instance();
 
 
 		// The elite soldier reminder, when it fires, takes the place of this frame's primary
 		// message.
 		if ( Time.time > m_nextShowTime && !CheckSoldierIAPReminder() )
 		{
-			igad.ShowPrimaryMessage();
+			narrativeDirector.ShowPrimaryMessage();
 		}
 
 		// Recheck because the primary message may have just opened a dialog.
@@ -229,7 +229,7 @@ class MissionScreen : MonoBehaviour
 
 		if ( Time.time > m_nextSecondaryShowTime )
 		{
-			igad.ShowSecondaryMessage();
+			narrativeDirector.ShowSecondaryMessage();
 		}
 	}
 

@@ -127,13 +127,13 @@ public class NGUIUtils : MonoBehaviour
 	/// </summary>
 	public static String GetSuffixForNumber(int integer)
 	{
-		int val2write = integer % 100;
+		int lastTwoDigits = integer % 100;
 
-		if(val2write > 3 && val2write < 21)
+		if(lastTwoDigits > 3 && lastTwoDigits < 21)
 			return "th";
 			
-		int val2write1 = val2write % 10;
-		switch(val2write1)
+		int lastDigit = lastTwoDigits % 10;
+		switch(lastDigit)
 		{
 		case 1:
 			return "st";

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 internal class NarrativeTicker : MonoBehaviour
 {
-  private static NarrativeTicker g_instance = (NarrativeTicker) null;
+  private static NarrativeTicker g_instance = null;
   private UILabelTicker m_ticker;
   private Collider m_diableInputCollider;
 

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 internal class OverlayPauseButton : MonoBehaviour
 {
-  private static OverlayPauseButton g_instance = (OverlayPauseButton) null;
+  private static OverlayPauseButton g_instance = null;
 
   public OverlayPauseButton()
   {

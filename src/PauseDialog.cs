@@ -2,7 +2,7 @@ using UnityEngine;
 
 class PauseDialog : MonoBehaviour 
 {
-	bool m_gamePausedWhenOpened;
+	bool m_timeManagerEnabledWhenOpened;
 	
 	GameObject m_quitButton;
 	GameObject m_r2NetworkButton;
@@ -21,7 +21,7 @@ class PauseDialog : MonoBehaviour
 		{
 			// The current enabled state is stored so that OnDisable can put it back after
 			// disabling it here.
-			m_gamePausedWhenOpened = FETimeManager.Instance().enabled;
+			m_timeManagerEnabledWhenOpened = FETimeManager.Instance().enabled;
 			
 			FETimeManager.Instance().enabled = false;
 			
@@ -45,7 +45,7 @@ class PauseDialog : MonoBehaviour
 
 		if (FETimeManager.Instance() != null)
 		{
-			FETimeManager.Instance().enabled = m_gamePausedWhenOpened;
+			FETimeManager.Instance().enabled = m_timeManagerEnabledWhenOpened;
 		}
 	}
 	

@@ -23,7 +23,7 @@ internal class PaydayWidget : MonoBehaviour
   private void OnEnable()
   {
     // Before Init there is no data, so the state is not reset.
-    if (!((Object) this.m_data != (Object) null))
+    if (!(this.m_data != null))
       return;
     this.SetState(0);
   }

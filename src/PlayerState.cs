@@ -47,8 +47,8 @@ class PlayerState : MonoBehaviour {
 	}
 	
 	public bool IsAccurateShotForced() {
-		CanBeShotByPlayer player = m_target.GetComponent<CanBeShotByPlayer>();
-		return player.m_alwaysAccurate;
+		CanBeShotByPlayer shootable = m_target.GetComponent<CanBeShotByPlayer>();
+		return shootable.m_alwaysAccurate;
 	}
 
 	/// <summary>

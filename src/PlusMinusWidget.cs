@@ -11,7 +11,7 @@ internal class PlusMinusWidget : MonoBehaviour
   private int m_allocated = 1;
   private int m_increment;
   private float m_timeAllocating;
-  private float m_timeToNextAllocation = 1f;
+  private float m_timeToNextAllocation = FIRST_ALLOCATION_TIME;
   private Transform m_minusButton;
   private Transform m_plusButton;
   private UILabel m_allocatedLabel;
@@ -46,7 +46,7 @@ internal class PlusMinusWidget : MonoBehaviour
     if (this.m_increment == 0)
       return;
     this.m_timeAllocating += Time.deltaTime;
-    if ((double) this.m_timeAllocating <= (double) this.m_timeToNextAllocation)
+    if (this.m_timeAllocating <= this.m_timeToNextAllocation)
       return;
     this.m_timeAllocating = 0.0f;
     // Each repeat waits 0.75 times longer than the one before, never under 0.1s: 1s, 0.75s, 0.56s
@@ -62,8 +62,8 @@ internal class PlusMinusWidget : MonoBehaviour
     this.m_allocated = Mathf.Clamp(this.m_allocated, this.m_min, this.m_max);
     this.m_allocatedLabel.text = this.m_allocated.ToString();
     // The target must handle m_functionName, since it is sent with RequireReceiver.
-    if (this.m_increment != 0 && (UnityEngine.Object) this.m_target != (UnityEngine.Object) null)
-      this.m_target.SendMessage(this.m_functionName, (object) this.m_allocated, SendMessageOptions.RequireReceiver);
+    if (this.m_increment != 0 && this.m_target != null)
+      this.m_target.SendMessage(this.m_functionName, this.m_allocated, SendMessageOptions.RequireReceiver);
     // Reaching a bound stops auto-repeat and disables that button; the other button is re-enabled
     // only if its collider is off.
     if (this.m_allocated == this.m_min)

@@ -37,8 +37,8 @@ public class PopulationNodeDataController : MonoBehaviour
   {
     for( int i = 0; i < m_populationNodes.Length; ++i )
     {
-      GameObject gameObject = m_populationNodes[i].gameObject;
-      GameObjectUtils.SetActiveRecursively( gameObject, false );
+      GameObject nodeObject = m_populationNodes[i].gameObject;
+      GameObjectUtils.SetActiveRecursively( nodeObject, false );
     }
   }
 
@@ -90,8 +90,8 @@ public class PopulationNodeDataController : MonoBehaviour
   {
     for( int i = 0; i < m_populationNodes.Length; ++i )
     {
-      GameObject gameObject = m_populationNodes[i].gameObject;
-      GameObjectUtils.SetActiveRecursively( gameObject, false );
+      GameObject nodeObject = m_populationNodes[i].gameObject;
+      GameObjectUtils.SetActiveRecursively( nodeObject, false );
     }
   }
 

@@ -179,10 +179,10 @@ public class R2NetworkLoginScreen : MonoBehaviour
 
 	private bool IsValidEmail(string email)
 	{
-		int num = email.IndexOf('@');
-		int num2 = email.LastIndexOf('@');
-		int num3 = email.LastIndexOf('.');
-		if (num == -1 || num != num2 || num3 == -1 || num3 < num2)
+		int firstAt = email.IndexOf('@');
+		int lastAt = email.LastIndexOf('@');
+		int lastDot = email.LastIndexOf('.');
+		if (firstAt == -1 || firstAt != lastAt || lastDot == -1 || lastDot < lastAt)
 		{
 			return false;
 		}
@@ -216,17 +216,17 @@ public class R2NetworkLoginScreen : MonoBehaviour
 			{
 				return;
 			}
-			string string2 = PlayerPrefs.GetString("R2NetworkEmail");
-			string string3 = PlayerPrefs.GetString("R2NetworkPassword");
+			string savedEmail = PlayerPrefs.GetString("R2NetworkEmail");
+			string savedPassword = PlayerPrefs.GetString("R2NetworkPassword");
 			if (m_rememberLogin.isChecked)
 			{
-				m_usernameLabel.text = string2;
-				m_passwordLabel.text = string3;
+				m_usernameLabel.text = savedEmail;
+				m_passwordLabel.text = savedPassword;
 			}
-			if (m_autoLogin.isChecked && IsValidEmail(string2) && IsValidPassword(string3))
+			if (m_autoLogin.isChecked && IsValidEmail(savedEmail) && IsValidPassword(savedPassword))
 			{
 				ShowBusyDialog();
-				CloudSaveManager.Instance().Login(string2, string3, false, LoginComplete);
+				CloudSaveManager.Instance().Login(savedEmail, savedPassword, false, LoginComplete);
 			}
 		}
 	}

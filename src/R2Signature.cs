@@ -35,9 +35,7 @@ public class R2Signature {
 			sig_base += GetSuffix(i);	
 		}
 		
-		string hash = Md5Sum(sig_base);
-		
-		return hash;
+		return Md5Sum(sig_base);
 	}
 	
 	//Passed a Hashtable, Array, String, Boolean or Int

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 internal class RandomZomberryRewardWidget : MonoBehaviour
 {
-  private static RandomZomberryRewardWidget g_instance = (RandomZomberryRewardWidget) null;
+  private static RandomZomberryRewardWidget g_instance = null;
   private float m_closeTime;
   private int m_numToReward = 1;
   private UILabel m_rewardLabel;
@@ -45,7 +45,7 @@ internal class RandomZomberryRewardWidget : MonoBehaviour
   {
     // Any tap or time out awards the bonus once and hides the widget, which stops Update from
     // running again.
-    if (!Input.GetMouseButtonDown(0) && (double) Time.time <= (double) this.m_closeTime)
+    if (!Input.GetMouseButtonDown(0) && Time.time <= this.m_closeTime)
       return;
     PlayerData15.Instance().AwardZomberries(this.m_numToReward, "Random Bonus");
     GameObjectUtils.SetActiveRecursively(this.gameObject, false);

@@ -91,6 +91,6 @@ public class RegionData
 
 	public RegionData GetChild(int index)
 	{
-		return (RegionData)m_children[index];
+		return m_children[index];
 	}
 }

@@ -104,7 +104,7 @@ public class ReinforcementMode : MonoBehaviour
 		m_timeBetweenSpawns 				= modeSpec.m_timeBetweenSpawns.Evaluate(playerProgression);
 		
 		// Setup soldiers
-		GameObject escorteePrefab 			= Resources.Load("Characters/ReinforcementSoldier", typeof(GameObject)) as GameObject;
+		GameObject soldierPrefab 			= Resources.Load("Characters/ReinforcementSoldier", typeof(GameObject)) as GameObject;
 		List<ReinforcementSoldierMarker> soldierMarkers = new List<ReinforcementSoldierMarker>(WorldGrid.Instance().GetComponentsInChildren<ReinforcementSoldierMarker>());
 		
 		InGameMapCamera.Instance().SetMapAllViewable(true);
@@ -133,11 +133,11 @@ public class ReinforcementMode : MonoBehaviour
 		for (int i = 0; i < m_numSoldiers; i++)
 		{
 			int markerIndex = UnityEngine.Random.Range (0, soldierMarkers.Count);
-			GameObject civilianGO = Instantiate(escorteePrefab, soldierMarkers[markerIndex].transform.position, soldierMarkers[markerIndex].transform.rotation) as GameObject;
-			civilianGO.name += i;
-			ReinforcementSoldier civilianComponent = civilianGO.GetComponent<ReinforcementSoldier>();
-			m_soldiers.Add(civilianComponent);
-			m_soldiersHealth.Add(civilianGO.GetComponent<Health>());
+			GameObject soldierGO = Instantiate(soldierPrefab, soldierMarkers[markerIndex].transform.position, soldierMarkers[markerIndex].transform.rotation) as GameObject;
+			soldierGO.name += i;
+			ReinforcementSoldier soldier = soldierGO.GetComponent<ReinforcementSoldier>();
+			m_soldiers.Add(soldier);
+			m_soldiersHealth.Add(soldierGO.GetComponent<Health>());
 			
 			// Removing the used marker keeps two soldiers from spawning on the same spot.
 			soldierMarkers.RemoveAt(markerIndex);

@@ -63,24 +63,24 @@ class SimplePathRequester : MonoBehaviour, IPathAgent
                 }
                 else
                 {
-                    Vector3 forwardLeft = (Vector3.right - Vector3.forward).normalized;
-                    if (Physics.Raycast(startPosition, forwardLeft, 2, (int)LayerManager.m_playerMovementLayers) == false && IsPositionBlocked(startPosition + (forwardLeft * 2)) == false)
+                    Vector3 backRight = (Vector3.right - Vector3.forward).normalized;
+                    if (Physics.Raycast(startPosition, backRight, 2, (int)LayerManager.m_playerMovementLayers) == false && IsPositionBlocked(startPosition + (backRight * 2)) == false)
                     {
-                        startPosition = startPosition + (forwardLeft * 2);
+                        startPosition = startPosition + (backRight * 2);
                     }
                     else
                     {
-                        Vector3 backRight = (-Vector3.forward - Vector3.right).normalized;
-                        if (Physics.Raycast(startPosition, backRight, 2, (int)LayerManager.m_playerMovementLayers) == false && IsPositionBlocked(startPosition + (backRight * 2)) == false)
+                        Vector3 backLeft = (-Vector3.forward - Vector3.right).normalized;
+                        if (Physics.Raycast(startPosition, backLeft, 2, (int)LayerManager.m_playerMovementLayers) == false && IsPositionBlocked(startPosition + (backLeft * 2)) == false)
                         {
-                            startPosition = startPosition + (backRight * 2);
+                            startPosition = startPosition + (backLeft * 2);
                         }
                         else
                         {
-                            Vector3 backLeft = (Vector3.forward - Vector3.right).normalized;
-                            if (Physics.Raycast(startPosition, backLeft, 2, (int)LayerManager.m_playerMovementLayers) == false && IsPositionBlocked(startPosition + (backLeft * 2)) == false)
+                            Vector3 forwardLeft = (Vector3.forward - Vector3.right).normalized;
+                            if (Physics.Raycast(startPosition, forwardLeft, 2, (int)LayerManager.m_playerMovementLayers) == false && IsPositionBlocked(startPosition + (forwardLeft * 2)) == false)
                             {
-                                startPosition = startPosition + (backLeft * 2);
+                                startPosition = startPosition + (forwardLeft * 2);
                             }
                         }
                     }

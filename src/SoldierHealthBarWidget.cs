@@ -29,12 +29,12 @@ internal class SoldierHealthBarWidget : MonoBehaviour
 
   private void Update()
   {
-    if (!((UnityEngine.Object) this.m_soldier != (UnityEngine.Object) null))
+    if (!(this.m_soldier != null))
       return;
     this.m_HealthSlider.sliderValue = this.m_soldier.GetHealth();
     // Health is treated as 0..1; the heal cost depends on the soldier's level and on being at base
     // or on the helicopter.
-    if ((double) this.m_soldier.GetHealth() < 1.0)
+    if (this.m_soldier.GetHealth() < 1.0)
     {
       GameObjectUtils.SetActiveRecursively(this.m_zomberriesButton.gameObject, true);
       if (this.m_soldier.IsAtBaseOrHQ())
