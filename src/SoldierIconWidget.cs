@@ -13,17 +13,17 @@ internal class SoldierIconWidget : MonoBehaviour
 
   public void OnSetSoldier(SoldierData soldier)
   {
-    GameObject original = (UnityEngine.Resources.Load("FrontEnd15/SoldierIcons/Soldier" + (object) soldier.GetModelID(), typeof (GameObject))) as GameObject;
+    GameObject iconPrefab = UnityEngine.Resources.Load("FrontEnd15/SoldierIcons/Soldier" + soldier.GetModelID(), typeof (GameObject)) as GameObject;
     // The old icon is destroyed even when the new prefab cannot be loaded, leaving no icon.
-    if ((UnityEngine.Object) this.m_icon != (UnityEngine.Object) null)
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.m_icon);
-    if ((UnityEngine.Object) original == (UnityEngine.Object) null)
+    if (this.m_icon != null)
+      UnityEngine.Object.Destroy(this.m_icon);
+    if (iconPrefab == null)
     {
-      Debug.LogWarning((object) ("Couldn't find: FrontEnd15/SoldierIcons/Soldier" + (object) soldier.GetModelID()));
+      Debug.LogWarning("Couldn't find: FrontEnd15/SoldierIcons/Soldier" + soldier.GetModelID());
     }
     else
     {
-      this.m_icon = UnityEngine.Object.Instantiate((UnityEngine.Object) original) as GameObject;
+      this.m_icon = UnityEngine.Object.Instantiate(iconPrefab) as GameObject;
       this.m_icon.transform.parent = this.transform;
       this.m_icon.transform.localPosition = Vector3.back;
       this.m_icon.transform.localRotation = Quaternion.identity;
@@ -32,7 +32,7 @@ internal class SoldierIconWidget : MonoBehaviour
       // child throws.
       GameObjectUtils.SetActiveRecursively(this.m_icon, false);
       this.m_icon.SetActive(true);
-      this.m_icon.transform.FindChild("Level" + (object) soldier.GetModelLevel()).gameObject.SetActive(true);
+      this.m_icon.transform.FindChild("Level" + soldier.GetModelLevel()).gameObject.SetActive(true);
     }
   }
 }

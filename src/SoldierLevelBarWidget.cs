@@ -29,7 +29,7 @@ internal class SoldierLevelBarWidget : MonoBehaviour
 
   private void Update()
   {
-    if (!((UnityEngine.Object) this.m_soldier != (UnityEngine.Object) null))
+    if (!(this.m_soldier != null))
       return;
     this.m_levelSlider.sliderValue = this.m_soldier.GetTrainingPercentage();
     if (this.m_soldier.HasStatSelectedForTraining())

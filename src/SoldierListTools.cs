@@ -4,33 +4,33 @@ internal class SoldierListTools : MonoBehaviour
 {
 	public static int SoldierComparison(Transform a, Transform b)
 	{
-		SquadSelectSoldierItem component = a.GetComponent<SquadSelectSoldierItem>();
-		SquadSelectSoldierItem component2 = b.GetComponent<SquadSelectSoldierItem>();
-		int num;
-		if (component != null)
+		SquadSelectSoldierItem soldierItemA = a.GetComponent<SquadSelectSoldierItem>();
+		SquadSelectSoldierItem soldierItemB = b.GetComponent<SquadSelectSoldierItem>();
+		int scoreA;
+		if (soldierItemA != null)
 		{
-			num = component.GetOrderScore();
+			scoreA = soldierItemA.GetOrderScore();
 		}
 		else
 		{
-			SquadSelectRecruitItem component3 = a.GetComponent<SquadSelectRecruitItem>();
-			num = 100000 + component3.GetLevel();
+			SquadSelectRecruitItem recruitItemA = a.GetComponent<SquadSelectRecruitItem>();
+			scoreA = 100000 + recruitItemA.GetLevel();
 		}
-		int num2;
-		if (component2 != null)
+		int scoreB;
+		if (soldierItemB != null)
 		{
-			num2 = component2.GetOrderScore();
+			scoreB = soldierItemB.GetOrderScore();
 		}
 		else
 		{
-			SquadSelectRecruitItem component4 = b.GetComponent<SquadSelectRecruitItem>();
-			num2 = 100000 + component4.GetLevel();
+			SquadSelectRecruitItem recruitItemB = b.GetComponent<SquadSelectRecruitItem>();
+			scoreB = 100000 + recruitItemB.GetLevel();
 		}
-		if (num < num2)
+		if (scoreA < scoreB)
 		{
 			return -1;
 		}
-		if (num > num2)
+		if (scoreA > scoreB)
 		{
 			return 1;
 		}
@@ -39,8 +39,6 @@ internal class SoldierListTools : MonoBehaviour
 
 	public static int ScoreSoldier(SoldierData soldier)
 	{
-		int result = 0;
-		result = soldier.GetID();
-		return result;
+		return soldier.GetID();
 	}
 }

@@ -30,13 +30,13 @@ internal class SoldierStatUpgradeWidget : MonoBehaviour
   {
     this.m_soldier = soldier;
     this.m_stat = this.m_soldier.GetStat(this.m_statType);
-    GameObjectUtils.SendMessageToChildren(this.transform, "OnSetStat", (object) this.m_stat, true);
+    GameObjectUtils.SendMessageToChildren(this.transform, "OnSetStat", this.m_stat, true);
     this.UpdateView();
   }
 
   private void Update()
   {
-    if (!((UnityEngine.Object) this.m_stat != (UnityEngine.Object) null))
+    if (!(this.m_stat != null))
       return;
     this.UpdateView();
   }
@@ -46,12 +46,12 @@ internal class SoldierStatUpgradeWidget : MonoBehaviour
     if (BuildSettings.UseLocalisedStrings())
     {
       // Stat levels are zero-based, so level 0 shows as level 1.
-      this.m_levelLabel.text = string.Format(Localization.instance.Get("TEXT_Level_Abbreviation"), (object) (this.m_stat.GetLevel() + 1));
+      this.m_levelLabel.text = string.Format(Localization.instance.Get("TEXT_Level_Abbreviation"), this.m_stat.GetLevel() + 1);
     }
     else
     {
-      int num = this.m_stat.GetLevel() + 1;
-      this.m_levelLabel.text = "Lv." + (object) num;
+      int displayLevel = this.m_stat.GetLevel() + 1;
+      this.m_levelLabel.text = "Lv." + displayLevel;
     }
     // Upgrading is offered only when no stat is training; otherwise only the training stat shows
     // its bar.
@@ -74,7 +74,7 @@ internal class SoldierStatUpgradeWidget : MonoBehaviour
     if (this.m_stat.CanAfford())
     {
       this.m_soldier.StartTraining(this.m_stat.m_type, this.m_stat.GetUpgradeCost());
-      GameObjectUtils.SendMessageToChildren(this.transform, "UpdateView", (object) this.m_stat, true);
+      GameObjectUtils.SendMessageToChildren(this.transform, "UpdateView", this.m_stat, true);
     }
     else
       GameCurrencyController.Instance().ShowConfirmXPBoostPurchase();

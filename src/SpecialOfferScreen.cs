@@ -32,38 +32,38 @@ public class SpecialOfferScreen : MonoBehaviour
 				SetLabel("TypeLabel", "TEXT_Special_Offer", "Special Offer");
 			}
 			Purchases instance = Purchases.Instance();
-			UILabel childComponent = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "PriceLabel");
-			childComponent.text = instance.GetCurrencySymbol() + instance.GetProductPrice(m_offer.m_productID);
-			int num = 0;
+			UILabel priceLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "PriceLabel");
+			priceLabel.text = instance.GetCurrencySymbol() + instance.GetProductPrice(m_offer.m_productID);
+			int numItems = 0;
 			if (m_offer.m_gold > 0)
 			{
-				num++;
+				numItems++;
 			}
 			if (m_offer.m_credits > 0)
 			{
-				num++;
+				numItems++;
 			}
 			if (m_offer.m_rp > 0)
 			{
-				num++;
+				numItems++;
 			}
-			Transform transform = GameObjectUtils.FindChildTransform(base.transform, num + "Items");
-			List<Transform> list = new List<Transform>(3);
-			for (int i = 0; i < transform.childCount; i++)
+			Transform itemMarkers = GameObjectUtils.FindChildTransform(base.transform, numItems + "Items");
+			List<Transform> markers = new List<Transform>(3);
+			for (int i = 0; i < itemMarkers.childCount; i++)
 			{
-				list.Add(transform.GetChild(i));
+				markers.Add(itemMarkers.GetChild(i));
 			}
-			if (num != 3)
+			if (numItems != 3)
 			{
-				SetupItem("GoldWidget", m_offer.m_gold, ref list);
-				SetupItem("CreditsWidget", m_offer.m_credits, ref list);
-				SetupItem("RPWidget", m_offer.m_rp, ref list);
+				SetupItem("GoldWidget", m_offer.m_gold, ref markers);
+				SetupItem("CreditsWidget", m_offer.m_credits, ref markers);
+				SetupItem("RPWidget", m_offer.m_rp, ref markers);
 			}
 			else
 			{
-				SetupItem("CreditsWidget", m_offer.m_credits * 1000, ref list);
-				SetupItem("GoldWidget", m_offer.m_gold, ref list);
-				SetupItem("RPWidget", m_offer.m_rp, ref list);
+				SetupItem("CreditsWidget", m_offer.m_credits * 1000, ref markers);
+				SetupItem("GoldWidget", m_offer.m_gold, ref markers);
+				SetupItem("RPWidget", m_offer.m_rp, ref markers);
 			}
 		}
 		else
@@ -74,29 +74,29 @@ public class SpecialOfferScreen : MonoBehaviour
 
 	private void SetLabel(string labelName, string localisedKey, string unlocalisedString)
 	{
-		UILabel childComponent = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "TypeLabel");
+		UILabel typeLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "TypeLabel");
 		if (BuildSettings.UseLocalisedStrings())
 		{
-			childComponent.text = Localization.instance.Get(localisedKey);
+			typeLabel.text = Localization.instance.Get(localisedKey);
 		}
 		else
 		{
-			childComponent.text = unlocalisedString;
+			typeLabel.text = unlocalisedString;
 		}
 	}
 
-	private void SetupItem(string widgetName, int num, ref List<Transform> markers)
+	private void SetupItem(string widgetName, int amount, ref List<Transform> markers)
 	{
-		GameObject gameObject = GameObjectUtils.FindChildGameObject(base.transform, widgetName);
-		if (num <= 0)
+		GameObject widget = GameObjectUtils.FindChildGameObject(base.transform, widgetName);
+		if (amount <= 0)
 		{
-			GameObjectUtils.SetActiveRecursively(gameObject, false);
+			GameObjectUtils.SetActiveRecursively(widget, false);
 			return;
 		}
-		UILabel componentInChildren = gameObject.GetComponentInChildren<UILabel>();
-		componentInChildren.text = string.Empty + NGUIUtils.GetNiceNumber(num);
-		gameObject.transform.position = markers[0].position;
-		gameObject.transform.rotation = markers[0].rotation;
+		UILabel amountLabel = widget.GetComponentInChildren<UILabel>();
+		amountLabel.text = string.Empty + NGUIUtils.GetNiceNumber(amount);
+		widget.transform.position = markers[0].position;
+		widget.transform.rotation = markers[0].rotation;
 		markers.RemoveAt(0);
 	}
 

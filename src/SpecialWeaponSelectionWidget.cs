@@ -30,7 +30,7 @@ internal class SpecialWeaponSelectionWidget : MonoBehaviour
   public void UpdateView()
   {
     Equipment specialWeapon = this.m_helicopter.GetSpecialWeapon(this.m_slot);
-    if ((UnityEngine.Object) specialWeapon != (UnityEngine.Object) null)
+    if (specialWeapon != null)
     {
       this.m_label.text = specialWeapon.GetNiceName();
       GameObjectUtils.SetActiveRecursively(this.m_numWidget.gameObject, true);

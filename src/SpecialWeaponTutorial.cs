@@ -31,14 +31,14 @@ internal class SpecialWeaponTutorial : MonoBehaviour
     private IEnumerator Start()
     {
         GameObjectUtils.SetActiveRecursively(m_levelStartPrompt, false);
-        foreach(GameObject _go in m_firstUsePrompts)
-            GameObjectUtils.SetActiveRecursively(_go, false);
+        foreach(GameObject prompt in m_firstUsePrompts)
+            GameObjectUtils.SetActiveRecursively(prompt, false);
 
-        GameState _gameState = (GameState)FindObjectOfType(typeof(GameState)) as GameState;
+        GameState _gameState = FindObjectOfType(typeof(GameState)) as GameState;
         while (_gameState == null)
         {
             yield return 0;
-            _gameState = (GameState)FindObjectOfType(typeof(GameState)) as GameState;
+            _gameState = FindObjectOfType(typeof(GameState)) as GameState;
         }
 
         while (_gameState.HasStarted() == false)
@@ -65,8 +65,8 @@ internal class SpecialWeaponTutorial : MonoBehaviour
             m_timer -= Time.deltaTime;
             if (m_timer <= 0.0f)
             {
-                foreach (GameObject _go in m_firstUsePrompts)
-                    GameObjectUtils.SetActiveRecursively(_go, false);
+                foreach (GameObject prompt in m_firstUsePrompts)
+                    GameObjectUtils.SetActiveRecursively(prompt, false);
             }
         }
         else if (m_pendingPrompts > 0 && HintBar.Instance().IsShowingMessage() == false)
@@ -109,8 +109,8 @@ internal class SpecialWeaponTutorial : MonoBehaviour
         if (m_levelStartPrompt.activeInHierarchy)
             return true;
 
-        foreach (GameObject _go in m_firstUsePrompts)
-            if (_go.activeInHierarchy)
+        foreach (GameObject prompt in m_firstUsePrompts)
+            if (prompt.activeInHierarchy)
                 return true;
 
         return false;

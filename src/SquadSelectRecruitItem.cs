@@ -13,15 +13,15 @@ internal class SquadSelectRecruitItem : MonoBehaviour
 	public void InitIAPRecruit(GameObject soldierItem, HelicopterData helicopterData)
 	{
 		m_eliteSoldierData = base.gameObject.GetComponentInChildren<IAPEliteSoldierData>();
-		UILabel childComponent = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "NumMissionsLabel");
+		UILabel numMissionsLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "NumMissionsLabel");
 		int numMissions = m_eliteSoldierData.GetNumMissions();
 		if (BuildSettings.UseLocalisedStrings())
 		{
-			childComponent.text = string.Format(Localization.instance.Get("TEXT_Duration_Missions"), numMissions);
+			numMissionsLabel.text = string.Format(Localization.instance.Get("TEXT_Duration_Missions"), numMissions);
 		}
 		else
 		{
-			childComponent.text = numMissions + " Missions";
+			numMissionsLabel.text = numMissions + " Missions";
 		}
 		Init(soldierItem, -1, m_eliteSoldierData.GetGoldCost(), true, helicopterData);
 	}
@@ -32,33 +32,33 @@ internal class SquadSelectRecruitItem : MonoBehaviour
 		m_cost = cost;
 		m_soldierItemPrefab = soldierItem;
 		m_helicopterData = helicopterData;
-		UILabel childComponent = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "LevelLabel");
-		if (childComponent != null)
+		UILabel levelLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "LevelLabel");
+		if (levelLabel != null)
 		{
-			childComponent.text = string.Empty + (soldierLevel + 1);
+			levelLabel.text = string.Empty + (soldierLevel + 1);
 		}
-		GameObject gameObject = GameObjectUtils.FindChildGameObject(base.transform, "CreditsButton");
-		GameObject gameObject2 = GameObjectUtils.FindChildGameObject(base.transform, "ZomberriesButton");
+		GameObject creditsButton = GameObjectUtils.FindChildGameObject(base.transform, "CreditsButton");
+		GameObject zomberriesButtonObject = GameObjectUtils.FindChildGameObject(base.transform, "ZomberriesButton");
 		if (premium)
 		{
-			GameObjectUtils.SetActiveRecursively(gameObject, false);
-			GameObjectUtils.SetActiveRecursively(gameObject2, true);
-			ZomberriesButton component = gameObject2.GetComponent<ZomberriesButton>();
+			GameObjectUtils.SetActiveRecursively(creditsButton, false);
+			GameObjectUtils.SetActiveRecursively(zomberriesButtonObject, true);
+			ZomberriesButton zomberriesButton = zomberriesButtonObject.GetComponent<ZomberriesButton>();
 			if (m_eliteSoldierData == null)
 			{
-				component.SetNumZomberriesNeeded(cost, "New Recruit");
+				zomberriesButton.SetNumZomberriesNeeded(cost, "New Recruit");
 			}
 			else
 			{
-				component.SetNumZomberriesNeeded(cost, "Roster Screen " + m_eliteSoldierData.m_soldierName);
+				zomberriesButton.SetNumZomberriesNeeded(cost, "Roster Screen " + m_eliteSoldierData.m_soldierName);
 			}
 		}
 		else
 		{
-			GameObjectUtils.SetActiveRecursively(gameObject, true);
-			GameObjectUtils.SetActiveRecursively(gameObject2, false);
-			UILabel componentInChildren = gameObject.GetComponentInChildren<UILabel>();
-			componentInChildren.text = NGUIUtils.GetNiceCredits(cost);
+			GameObjectUtils.SetActiveRecursively(creditsButton, true);
+			GameObjectUtils.SetActiveRecursively(zomberriesButtonObject, false);
+			UILabel creditsLabel = creditsButton.GetComponentInChildren<UILabel>();
+			creditsLabel.text = NGUIUtils.GetNiceCredits(cost);
 		}
 	}
 
@@ -96,24 +96,24 @@ internal class SquadSelectRecruitItem : MonoBehaviour
 		{
 			soldierData.SetHigherLevelledRecruit();
 		}
-		GameObject gameObject = Object.Instantiate(m_soldierItemPrefab, base.transform.position, base.transform.rotation) as GameObject;
-		gameObject.name = soldierData.GetName();
-		gameObject.transform.parent = base.transform.parent;
-		gameObject.transform.localScale = Vector3.one;
-		SquadSelectSoldierItem component = gameObject.GetComponent<SquadSelectSoldierItem>();
-		if (component != null)
+		GameObject soldierItem = Object.Instantiate(m_soldierItemPrefab, base.transform.position, base.transform.rotation) as GameObject;
+		soldierItem.name = soldierData.GetName();
+		soldierItem.transform.parent = base.transform.parent;
+		soldierItem.transform.localScale = Vector3.one;
+		SquadSelectSoldierItem squadItem = soldierItem.GetComponent<SquadSelectSoldierItem>();
+		if (squadItem != null)
 		{
 			m_numRecruits++;
 			if (!m_helicopterFull)
 			{
 				soldierData.AssignToHelicopter(m_helicopterData.GetID());
 			}
-			component.Init(soldierData, m_helicopterData, soldierData.GetID());
+			squadItem.Init(soldierData, m_helicopterData, soldierData.GetID());
 		}
 		else
 		{
-			SoldierRosterListItem component2 = gameObject.GetComponent<SoldierRosterListItem>();
-			component2.Init(soldierData, soldierData.GetID());
+			SoldierRosterListItem rosterItem = soldierItem.GetComponent<SoldierRosterListItem>();
+			rosterItem.Init(soldierData, soldierData.GetID());
 		}
 	}
 

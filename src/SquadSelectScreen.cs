@@ -73,27 +73,27 @@ internal class SquadSelectScreen : MonoBehaviour
 			return;
 		}
 		SoldierRoster soldierRoster = SoldierRoster.Instance();
-		int num = 0;
+		int numAssigned = 0;
 		foreach (SoldierData soldier in soldierRoster.m_soldiers)
 		{
 			if (soldier.IsAssignedToHelicopter(selectedHelicopter.GetID()))
 			{
-				num++;
+				numAssigned++;
 			}
 		}
-		if (num != m_assignedSoldiers || m_numSoldiersInRoster != soldierRoster.m_soldiers.Count)
+		if (numAssigned != m_assignedSoldiers || m_numSoldiersInRoster != soldierRoster.m_soldiers.Count)
 		{
 			m_numSoldiersInRoster = soldierRoster.m_soldiers.Count;
-			if (num == m_maxNumSoldiers)
+			if (numAssigned == m_maxNumSoldiers)
 			{
 				m_soldierList.OnHelicopterFull();
 			}
-			else if (num < m_maxNumSoldiers)
+			else if (numAssigned < m_maxNumSoldiers)
 			{
 				m_soldierList.OnHelicopterHasSpace();
 			}
-			m_capacityLabel.text = num + "/" + m_maxNumSoldiers;
-			m_assignedSoldiers = num;
+			m_capacityLabel.text = numAssigned + "/" + m_maxNumSoldiers;
+			m_assignedSoldiers = numAssigned;
 		}
 	}
 }

@@ -40,52 +40,52 @@ internal class SquadSelectSoldierList : MonoBehaviour
 			// listed.
 			if (soldier.GetOutpostLocationID() == -1 || soldier.GetOutpostLocationID() == locationID)
 			{
-				GameObject gameObject = Object.Instantiate(m_soldierItem, base.transform.position, base.transform.rotation) as GameObject;
-				gameObject.name = soldier.GetName();
-				m_grid.AddItem(gameObject.transform);
-				SquadSelectSoldierItem component = gameObject.GetComponent<SquadSelectSoldierItem>();
-				component.Init(soldier, selectedHelicopter, SoldierListTools.ScoreSoldier(soldier));
+				GameObject soldierItemObject = Object.Instantiate(m_soldierItem, base.transform.position, base.transform.rotation) as GameObject;
+				soldierItemObject.name = soldier.GetName();
+				m_grid.AddItem(soldierItemObject.transform);
+				SquadSelectSoldierItem soldierItem = soldierItemObject.GetComponent<SquadSelectSoldierItem>();
+				soldierItem.Init(soldier, selectedHelicopter, SoldierListTools.ScoreSoldier(soldier));
 			}
 		}
 		List<int> availableRecruits = SoldierRoster.Instance().GetAvailableRecruits();
-		foreach (int item in availableRecruits)
+		foreach (int recruitLevel in availableRecruits)
 		{
-			GameObject gameObject2 = Object.Instantiate(m_soldierRecruitItem, base.transform.position, base.transform.rotation) as GameObject;
-			gameObject2.name = "Recruit " + item;
-			m_grid.AddItem(gameObject2.transform);
-			SquadSelectRecruitItem component2 = gameObject2.GetComponent<SquadSelectRecruitItem>();
-			component2.Init(m_soldierItem, item, SoldierRoster.Instance().GetCostToRecruitLevel(item), false, selectedHelicopter);
+			GameObject recruitObject = Object.Instantiate(m_soldierRecruitItem, base.transform.position, base.transform.rotation) as GameObject;
+			recruitObject.name = "Recruit " + recruitLevel;
+			m_grid.AddItem(recruitObject.transform);
+			SquadSelectRecruitItem recruitItem = recruitObject.GetComponent<SquadSelectRecruitItem>();
+			recruitItem.Init(m_soldierItem, recruitLevel, SoldierRoster.Instance().GetCostToRecruitLevel(recruitLevel), false, selectedHelicopter);
 		}
 		List<int> availablePremiumRecruits = SoldierRoster.Instance().GetAvailablePremiumRecruits();
 		for (int i = 0; i < availablePremiumRecruits.Count; i++)
 		{
-			int num = availablePremiumRecruits[i];
-			GameObject gameObject3 = Object.Instantiate(m_soldierRecruitItem, base.transform.position, base.transform.rotation) as GameObject;
-			gameObject3.name = "Recruit " + num;
-			m_grid.AddItem(gameObject3.transform);
-			SquadSelectRecruitItem component3 = gameObject3.GetComponent<SquadSelectRecruitItem>();
+			int recruitLevel = availablePremiumRecruits[i];
+			GameObject recruitObject = Object.Instantiate(m_soldierRecruitItem, base.transform.position, base.transform.rotation) as GameObject;
+			recruitObject.name = "Recruit " + recruitLevel;
+			m_grid.AddItem(recruitObject.transform);
+			SquadSelectRecruitItem recruitItem = recruitObject.GetComponent<SquadSelectRecruitItem>();
 			// The premium cost depends on the list position i as well as the level, so iteration
 			// order matters.
-			component3.Init(m_soldierItem, num, ZomberryParams.Instance().GetPremiumRecruitCost(i, num), true, selectedHelicopter);
+			recruitItem.Init(m_soldierItem, recruitLevel, ZomberryParams.Instance().GetPremiumRecruitCost(i, recruitLevel), true, selectedHelicopter);
 		}
-		List<IAPEliteSoldierData> list = new List<IAPEliteSoldierData>(m_specialRecruitItems.Length);
+		List<IAPEliteSoldierData> eliteRecruits = new List<IAPEliteSoldierData>(m_specialRecruitItems.Length);
 		for (int j = 0; j < m_specialRecruitItems.Length; j++)
 		{
 			// Elite soldiers already on the roster are skipped; at most one random remaining offer
 			// is shown, and none if all are owned.
 			if (SoldierRoster.Instance().FindSoldierByName(m_specialRecruitItems[j].m_soldierName) == null)
 			{
-				list.Add(m_specialRecruitItems[j]);
+				eliteRecruits.Add(m_specialRecruitItems[j]);
 			}
 		}
-		if (list.Count > 0)
+		if (eliteRecruits.Count > 0)
 		{
-			int index = UnityEngine.Random.Range(0, list.Count);
-			GameObject gameObject4 = Object.Instantiate(((Component)list[index]).gameObject, base.transform.position, base.transform.rotation) as GameObject;
-			gameObject4.name = "Recruit " + ((Object)list[index]).name;
-			m_grid.AddItem(gameObject4.transform);
-			SquadSelectRecruitItem component4 = gameObject4.GetComponent<SquadSelectRecruitItem>();
-			component4.InitIAPRecruit(m_soldierItem, selectedHelicopter);
+			int index = UnityEngine.Random.Range(0, eliteRecruits.Count);
+			GameObject eliteRecruitObject = Object.Instantiate(eliteRecruits[index].gameObject, base.transform.position, base.transform.rotation) as GameObject;
+			eliteRecruitObject.name = "Recruit " + eliteRecruits[index].name;
+			m_grid.AddItem(eliteRecruitObject.transform);
+			SquadSelectRecruitItem eliteRecruitItem = eliteRecruitObject.GetComponent<SquadSelectRecruitItem>();
+			eliteRecruitItem.InitIAPRecruit(m_soldierItem, selectedHelicopter);
 		}
 		// Full or space is broadcast after all items exist so every new item receives it; the
 		// count is compared against m_capacity.

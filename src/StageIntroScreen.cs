@@ -179,8 +179,8 @@ internal class StageIntroScreen : MonoBehaviour
 		FrontEndStateController.Instance().SetSelectedLocation(m_createdOutpostID);
 		FrontEndStateController.Instance().SetSelectedTower(tower);
 		FrontEndScreen screen = FrontEndStateController.Instance().FindScreen("SquadSelectScreen");
-		SquadSelectScreen component = ((Component)screen).GetComponent<SquadSelectScreen>();
-		component.ForceNextReturnScreen("MissionScreen");
+		SquadSelectScreen squadSelectScreen = screen.GetComponent<SquadSelectScreen>();
+		squadSelectScreen.ForceNextReturnScreen("MissionScreen");
 		GlobeController.Instance().SetTarget(locationData.GetCoords(), Time.deltaTime * 5f);
 		FrontEndStateController.Instance().PushScreen("HelicopterSelectScreen");
 	}

@@ -58,11 +58,11 @@ internal class StageResultScreen : MonoBehaviour
 		m_citiesToSave = 0;
 		m_saved = 0;
 		List<GlobeLocationData> locations = GlobeDataController.Instance().GetLocations();
-		foreach (GlobeLocationData item in locations)
+		foreach (GlobeLocationData location in locations)
 		{
-			if (item.GetLocationType() == GlobeLocationData.eLocationType.CITY)
+			if (location.GetLocationType() == GlobeLocationData.eLocationType.CITY)
 			{
-				if (item.IsSaved())
+				if (location.IsSaved())
 				{
 					m_saved++;
 				}

@@ -8,14 +8,14 @@ internal class StageSelectWidget : MonoBehaviour
 
 	private void OnEnable()
 	{
-		GameObject gameObject = GameObjectUtils.FindChildGameObject(base.transform, "LockedState");
-		GameObject gameObject2 = GameObjectUtils.FindChildGameObject(base.transform, "UnlockedState");
+		GameObject lockedState = GameObjectUtils.FindChildGameObject(base.transform, "LockedState");
+		GameObject unlockedState = GameObjectUtils.FindChildGameObject(base.transform, "UnlockedState");
 		// A stage is unlocked if its number is at or below the unlocked index; marketing builds
 		// unlock every stage.
 		bool active = m_stageNumber <= GameStateDataController.Instance().GetUnlockedStageIndex();
 		active |= BuildSettings.IsMarketingBuild();
-		GameObjectUtils.SetActiveRecursively(gameObject, !active);
-		GameObjectUtils.SetActiveRecursively(gameObject2, active);
+		GameObjectUtils.SetActiveRecursively(lockedState, !active);
+		GameObjectUtils.SetActiveRecursively(unlockedState, active);
 		// Disabling the collider stops locked stages from receiving clicks.
 		base.collider.enabled = active;
 	}
@@ -24,9 +24,9 @@ internal class StageSelectWidget : MonoBehaviour
 	{
 		DialogManager.Instance().CloseAll();
 		ExtractionData.Instance().LoadNewStage(m_stageNumber);
-		StageIntroScreen component = FrontEndStateController.Instance().FindScreen("StageIntroScreen").GetComponent<StageIntroScreen>();
+		StageIntroScreen stageIntroScreen = FrontEndStateController.Instance().FindScreen("StageIntroScreen").GetComponent<StageIntroScreen>();
 		// The briefing flag is reset so the new stage shows its intro again.
-		component.Reset();
+		stageIntroScreen.Reset();
 		FrontEndStateController.Instance().TransitionToNewScreen(m_startScreen);
 	}
 }

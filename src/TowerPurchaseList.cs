@@ -15,43 +15,43 @@ internal class TowerPurchaseList : MonoBehaviour
 		// Free or start-unlocked towers are made owned before listing, so they never appear
 		// locked.
 		SanityCheckLockedItems();
-		SRUIGrid component = base.gameObject.GetComponent<SRUIGrid>();
-		component.DestroyItems();
-		component.SetSortFunction(SortTowers);
+		SRUIGrid grid = base.gameObject.GetComponent<SRUIGrid>();
+		grid.DestroyItems();
+		grid.SetSortFunction(SortTowers);
 		m_sortedTowers.Clear();
-		List<Equipment> list = new List<Equipment>(8);
-		EquipmentDatabase.Instance().GetOwnedItems(Equipment.eType.TOWER, ref list);
-		list.Sort(EquipmentDatabase.SortByCost);
+		List<Equipment> ownedTowers = new List<Equipment>(8);
+		EquipmentDatabase.Instance().GetOwnedItems(Equipment.eType.TOWER, ref ownedTowers);
+		ownedTowers.Sort(EquipmentDatabase.SortByCost);
 		// Owned towers come first, cheapest first, then locked towers, also by cost.
-		foreach (Equipment item in list)
+		foreach (Equipment tower in ownedTowers)
 		{
-			AddItem(item, component, false);
+			AddItem(tower, grid, false);
 		}
-		List<Equipment> list2 = new List<Equipment>(8);
-		EquipmentDatabase.Instance().GetAllItems(Equipment.eType.TOWER, ref list2);
-		list2.Sort(EquipmentDatabase.SortByCost);
-		foreach (Equipment item2 in list2)
+		List<Equipment> allTowers = new List<Equipment>(8);
+		EquipmentDatabase.Instance().GetAllItems(Equipment.eType.TOWER, ref allTowers);
+		allTowers.Sort(EquipmentDatabase.SortByCost);
+		foreach (Equipment tower in allTowers)
 		{
-			if (!list.Contains(item2))
+			if (!ownedTowers.Contains(tower))
 			{
-				AddItem(item2, component, true);
+				AddItem(tower, grid, true);
 			}
 		}
-		UIPanelKeepOnScreen uIPanelKeepOnScreen = GameObjectUtils.FindComponentInParents(base.transform, typeof(UIPanelKeepOnScreen)) as UIPanelKeepOnScreen;
-		if ((bool)uIPanelKeepOnScreen)
+		UIPanelKeepOnScreen keepOnScreen = GameObjectUtils.FindComponentInParents(base.transform, typeof(UIPanelKeepOnScreen)) as UIPanelKeepOnScreen;
+		if (keepOnScreen)
 		{
-			uIPanelKeepOnScreen.Reset();
+			keepOnScreen.Reset();
 		}
 	}
 
 	private void AddItem(Equipment tower, SRUIGrid grid, bool locked)
 	{
-		TowerEquipment component = ((Component)tower).GetComponent<TowerEquipment>();
-		GameObject gameObject = Object.Instantiate(component.m_purchasePrefab, base.transform.position, base.transform.rotation) as GameObject;
-		grid.AddItem(gameObject.transform);
-		TowerPurchaseListItem component2 = gameObject.GetComponent<TowerPurchaseListItem>();
-		component2.Init(tower, locked);
-		m_sortedTowers.Add(gameObject.transform);
+		TowerEquipment towerEquipment = tower.GetComponent<TowerEquipment>();
+		GameObject itemObject = Object.Instantiate(towerEquipment.m_purchasePrefab, base.transform.position, base.transform.rotation) as GameObject;
+		grid.AddItem(itemObject.transform);
+		TowerPurchaseListItem listItem = itemObject.GetComponent<TowerPurchaseListItem>();
+		listItem.Init(tower, locked);
+		m_sortedTowers.Add(itemObject.transform);
 	}
 
 	/// <summary>
@@ -65,19 +65,19 @@ internal class TowerPurchaseList : MonoBehaviour
 
 	private void SanityCheckLockedItems()
 	{
-		List<Equipment> list = new List<Equipment>(8);
-		EquipmentDatabase.Instance().GetOwnedItems(Equipment.eType.TOWER, ref list);
-		List<Equipment> list2 = new List<Equipment>(8);
-		EquipmentDatabase.Instance().GetAllItems(Equipment.eType.TOWER, ref list2);
-		foreach (Equipment item in list2)
+		List<Equipment> ownedTowers = new List<Equipment>(8);
+		EquipmentDatabase.Instance().GetOwnedItems(Equipment.eType.TOWER, ref ownedTowers);
+		List<Equipment> allTowers = new List<Equipment>(8);
+		EquipmentDatabase.Instance().GetAllItems(Equipment.eType.TOWER, ref allTowers);
+		foreach (Equipment tower in allTowers)
 		{
 			// Each tower's profile state is reset on every listing, before ownership is checked.
-			item.OnResetProfile();
-			if (item.m_researchPointCost == 0 || item.m_unlockFromStart)
+			tower.OnResetProfile();
+			if (tower.m_researchPointCost == 0 || tower.m_unlockFromStart)
 			{
-				if (!list.Contains(item))
+				if (!ownedTowers.Contains(tower))
 				{
-					EquipmentDatabase.Instance().MakeOwned(item);
+					EquipmentDatabase.Instance().MakeOwned(tower);
 				}
 			}
 		}
