@@ -38,18 +38,22 @@ public class MessageManager3d : MonoBehaviour
         // Text3d is treated as a value type, so each pool entry is filled in place through the
         // array index.
         m_textPool = new Text3d[m_maxTextStrings];
-        int _hudLayer = LayerMask.NameToLayer("HUD");
         for (int i = 0; i < m_maxTextStrings; ++i)
         {
-            // Create token text strings
-            m_textPool[i].textGO = new GameObject("Text3dPoolItem" + i);
-            m_textPool[i].textGO.layer = _hudLayer;
-            m_textPool[i].textGO.transform.parent = transform;
-            m_textPool[i].textComp = m_textPool[i].textGO.AddComponent<UILabel>();
-            m_textPool[i].textComp.font = m_uiFont.GetComponent<UIFont>();
-            m_textPool[i].textGO.transform.localScale = m_fontSize * Vector3.one;
-            m_textPool[i].active = false;
+            CreateLabel(i);
         }
+    }
+
+    // Create token text strings
+    private void CreateLabel(int i)
+    {
+        m_textPool[i].textGO = new GameObject("Text3dPoolItem" + i);
+        m_textPool[i].textGO.layer = LayerMask.NameToLayer("HUD");
+        m_textPool[i].textGO.transform.parent = transform;
+        m_textPool[i].textComp = m_textPool[i].textGO.AddComponent<UILabel>();
+        m_textPool[i].textComp.font = m_uiFont.GetComponent<UIFont>();
+        m_textPool[i].textGO.transform.localScale = m_fontSize * Vector3.one;
+        m_textPool[i].active = false;
     }
 
     private void LateUpdate()
@@ -106,14 +110,8 @@ public class MessageManager3d : MonoBehaviour
     {
         if (m_textPool[i].textGO != null)
             return;
-        m_textPool[i].textGO = new GameObject("Text3dPoolItem" + i);
-        m_textPool[i].textGO.layer = LayerMask.NameToLayer("HUD");
-        m_textPool[i].textGO.transform.parent = transform;
-        m_textPool[i].textComp = m_textPool[i].textGO.AddComponent<UILabel>();
-        m_textPool[i].textComp.font = m_uiFont.GetComponent<UIFont>();
-        m_textPool[i].textGO.transform.localScale = m_fontSize * Vector3.one;
+        CreateLabel(i);
         m_textPool[i].textComp.enabled = false;
-        m_textPool[i].active = false;
     }
 
     public void AddMessage(string message, Vector3 pos, float time, Color color, int fontId = 0)
