@@ -332,13 +332,9 @@ public class SearchAndRepairMode : MonoBehaviour
 
 							if( m_giveFreeSentry )
 							{
-								m_engineerState = eEngineerState.MOVING_TO_OBJECT;
 								Debug.LogError("DEV: deprecated", this.gameObject);
 							}
-							else
-							{
-								m_engineerState = eEngineerState.MOVING_TO_OBJECT;
-							}
+							m_engineerState = eEngineerState.MOVING_TO_OBJECT;
 						}
 					}
 				}
