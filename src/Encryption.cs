@@ -3,8 +3,9 @@ using System.IO;
 using System.Security.Cryptography;
 
 /// <summary>
-/// Turns save data into text that can sit in PlayerPrefs and back: AES over the bytes, then
-/// base 64. AsyncGameSaver calls it from a worker thread, so it keeps no state between calls.
+/// Turns save data, and the cloud password kept for the next login, into text that can sit in
+/// PlayerPrefs and back: AES over the bytes, then base 64. AsyncGameSaver calls it from a worker
+/// thread, so it keeps no state between calls.
 /// </summary>
 public class Encryption
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Text;
 
 public class R2CloudBackupScreen : MonoBehaviour
 {
@@ -86,7 +87,7 @@ public class R2CloudBackupScreen : MonoBehaviour
 		{
 			if (PlayerPrefs.HasKey("R2NetworkAutoLogin") && (PlayerPrefs.GetInt("R2NetworkAutoLogin") != 0 || PlayerPrefs.GetInt("R2NetworkRememberLogin") != 0))
 			{
-				PlayerPrefs.SetString("R2NetworkPassword", m_newPassword);
+				PlayerPrefs.SetString("R2NetworkPassword", Encryption.Instance().EncryptToString(Encoding.UTF8.GetBytes(m_newPassword)));
 			}
 			ShowMessage(Localization.instance.Get("TEXT_Cloud_Password_Changed"));
 		}

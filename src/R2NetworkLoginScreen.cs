@@ -1,5 +1,7 @@
 using UnityEngine;
+using System;
 using System.Collections.Generic;
+using System.Text;
 
 public class R2NetworkLoginScreen : MonoBehaviour
 {
@@ -218,6 +220,15 @@ public class R2NetworkLoginScreen : MonoBehaviour
 			}
 			string savedEmail = PlayerPrefs.GetString("R2NetworkEmail");
 			string savedPassword = PlayerPrefs.GetString("R2NetworkPassword");
+			try
+			{
+				savedPassword = Encoding.UTF8.GetString(Encryption.Instance().DecryptFromString(savedPassword));
+			}
+			catch (Exception)
+			{
+				// A password remembered before it was kept encrypted is read as it stands, and is
+				// kept encrypted from the next save on.
+			}
 			if (m_rememberLogin.isChecked)
 			{
 				m_usernameLabel.text = savedEmail;
@@ -238,7 +249,7 @@ public class R2NetworkLoginScreen : MonoBehaviour
 		if (m_autoLogin.isChecked || m_rememberLogin.isChecked)
 		{
 			PlayerPrefs.SetString("R2NetworkEmail", m_usernameLabel.text);
-			PlayerPrefs.SetString("R2NetworkPassword", m_passwordLabel.text);
+			PlayerPrefs.SetString("R2NetworkPassword", Encryption.Instance().EncryptToString(Encoding.UTF8.GetBytes(m_passwordLabel.text)));
 		}
 	}
 }

@@ -235,6 +235,66 @@ public class ServerTests : IDisposable
         Assert.Equal(token, message);
     }
 
+    /// <summary>The cloud screens as their prefab holds them, a template under an inactive parent.</summary>
+    private static GameObject MakeCloudScreensPrefab()
+    {
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        GameObject screens = TestScene.Child(prefabs, "CloudScreens");
+        GameObject login = TestScene.Child(screens, "Login");
+        TestScene.AddChild<UILabel>(login, "EmailEntryLabel");
+        TestScene.AddChild<UILabel>(login, "PasswordEntryLabel");
+        TestScene.AddChild<UICheckbox>(login, "Remember");
+        TestScene.AddChild<UICheckbox>(login, "AutoLogin");
+        GameObject backup = TestScene.Child(screens, "Backup");
+        TestScene.Child(backup, "BackupButton");
+        foreach (GameObject screen in new[] { login, backup })
+        {
+            GameObject busy = TestScene.Child(screen, "BusyDialogue");
+            TestScene.AddChild<UILabel>(busy, "Label");
+            TestScene.Child(busy, "Spinner");
+        }
+        login.AddComponent<R2NetworkLoginScreen>();
+        backup.AddComponent<R2CloudBackupScreen>();
+        return screens;
+    }
+
+    [Fact]
+    public void CloudLoginIsRememberedWithoutThePasswordInPlainTextAndLogsInAgain()
+    {
+        AddTo<TimeScaleController>("TimeScaleController");
+        AddTo<AnalyticsTracker>("AnalyticsTracker");
+        AddTo<GPSController>("GPSController");
+        AddTo<ProfileManager>("ProfileManager");
+        GameObject screensPrefab = MakeCloudScreensPrefab();
+        CloudSaveManager cloud = AddTo<CloudSaveManager>("CloudSaveManager");
+        cloud.m_cloudScreensPrefab = screensPrefab;
+        bool? created = null;
+        cloud.GetComponent<R2Account>().Create("player@example.com", "secret", delegate (bool success, string message) { created = success; });
+        RunUntil(() => created != null);
+        Engine.Step();
+
+        cloud.OpenUI();
+        R2NetworkLoginScreen login = UnityEngine.Object.FindObjectOfType(typeof(R2NetworkLoginScreen)) as R2NetworkLoginScreen;
+        GameObjectUtils.GetChildComponent<UILabel>(login.transform, "EmailEntryLabel").text = "player@example.com";
+        GameObjectUtils.GetChildComponent<UILabel>(login.transform, "PasswordEntryLabel").text = "secret";
+        GameObjectUtils.GetChildComponent<UICheckbox>(login.transform, "AutoLogin").isChecked = true;
+        login.Login();
+        RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(R2CloudBackupScreen)) != null);
+        string stored = PlayerPrefs.GetString("R2NetworkPassword");
+        Assert.NotEqual(string.Empty, stored);
+        Assert.DoesNotContain("secret", stored);
+        cloud.CloseUI();
+        UnityEngine.Object.Destroy(cloud.gameObject);
+        Engine.Step();
+
+        // the next start logs in by itself with the password it kept
+        cloud = AddTo<CloudSaveManager>("CloudSaveManager");
+        cloud.m_cloudScreensPrefab = screensPrefab;
+        cloud.OpenUI();
+        RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(R2CloudBackupScreen)) != null);
+    }
+
     [Fact]
     public void InventoryKeepsTheBalancesOfEachDevice()
     {
