@@ -152,9 +152,8 @@ public class FrontEndScrollableSelector : MonoBehaviour
 				positionCorrection.z = m_limitMax.z - modelMax.z;
 			}
 			m_scrollableModel.transform.position = m_scrollableModel.transform.position + positionCorrection;
-
-			m_lastTouchPos[ touch ] = pos;
 		}
+		m_lastTouchPos[ touch ] = pos;
 
 		// handle zooming since they are pressing with two fingers
 		if ( m_activeTouches == 3 )

@@ -144,8 +144,6 @@ public class HelpManager : MonoBehaviour
 		if (m_popupGroups.Count > 0)
 		{
 			m_numOnScreenPopups = FlagOnScreenPopups();
-			// If no group is on screen the panel stays disabled, so IsOpen reports false although
-			// the object is active.
 			if (m_numOnScreenPopups > 0)
 			{
 				m_currentHelp = 0;
@@ -154,6 +152,12 @@ public class HelpManager : MonoBehaviour
 				m_panel.enabled = true;
 				m_collision.enabled = true;
 			}
+		}
+
+		// With no group on screen nothing is shown, so the overlay closes again and time runs on.
+		if (!IsOpen())
+		{
+			Close();
 		}
 	}
 	

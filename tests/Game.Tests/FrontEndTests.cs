@@ -10,7 +10,8 @@ using static Game.Tests.TestScene;
 /// The front end's screens under FrontEndStateController, with the data scene beneath
 /// ExtractionData: doomsday coming while the front end is up, an outpost's aircraft list and its
 /// helicopter on the globe, the outpost screen sending its helicopter to locations chosen on the
-/// globe, and the upgrade screen showing the selected gun.
+/// globe, the upgrade screen showing the selected gun, help opened with none of it in view, and
+/// the scrollable selector's pinch zoom.
 /// </summary>
 public class FrontEndTests
 {
@@ -214,6 +215,47 @@ public class FrontEndTests
 
 		Assert.True(FrontEndStateController.Instance().IsAtScreen("DoomsdayScreen"));
 		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void HelpDialog_NoHelpIsOnScreen_NothingShowsAndTheGameClockRunsOn()
+	{
+		BuildDataScene();
+		BuildFrontEnd("MissionScreen");
+		BuildDialogs();
+		new GameObject("Camera").AddComponent<Camera>();
+		new GameObject("HelpPopup").AddComponent<HelpPopup>().transform.position = new Vector3(1000.0f, 0.0f, 10.0f);
+		Engine.Step();
+
+		DialogManager.Instance().ShowHelpDialog();
+
+		Assert.False(HelpManager.Instance().IsOpen());
+		Assert.True(FETimeManager.Instance().enabled);
+		Assert.Equal(0, Engine.ExceptionCount);
+	}
+
+	[Fact]
+	public void ScrollableSelector_PinchWithEitherFinger_ZoomFollowsTheGapBetweenThem()
+	{
+		GameObject selectorObject = new GameObject("Selector");
+		selectorObject.SetActive(false);
+		selectorObject.transform.localScale = new Vector3(10.0f, 1.0f, 10.0f);
+		selectorObject.AddComponent<BoxCollider>();
+		GameObject model = new GameObject("Model");
+		GameObject mesh = Child(model, "Mesh");
+		mesh.AddComponent<MeshFilter>().mesh.bounds = new Bounds(Vector3.zero, new Vector3(10.0f, 0.0f, 10.0f));
+		mesh.AddComponent<MeshRenderer>();
+		FrontEndScrollableSelector selector = selectorObject.AddComponent<FrontEndScrollableSelector>();
+		selector.m_scrollableModel = model;
+		selectorObject.SetActive(true);
+		Engine.Step();
+
+		selector.BeginTouch(0, Vector3.zero);
+		selector.BeginTouch(1, new Vector3(1.0f, 0.0f, 0.0f));
+		selector.UpdateTouch(1, new Vector3(1.002f, 0.0f, 0.0f));
+		Assert.Equal(1.2f, model.transform.localScale.x, 3);
+		selector.UpdateTouch(0, new Vector3(-0.001f, 0.0f, 0.0f));
+		Assert.Equal(1.3f, model.transform.localScale.x, 3);
 	}
 
 	[Fact]
