@@ -135,7 +135,7 @@ public class LevelCreator : MonoBehaviour
             
                 // The ray starts at the repairable and has the full length of the gap, so any hit
                 // on something other than the repairable's own collider counts as blocked.
-                Vector3 ray = m_repairObjectCollider.transform.position - m_position;
+                Vector3 ray = m_position - m_repairObjectCollider.transform.position;
                 Ray r = new Ray(m_repairObjectCollider.transform.position, ray);
             
                 // A sphere of radius 0.25 is cast rather than a thin ray, so small gaps that a
@@ -1934,6 +1934,11 @@ public class LevelCreator : MonoBehaviour
             ExitID objectDistanceExitID;
             WorldGridBlock objectDistanceBlock = SpawnLinearRoomsForDistance( m_worldGrid.m_playerSpawnBlocks[0], linearBlocks, 
                                                                               m_levelSpec.m_objectiveDistance, 4, out objectDistanceExitID );
+            if( objectDistanceBlock == null )
+            {
+                Debug.LogWarning( "Failed to create a repair block" );
+                return;
+            }
             WorldGridBlock objectSpawnBlock = null;
 
             // make object
@@ -2622,7 +2627,8 @@ public class LevelCreator : MonoBehaviour
     /// </summary>
     private WorldGridBlock CreateBlockOnRandomExit(List<WorldGridBlock> blockTemplates, List<ExitID> availableExits, out int exitUsed)
     {
-        // The search runs on a copy, so exitUsed indexes the caller's list as it was passed in.
+        // The search runs on a copy, from which exits that take no room are dropped, so exitUsed is
+        // looked up in the caller's list as it was passed in.
         List<ExitID> potentialExits = new List<ExitID>(availableExits);
 
         while (potentialExits.Count > 0)
@@ -2635,7 +2641,7 @@ public class LevelCreator : MonoBehaviour
 
             if (newBlock != null)
             {
-                exitUsed = blockToBuildOn;
+                exitUsed = availableExits.IndexOf(exitID);
                 return newBlock;
             }
 

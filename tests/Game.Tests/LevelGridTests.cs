@@ -69,38 +69,30 @@ public class LevelGridTests
         return t.GetComponent<DoorPlacementSpec>() != null && t.name.StartsWith("Blocker");
     }
 
-    [Fact]
-    public void LevelCreatorJoinsEveryRoomFromTheSpawnBlockAndClosesEveryOtherExit()
+    /// <summary>
+    /// The level's spec and its creator with these room templates, as the mission scene holds them, then the
+    /// procedural creator that drives it, run until it is done (10 frames at most).
+    /// </summary>
+    private static ProceduralLevelCreator BuildLevel(eMode mode, int numSpawnBlocks, int numObjectsToRepair, WorldGridBlock spawnRoom,
+                                                     List<WorldGridBlock> escortEndBlocks, params WorldGridBlock[] blocks)
     {
-        Random.seed = 1234;
-
-        const Coords.Direction N = Coords.Direction.NORTH, E = Coords.Direction.EAST, S = Coords.Direction.SOUTH, W = Coords.Direction.WEST;
-        WorldGridBlockSpec hall = MakeSpec("Hall", 4, 4, (1, 3, 2, N), (3, 1, 2, E), (1, 0, 2, S), (0, 1, 2, W));
-        WorldGridBlockSpec corridorNS = MakeSpec("CorridorNS", 2, 4, (0, 3, 2, N), (0, 0, 2, S));
-        WorldGridBlockSpec corridorEW = MakeSpec("CorridorEW", 4, 2, (3, 0, 2, E), (0, 0, 2, W));
-        WorldGridBlockSpec spawnRoom = MakeSpec("SpawnRoom", 4, 4, (1, 3, 2, N), (1, 0, 2, S));
-        WorldGridBlockSpec bunker = MakeSpec("Bunker", 4, 4, (1, 3, 2, N), (3, 1, 2, E), (1, 0, 2, S), (0, 1, 2, W));
-
         GameObject specObject = new GameObject("LevelSpec");
         LevelSpec levelSpec = specObject.AddComponent<LevelSpec>();
-        levelSpec.m_ModeType = eMode.ESCORT;
+        levelSpec.m_ModeType = mode;
         levelSpec.m_gridColumns = 64;
         levelSpec.m_gridRows = 64;
-        levelSpec.m_numSpawnBlocks = 2;
+        levelSpec.m_numSpawnBlocks = numSpawnBlocks;
         levelSpec.m_numCivilians = 0;
-        levelSpec.m_numObjectsToRepair = 0;
+        levelSpec.m_numObjectsToRepair = numObjectsToRepair;
         levelSpec.m_objectiveDistance = 40.0f;
         levelSpec.m_oddsOfSpawningExplosiveObject = 0;
 
         GameObject creatorObject = new GameObject("LevelCreator");
         creatorObject.SetActive(false);
         LevelCreator creator = creatorObject.AddComponent<LevelCreator>();
-        creator.m_spawnBlocks = new List<WorldGridBlock> { MakeBlock("SpawnRoom", spawnRoom, spawnRoom: true, extractionArea: true) };
-        creator.m_escortEndBlocks = new List<WorldGridBlock> { MakeBlock("Bunker", bunker, extractionArea: true) };
-        creator.m_blocks = new List<WorldGridBlock>
-        {
-            MakeBlock("Hall", hall), MakeBlock("CorridorNS", corridorNS), MakeBlock("CorridorEW", corridorEW)
-        };
+        creator.m_spawnBlocks = new List<WorldGridBlock> { spawnRoom };
+        creator.m_escortEndBlocks = escortEndBlocks;
+        creator.m_blocks = new List<WorldGridBlock>(blocks);
         creator.m_enemySpawnBlocks = new List<WorldGridBlock>();
         creator.m_rescueBlocks = new List<WorldGridBlock>();
         creator.m_sceneryGapBlocks = new List<WorldGridBlock>();
@@ -116,6 +108,25 @@ public class LevelGridTests
         {
             Engine.Step();
         }
+        return procedural;
+    }
+
+    [Fact]
+    public void LevelCreatorJoinsEveryRoomFromTheSpawnBlockAndClosesEveryOtherExit()
+    {
+        Random.seed = 1234;
+
+        const Coords.Direction N = Coords.Direction.NORTH, E = Coords.Direction.EAST, S = Coords.Direction.SOUTH, W = Coords.Direction.WEST;
+        WorldGridBlockSpec hall = MakeSpec("Hall", 4, 4, (1, 3, 2, N), (3, 1, 2, E), (1, 0, 2, S), (0, 1, 2, W));
+        WorldGridBlockSpec corridorNS = MakeSpec("CorridorNS", 2, 4, (0, 3, 2, N), (0, 0, 2, S));
+        WorldGridBlockSpec corridorEW = MakeSpec("CorridorEW", 4, 2, (3, 0, 2, E), (0, 0, 2, W));
+        WorldGridBlockSpec spawnRoom = MakeSpec("SpawnRoom", 4, 4, (1, 3, 2, N), (1, 0, 2, S));
+        WorldGridBlockSpec bunker = MakeSpec("Bunker", 4, 4, (1, 3, 2, N), (3, 1, 2, E), (1, 0, 2, S), (0, 1, 2, W));
+
+        ProceduralLevelCreator procedural = BuildLevel(eMode.ESCORT, 2, 0,
+            MakeBlock("SpawnRoom", spawnRoom, spawnRoom: true, extractionArea: true),
+            new List<WorldGridBlock> { MakeBlock("Bunker", bunker, extractionArea: true) },
+            MakeBlock("Hall", hall), MakeBlock("CorridorNS", corridorNS), MakeBlock("CorridorEW", corridorEW));
 
         // the creator's coroutine got to the end; errors in components it adds are only logged
         Assert.True(procedural.IsFinished());
@@ -178,6 +189,29 @@ public class LevelGridTests
         // the spawn blocks and the escort's end keep their extraction areas
         Assert.NotNull(start.GetComponentInChildren<ExtractionArea>());
         Assert.NotNull(grid.m_escortEndBlocks[0].GetComponentInChildren<ExtractionArea>());
+    }
+
+    [Fact]
+    public void RepairLevelWithMoreRepairablesThanTheSpawnRoomHasExitsIsBuiltWithTheOnesThatFit()
+    {
+        Random.seed = 1234;
+
+        WorldGridBlockSpec spawnRoom = MakeSpec("SpawnRoom", 4, 4, (1, 3, 2, Coords.Direction.NORTH));
+        WorldGridBlockSpec corridorNS = MakeSpec("CorridorNS", 2, 4, (0, 3, 2, Coords.Direction.NORTH), (0, 0, 2, Coords.Direction.SOUTH));
+        WorldGridBlock workshop = MakeBlock("Workshop", corridorNS);
+        new GameObject("Marker").AddComponent<RepairableObjectMarker>().transform.parent = workshop.transform;
+        GameObject sentry = new GameObject("RepairableSentryGun");
+        sentry.SetActive(false);
+        sentry.AddComponent<RepairableObject>().m_effects = new GameObject[] { new GameObject("Sparks") };
+        Engine.RegisterPrefab("Gameplay/RepairableSentryGun", sentry);
+
+        // each repairable's chain of rooms starts at the spawn room's one exit, so the second finds it taken
+        ProceduralLevelCreator procedural = BuildLevel(eMode.REPAIR, 1, 2, MakeBlock("SpawnRoom", spawnRoom, spawnRoom: true),
+                                                       new List<WorldGridBlock>(), workshop);
+
+        Assert.True(procedural.IsFinished());
+        Assert.Equal(0, Engine.ExceptionCount);
+        Assert.Single(WorldGrid.Instance().m_objectsToRepair);
     }
 
     /// <summary>Rooms laid on a grid as the level creator lays them: added, their grid spaces marked.</summary>
