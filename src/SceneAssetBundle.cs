@@ -141,6 +141,8 @@ public class SceneAssetBundle : MonoBehaviour
 			}
 			else
 			{
+				// The bundle is opened before the load, so that the scene it holds can be found.
+				m_assetBundle = www.assetBundle;
 				// Just incase we are loading while the tile system is running.
 				if (additive)
 				{
@@ -153,9 +155,8 @@ public class SceneAssetBundle : MonoBehaviour
 					yield return Application.LoadLevelAsync(this.name); 
 				}
 				
-				// One extra frame passes before the bundle is kept and Success is reported.
+				// One extra frame passes before Success is reported.
 				yield return 0;
-				m_assetBundle = www.assetBundle;
 				m_state = eState.Success;
 			}
 		}
